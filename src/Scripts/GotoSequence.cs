@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class GotoSequence : MonoBehaviour
+{
+    public Transform target;
+    public bool skip = false;
+}
