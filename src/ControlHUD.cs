@@ -141,11 +141,11 @@ public class ControlHUD : MonoBehaviour {
 			else if (_optioncontrol.currentBindingParameter == InputHandler.PlayerControlParameter._END) {
 				_optioncontrol.currentBindingParameter = InputHandler.PlayerControlParameter.leftAileron;
 			}
-			if (InputHandler.inputhandler.useStandardControls && _optioncontrol.currentBindingParameter >= InputHandler.PlayerControlParameter.calibrate && _optioncontrol.currentBindingParameter <= InputHandler.PlayerControlParameter.leftAileronNegative) {
-				_optioncontrol.currentBindingParameter = dragAnchor < 0 ? InputHandler.PlayerControlParameter.rightAileron : InputHandler.PlayerControlParameter.elevator;
+			if (InputHandler.inputhandler.useStandardControls && _optioncontrol.currentBindingParameter >= InputHandler.PlayerControlParameter.leftAileron && _optioncontrol.currentBindingParameter <= InputHandler.PlayerControlParameter.rightAirbrake2) {
+				_optioncontrol.currentBindingParameter = dragAnchor < 0 ? InputHandler.PlayerControlParameter.pitch : InputHandler.PlayerControlParameter.cancel;
 			}
-			else if (!InputHandler.inputhandler.useStandardControls && _optioncontrol.currentBindingParameter >= InputHandler.PlayerControlParameter.rightAileron && _optioncontrol.currentBindingParameter <= InputHandler.PlayerControlParameter.leftBrake) {
-				_optioncontrol.currentBindingParameter = dragAnchor < 0 ? InputHandler.PlayerControlParameter.pause : InputHandler.PlayerControlParameter.leftAileronNegative;
+			else if (!InputHandler.inputhandler.useStandardControls && _optioncontrol.currentBindingParameter >= InputHandler.PlayerControlParameter.pitch && _optioncontrol.currentBindingParameter <= InputHandler.PlayerControlParameter.tuckRight) {
+				_optioncontrol.currentBindingParameter = dragAnchor < 0 ? InputHandler.PlayerControlParameter.start : InputHandler.PlayerControlParameter.rightAirbrake2;
 			}
 			
 			dragOffset -= dragAnchor * _mappingLabel.labelHeight;

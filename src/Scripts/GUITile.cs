@@ -103,7 +103,7 @@ public class GUITile : MonoBehaviour {
 	public bool open = false;
 	public bool dragged = false;
 	public TileState tilestate;
-	public enum TileState { normal, disabled, warning, invalid };
+	public enum TileState { normal, disabled, warning, invalid, pending, unselected, inactive, negative, positive, press, active };
 	[SerializeField] private float openLerp;
 	
 	public Rect textureRect;

@@ -7,7 +7,7 @@ public class TutorialAI : MonoBehaviour
     public TutorialAIAction tutorialAIaction = TutorialAIAction.LevelOut;
     public TutorialAIState tutorialAIstate;
 
-    public enum TutorialAILesson {Accelerate, AirBrakeLeft, AirBrakeRight, Decelerate, KnifeEdgeLeft, KnifeEdgeRight, BankTurnLeft, BankTurnRight, Flip, InvertFlip, StayInverted};
+    public enum TutorialAILesson {Accelerate, AirBrakeLeft, AirBrakeRight, Decelerate, KnifeEdgeLeft, KnifeEdgeRight, BankTurnLeft, BankTurnRight, Flip, InvertFlip, StayInverted, Fly};
     public enum TutorialAIState {Level, Inverted, Climbing, BankedLeft90, BankedRight90, BankTurnCompleted, Diving, Stall};
     public enum TutorialAIAction {LeftBrakeTurn90, RightBrakeTurn90, Decelerate, BankLeft90, BankRight90, KnifeEdgeLeft, KnifeEdgeRight, BankPullUp90, Flip, InvertFlip, Invert, StayInverted, Dive, Climb, LevelOut};
 

@@ -146,7 +146,7 @@ public class TextChanger : MonoBehaviour {
 		// check for active camera
         if (_chaseCameraRemote){
             if (_messageList[_messageIndex].focusedControls.Length > 0){
-                if (_messageList[_messageIndex].focusedControls[0] != InputHandler.PlayerControlParameter.none){
+                if (_messageList[_messageIndex].focusedControls[0] != InputHandler.PlayerControlParameter._START){
                     _chaseCameraRemote._focusedControl = _messageList[_messageIndex].focusedControls[0];
                     _chaseCameraRemote._activate = true;
                 }

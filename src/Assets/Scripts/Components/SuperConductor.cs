@@ -47,13 +47,13 @@ public class SuperConductor : MonoBehaviour
 			return (this._measure + measures) * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_bar * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_beatUnit * 4;
 		}
 		
-		public int GetNextBar(int bars)
+		public int GetNextBar(int bars = 1)
 		{
 			return this._measure * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_bar * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_beatUnit * 4 + 
 						(this._bar + bars) * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_beatUnit * 4;
 		}
 		
-		public int GetNextBeat(int beats)
+		public int GetNextBeat(int beats = 1)
 		{
 			return this._measure * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_bar * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_beatUnit * 4 + 
 						this._bar * me.scores[SuperConductor._superConductor.currentScoreIndex].timeInfo.signature_beatUnit * 4 + 

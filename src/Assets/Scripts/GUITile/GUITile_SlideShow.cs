@@ -462,7 +462,7 @@ public class GUITile_SlideShow : GUITile
 		currentSlide = currentTab.slides[currentTab.currentSlideIndex];
 
 		//Set our level if we're playing this slide
-		if (currentSlide.transition != GUIMain.Transition.noTransition)
+		if (currentSlide.transition != GUIMain.Transition.none)
 			PlayButton.playbutton.transition = currentSlide.transition;
 
 		//apply controllable effects
@@ -607,7 +607,7 @@ public class GUITile_SlideShow : GUITile
 	//OnBegin + Release 
 	public override void OnClick(Vector2 clickPosition, bool MouseClick = false)
 	{
-		if (currentSlide.transition != GUIMain.Transition.noTransition)
+		if (currentSlide.transition != GUIMain.Transition.none)
 			GUIMain.transition = currentSlide.transition;
 		base.OnClick(clickPosition, false);
 	}

@@ -113,7 +113,7 @@ public class InputHandler : MonoBehaviour
     public bool gamepadEnabled;
     public static float vibrationMultiplier;
 
-    public enum Controller { keyboard, xbox, hid }
+    public enum Controller { keyboard, xbox, hid, touch }
     public Controller controller;
     public bool useStandardControls = false;
     public bool aiControlled;       // if true, then don't allow control parameters to be overwritten by inputs from human players

@@ -61,7 +61,7 @@ public class GUIMain : MonoBehaviour
 
     #region Sound Management
 
-    public void GUIPlaySound (GUISound guisound, bool oneShot)
+    public void GUIPlaySound (GUISound guisound, bool oneShot = false)
 	{
 
 		if (GUISounds [(int)guisound])

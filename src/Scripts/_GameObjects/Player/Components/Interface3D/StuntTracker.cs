@@ -248,17 +248,17 @@ public class StuntTracker : MonoBehaviour
 		
 		if (LocalData.localData)
 		{
-			LocalData.localData.lData[(int)LocalData.LD.Stunt].score				= pointsAdded;
+			LocalData.localData.lData[(int)LocalData.DataID.stuntScore].score				= pointsAdded;
 			
-			if (LocalData.localData.lData[(int)LocalData.LD.StuntFFF].isTracking)
+			if (LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].isTracking)
 			{
-				LocalData.localData.lData[(int)LocalData.LD.StuntFFF].score			= pointsAdded;
+				LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].score			= pointsAdded;
 			}
-			else if (LocalData.localData.lData[(int)LocalData.LD.Stunt].score > LocalData.localData.lData[(int)LocalData.LD.StuntFFF].score)
+			else if (LocalData.localData.lData[(int)LocalData.DataID.stuntScore].score > LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].score)
 			{
-				LocalData.localData.lData[(int)LocalData.LD.StuntFFF].isTracking	= true;
-				LocalData.localData.lData[(int)LocalData.LD.StuntFFF].score			= 0;
-				LocalData.localData.lData[(int)LocalData.LD.StuntFFF].score			= LocalData.localData.lData[(int)LocalData.LD.Stunt].score;
+				LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].isTracking	= true;
+				LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].score			= 0;
+				LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].score			= LocalData.localData.lData[(int)LocalData.DataID.stuntScore].score;
 			}
 		}
 	}
@@ -825,10 +825,10 @@ public class StuntTracker : MonoBehaviour
 		{
 			if (LocalData.localData)
 			{
-				LocalData.localData.lData[(int)LocalData.LD.Ring].score	= SteamStrato.betaMode ? SteamStrato.betaScoreCheat : 0;
-				LocalData.localData.lData[(int)LocalData.LD.Stunt].score	= 0;
-				LocalData.localData.lData[(int)LocalData.LD.RingFFF].isTracking	= false;
-				LocalData.localData.lData[(int)LocalData.LD.StuntFFF].isTracking	= false;
+				LocalData.localData.lData[(int)LocalData.DataID.ringScore].score	= SteamStrato.betaMode ? SteamStrato.betaScoreCheat : 0;
+				LocalData.localData.lData[(int)LocalData.DataID.stuntScore].score	= 0;
+				LocalData.localData.lData[(int)LocalData.DataID.ringHiScore].isTracking	= false;
+				LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].isTracking	= false;
 			}
 			
 			Player.player.ringScore				= SteamStrato.betaMode ? SteamStrato.betaScoreCheat : 0;

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class DroneProjectile : MonoBehaviour {
+	
+	public SalvoTarget target;
+	public GameObject owner;
+	public float damagePerShot;
+	
+	public virtual void OnEnable(){
+		renderer.enabled = true;
+	}
+	
+	public virtual void Destroy(){
+		target = null;
+		owner = null;
+		gameObject.SetActive(false);
+	}
+}

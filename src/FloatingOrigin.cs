@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class FloatingOrigin
+{
+    public static Vector3 offset;
+}

@@ -1,0 +1,262 @@
+// Stand-in for Unity 4.6's physics: Physics (raycasts against collider bounds, contact messages), Rigidbody, Collider, BoxCollider, Collision, RaycastHit.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum RigidbodyInterpolation { None = 0, Interpolate = 1 }
+    public enum CollisionDetectionMode { Discrete = 0, ContinuousDynamic = 2 }
+    public sealed class PhysicMaterial : Object { }
+
+    public struct ContactPoint
+    {
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; internal set; }
+        public Rigidbody rigidbody { get { return collider != null ? collider.Body() : null; } }
+        public Transform transform { get { Rigidbody r = rigidbody; return r != null ? r.transform : collider != null ? collider.transform : null; } }
+    }
+
+    public class Collision
+    {
+        internal Collider other;
+        public Collider collider { get { return other; } }
+        public Rigidbody rigidbody { get { return other.Body(); } }
+        public Transform transform { get { Rigidbody r = rigidbody; return r != null ? r.transform : other.transform; } }
+        public GameObject gameObject { get { return transform.gameObject; } }
+        public ContactPoint[] contacts { get; internal set; }
+    }
+
+    public class Collider : Component
+    {
+        bool on = true;
+        public bool enabled { get { return on; } set { on = value; } }
+        public bool isTrigger { get; set; }
+        public Bounds bounds { get { Vector3 a, b; WorldBox(out a, out b); return new Bounds((a + b) * 0.5f, b - a); } }
+        internal virtual Vector3 BoxCenter { get { return Vector3.zero; } }
+        internal virtual Vector3 BoxSize { get { return Vector3.one; } }
+        internal void WorldBox(out Vector3 min, out Vector3 max) { Physics.Box(transform, BoxCenter, BoxSize, out min, out max); }
+        internal Rigidbody Body()
+        {
+            for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; }
+            return null;
+        }
+    }
+
+    public sealed class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override Vector3 BoxCenter { get { return center; } }
+        internal override Vector3 BoxSize { get { return size; } }
+    }
+
+    public sealed class Rigidbody : Component
+    {
+        Vector3 accel, dv, angAccel, dw;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public float mass { get; set; } = 1f;
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public Vector3 centerOfMass { get; set; }
+        public Quaternion inertiaTensorRotation { get; set; } = Quaternion.identity;
+        public Vector3 inertiaTensor { get; set; } = Vector3.one;
+        public float maxAngularVelocity { get; set; } = 7f;
+        public RigidbodyInterpolation interpolation { get; set; }
+        Vector3 Com { get { return transform.position + transform.rotation * centerOfMass; } }
+
+        public void WakeUp() { }
+        public void AddForce(Vector3 force, ForceMode mode) { Add(ref accel, ref dv, force, force * (1f / mass), mode); }
+        public void AddTorque(Vector3 torque, ForceMode mode)
+        {
+            Quaternion q = transform.rotation * inertiaTensorRotation;
+            Vector3 l = Quaternion.Inverse(q) * torque, i = inertiaTensor;
+            Add(ref angAccel, ref dw, torque, q * new Vector3(i.x > 0 ? l.x / i.x : 0, i.y > 0 ? l.y / i.y : 0, i.z > 0 ? l.z / i.z : 0), mode);
+        }
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
+        {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - Com, force), mode);
+        }
+        public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - Com); }
+
+        static void Add(ref Vector3 steady, ref Vector3 instant, Vector3 raw, Vector3 perMass, ForceMode mode)
+        {
+            if (mode == ForceMode.Force) steady += perMass;
+            else if (mode == ForceMode.Acceleration) steady += raw;
+            else if (mode == ForceMode.Impulse) instant += perMass;
+            else instant += raw;
+        }
+
+        internal void Step(float dt)
+        {
+            Vector3 v = velocity + dv + (accel + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
+            Vector3 w = angularVelocity + dw + angAccel * dt;
+            accel = dv = angAccel = dw = Vector3.zero;
+            if (isKinematic) return;
+            v = v * (1f / (1f + drag * dt));
+            w = w * (1f / (1f + angularDrag * dt));
+            float wm = w.magnitude;
+            if (wm > maxAngularVelocity) { w = w * (maxAngularVelocity / wm); wm = maxAngularVelocity; }
+            velocity = v;
+            angularVelocity = w;
+            Transform t = transform;
+            Vector3 c = Com;
+            Quaternion q = wm > 0f ? Quaternion.AngleAxis(wm * dt * Mathf.Rad2Deg, w) : Quaternion.identity;
+            Vector3 p = c + v * dt + q * (t.position - c);
+            t.rotation = q * t.rotation;
+            t.position = p;
+        }
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>(new PairComparer());
+
+        sealed class PairComparer : IEqualityComparer<(Collider, Collider)>
+        {
+            public bool Equals((Collider, Collider) a, (Collider, Collider) b) { return ReferenceEquals(a.Item1, b.Item1) && ReferenceEquals(a.Item2, b.Item2); }
+            public int GetHashCode((Collider, Collider) p) { return RuntimeHelpers.GetHashCode(p.Item1) * 31 + RuntimeHelpers.GetHashCode(p.Item2); }
+        }
+
+        internal static void ResetState()
+        {
+            gravity = new Vector3(0f, -9.81f, 0f);
+            touching.Clear();
+        }
+
+        static Vector3 Unit(int k, float s) { return k == 0 ? new Vector3(s, 0, 0) : k == 1 ? new Vector3(0, s, 0) : new Vector3(0, 0, s); }
+
+        internal static void Box(Transform t, Vector3 center, Vector3 size, out Vector3 min, out Vector3 max)
+        {
+            min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+            max = -min;
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 p = t.TransformPoint(center + Vector3.Scale(size, new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f)));
+                min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
+                max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
+            }
+        }
+
+        public static bool Linecast(Vector3 start, Vector3 end)
+        {
+            RaycastHit hit;
+            return Raycast(start, end - start, out hit, (end - start).magnitude, DefaultRaycastLayers);
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            hitInfo = default(RaycastHit);
+            float len = direction.magnitude, best = distance;
+            if (len == 0f) return false;
+            Vector3 d = direction * (1f / len);
+            bool found = false;
+            foreach (Collider c in Engine.Components<Collider>())
+            {
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                Vector3 lo, hi;
+                c.WorldBox(out lo, out hi);
+                float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
+                Vector3 n = Vector3.zero;
+                bool miss = false;
+                for (int k = 0; k < 3 && !miss; k++)
+                {
+                    float o = origin[k], dk = d[k], l = lo[k], h = hi[k];
+                    if (Math.Abs(dk) < 1e-12f) { miss = o < l || o > h; continue; }
+                    float t1 = (l - o) / dk, t2 = (h - o) / dk;
+                    if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
+                    if (t1 > tin) { tin = t1; n = Unit(k, dk > 0 ? -1f : 1f); }
+                    tout = Math.Min(tout, t2);
+                    miss = tin > tout;
+                }
+                if (miss || tin < 0f || tin > best) continue;
+                best = tin;
+                found = true;
+                hitInfo = new RaycastHit { point = origin + d * tin, normal = n, distance = tin, collider = c };
+            }
+            return found;
+        }
+
+        internal static void Simulate(float dt)
+        {
+            foreach (Rigidbody r in new List<Rigidbody>(Engine.Components<Rigidbody>())) r.Step(dt);
+            List<Collider> cols = new List<Collider>();
+            foreach (Collider c in Engine.Components<Collider>()) if (c.enabled) cols.Add(c);
+            int n = cols.Count;
+            Vector3[] lo = new Vector3[n], hi = new Vector3[n];
+            Rigidbody[] body = new Rigidbody[n];
+            for (int i = 0; i < n; i++) { cols[i].WorldBox(out lo[i], out hi[i]); body[i] = cols[i].Body(); }
+            var now = new Dictionary<(Collider, Collider), bool>(new PairComparer());
+            var sends = new List<(int, int, bool, string)>();
+            for (int i = 0; i < n; i++)
+                for (int j = i + 1; j < n; j++)
+                {
+                    Rigidbody a = body[i], b = body[j];
+                    if ((a == null && b == null) || ReferenceEquals(a, b)) continue;
+                    bool trig = cols[i].isTrigger || cols[j].isTrigger;
+                    if (cols[i].isTrigger && cols[j].isTrigger) continue;
+                    if (!trig && (a == null || a.isKinematic) && (b == null || b.isKinematic)) continue;
+                    bool apart = false;
+                    for (int k = 0; k < 3; k++) apart |= lo[i][k] > hi[j][k] || lo[j][k] > hi[i][k];
+                    if (apart) continue;
+                    var key = (cols[i], cols[j]);
+                    now[key] = trig;
+                    bool was = touching.ContainsKey(key) || touching.ContainsKey((cols[j], cols[i]));
+                    sends.Add((i, j, trig, was ? "Stay" : "Enter"));
+                }
+            var exits = new List<KeyValuePair<(Collider, Collider), bool>>();
+            foreach (var p in touching)
+                if (!now.ContainsKey(p.Key) && !now.ContainsKey((p.Key.Item2, p.Key.Item1)) && Alive(p.Key.Item1) && Alive(p.Key.Item2)) exits.Add(p);
+            touching = now;
+            foreach (var s in sends)
+            {
+                Send(cols[s.Item1], cols[s.Item2], s.Item3, s.Item4, Contact(lo[s.Item1], hi[s.Item1], lo[s.Item2], hi[s.Item2]));
+                Send(cols[s.Item2], cols[s.Item1], s.Item3, s.Item4, Contact(lo[s.Item2], hi[s.Item2], lo[s.Item1], hi[s.Item1]));
+            }
+            foreach (var e in exits)
+            {
+                Send(e.Key.Item1, e.Key.Item2, e.Value, "Exit", new ContactPoint[0]);
+                Send(e.Key.Item2, e.Key.Item1, e.Value, "Exit", new ContactPoint[0]);
+            }
+        }
+
+        static bool Alive(Collider c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
+
+        static ContactPoint[] Contact(Vector3 minS, Vector3 maxS, Vector3 minO, Vector3 maxO)
+        {
+            Vector3 lo = new Vector3(Math.Max(minS.x, minO.x), Math.Max(minS.y, minO.y), Math.Max(minS.z, minO.z));
+            Vector3 hi = new Vector3(Math.Min(maxS.x, maxO.x), Math.Min(maxS.y, maxO.y), Math.Min(maxS.z, maxO.z));
+            int axis = 0;
+            for (int k = 1; k < 3; k++) if (hi[k] - lo[k] < hi[axis] - lo[axis]) axis = k;
+            float side = minS[axis] + maxS[axis] >= minO[axis] + maxO[axis] ? 1f : -1f;
+            return new[] { new ContactPoint { point = (lo + hi) * 0.5f, normal = Unit(axis, side) } };
+        }
+
+        static void Send(Collider self, Collider other, bool trig, string kind, ContactPoint[] contacts)
+        {
+            object arg = trig ? (object)other : new Collision { other = other, contacts = contacts };
+            string method = (trig ? "OnTrigger" : "OnCollision") + kind;
+            GameObject go = self.gameObject;
+            Engine.Message(go, method, arg);
+            Rigidbody r = self.Body();
+            if (r != null && !ReferenceEquals(r.gameObject, go)) Engine.Message(r.gameObject, method, arg);
+        }
+    }
+}

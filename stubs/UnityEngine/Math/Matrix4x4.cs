@@ -1,0 +1,79 @@
+// Stand-in for Unity 4.6's Matrix4x4: column-vector 4x4 matrix (TRS, products, point/vector transforms, inverse).
+using System;
+
+namespace UnityEngine;
+
+public struct Matrix4x4
+{
+    public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
+    public float this[int row, int column] { get => this[row + column * 4]; set => this[row + column * 4] = value; }
+    public float this[int index]
+    {
+        get => index switch
+        {
+            0 => m00, 1 => m10, 2 => m20, 3 => m30, 4 => m01, 5 => m11, 6 => m21, 7 => m31,
+            8 => m02, 9 => m12, 10 => m22, 11 => m32, 12 => m03, 13 => m13, 14 => m23, 15 => m33,
+            _ => throw new IndexOutOfRangeException("Invalid matrix index!")
+        };
+        set
+        {
+            switch (index)
+            {
+                case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+                case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+                case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+                case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+                default: throw new IndexOutOfRangeException("Invalid matrix index!");
+            }
+        }
+    }
+    public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+    public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+    {
+        Vector3 x = q * new Vector3(s.x, 0f, 0f), y = q * new Vector3(0f, s.y, 0f), z = q * new Vector3(0f, 0f, s.z);
+        return new Matrix4x4 { m00 = x.x, m10 = x.y, m20 = x.z, m01 = y.x, m11 = y.y, m21 = y.z, m02 = z.x, m12 = z.y, m22 = z.z, m03 = pos.x, m13 = pos.y, m23 = pos.z, m33 = 1f };
+    }
+    public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+    {
+        Matrix4x4 m = new Matrix4x4();
+        for (int i = 0; i < 4; i++)
+            for (int j = 0; j < 4; j++)
+                m[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
+        return m;
+    }
+    public Vector3 MultiplyPoint(Vector3 v)
+    {
+        float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
+        return MultiplyPoint3x4(v) / w;
+    }
+    public Vector3 MultiplyPoint3x4(Vector3 v) => new Vector3(
+        m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23);
+    public Vector3 MultiplyVector(Vector3 v) => new Vector3(
+        m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
+    public Matrix4x4 inverse
+    {
+        get
+        {
+            double[,] a = new double[4, 8];
+            for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, i + 4] = 1.0; }
+            for (int c = 0; c < 4; c++)
+            {
+                int p = c;
+                for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                if (Math.Abs(a[p, c]) < 1E-15) return new Matrix4x4();
+                for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
+                double d = a[c, c];
+                for (int j = 0; j < 8; j++) a[c, j] /= d;
+                for (int r = 0; r < 4; r++)
+                {
+                    if (r == c) continue;
+                    double f = a[r, c];
+                    for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
+                }
+            }
+            Matrix4x4 m = new Matrix4x4();
+            for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = (float)a[i, j + 4];
+            return m;
+        }
+    }
+}
