@@ -1,0 +1,102 @@
+// The start: does what the Unity player does. Registers the scenes, loads "Menu", feeds input
+// (the default run, or the input script named by the first argument), runs frames and prints what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	const string DefaultRun = @"wait 2
+key DownArrow 0.1
+wait 0.2
+key Return 0.1
+wait 4
+hold W 3
+key Escape 0.1
+wait 1
+key Escape 0.1
+wait 1
+hold Escape 2.5
+wait 3
+hold Escape 3
+wait 1";
+
+	static readonly Dictionary<string, string> shown = new Dictionary<string, string>();
+	static float clock;
+
+	public static int Main(string[] args)
+	{
+		string script = args.Length > 0 ? File.ReadAllText(args[0]) : DefaultRun;
+		Start();
+		foreach (string raw in script.Split('\n'))
+		{
+			string[] w = raw.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0 || w[0].StartsWith("#")) continue;
+			if (Host.quitRequested) break;
+			Console.WriteLine("> " + raw.Trim());
+			float F(int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
+			switch (w[0])
+			{
+				case "wait": Run(F(1)); break;
+				case "key": case "hold":
+					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
+					Host.Key(key, true); Run(F(2)); Host.Key(key, false); Run(1 / 60f); break;
+				case "click": Host.Click(new Vector2(F(1), F(2))); Run(2 / 60f); break;
+				case "mouse": Host.Mouse(new Vector2(F(1), F(2))); Run(1 / 60f); break;
+				case "axis": Host.Axis(w[1], F(2)); break;
+				case "restart": Application.Quit(); shown.Clear(); Start(); break;
+				case "level": Host.LoadLevel(w[1]); Run(1 / 60f); break;
+				default: Console.WriteLine("? unknown command " + w[0]); break;
+			}
+		}
+		if (Host.quitRequested) Console.WriteLine("quit requested by the game");
+		Console.WriteLine("errors: " + Host.errors.Count);
+		foreach (string e in Host.errors) Console.WriteLine("  " + e.Split('\n')[0]);
+		return Host.errors.Count == 0 ? 0 : 1;
+	}
+
+	static void Start()
+	{
+		Host.Reset();
+		Scenes.Register();
+		Host.LoadLevel("Menu");
+		Show();
+	}
+
+	static void Run(float seconds)
+	{
+		for (int n = Mathf.CeilToInt(seconds * 60f - 0.001f); n > 0 && !Host.quitRequested; n--)
+		{
+			Host.Frame();
+			clock += 1 / 60f;
+			Show();
+		}
+	}
+
+	// Prints what changed on the screen since the last frame.
+	static void Show()
+	{
+		Dictionary<string, string> now = new Dictionary<string, string>();
+		now["level"] = Application.loadedLevelName;
+		if (GUIMain.guimain)
+		{
+			now["focus"] = GUIMain.guimain.focus ? GUIMain.guimain.focus.name : "-";
+			GUITexture black = (GUITexture)typeof(GUIMain).GetField("blackScreen", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GUIMain.guimain);
+			now["fade"] = black.color.a.ToString("0.0", CultureInfo.InvariantCulture);
+			now["open"] = GUIMain.guimain.currentOpenedParent ? GUIMain.guimain.currentOpenedParent.name : "-";
+		}
+		now["paused"] = EventManager.paused.ToString();
+		if (Player.player) now["score"] = Player.player.ringScore + " rings, " + Player.player.stuntScore + " points";
+		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>())
+			if (t.enabled && !string.IsNullOrEmpty(t.text) && t.color.a > 0.05f) now["text " + t.name] = t.text.Replace("\n", "\\n");
+		foreach (var pair in now)
+			if (!shown.TryGetValue(pair.Key, out string old) || old != pair.Value)
+				Console.WriteLine(clock.ToString("0.00", CultureInfo.InvariantCulture) + "  " + pair.Key + ": " + pair.Value);
+		foreach (var pair in shown)
+			if (!now.ContainsKey(pair.Key)) Console.WriteLine(clock.ToString("0.00", CultureInfo.InvariantCulture) + "  " + pair.Key + " gone");
+		shown.Clear();
+		foreach (var pair in now) shown[pair.Key] = pair.Value;
+	}
+}
