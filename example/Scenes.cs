@@ -32,6 +32,40 @@ public static class Scenes
 	{
 		return Add<T>(Obj(name, parent), fields);
 	}
+	static Component Add(GameObject go, Type type)
+	{
+		Component c = go.AddComponent(type);
+		Fill(c);
+		return c;
+	}
+	// Child objects for the named fields of c, each holding the field's component (a Transform part gets a mesh).
+	static void Parts(Component c, params string[] fields)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (string name in fields)
+		{
+			Type ft = null;
+			for (Type t = c.GetType(); ft == null && t != null; t = t.BaseType) ft = t.GetField(name, flags | BindingFlags.DeclaredOnly)?.FieldType;
+			GameObject go = Obj(name, c.transform);
+			if (ft == typeof(Transform)) Mesh(go);
+			else if (ft != typeof(GameObject)) Add(go, ft);
+			if (ft == typeof(GUITexture)) go.transform.localScale = Vector3.zero;
+			Host.Set(c, name, ft == typeof(GameObject) ? go : ft == typeof(Transform) ? go.transform : (object)go.GetComponent(ft));
+		}
+	}
+	static MeshRenderer Mesh(GameObject go)
+	{
+		MeshRenderer r = Add<MeshRenderer>(go);
+		r.sharedMaterial = Host.Material();
+		return r;
+	}
+	// A prefab asset: kept under an inactive holder, so it never runs itself; Instantiate makes live roots of it.
+	static GameObject Prefab(string name, string tag = null)
+	{
+		GameObject holder = GameObject.Find("Prefabs") ?? Obj("Prefabs");
+		holder.SetActive(false);
+		return Obj(name, holder.transform, tag);
+	}
 	// A scene file holds every serialized field: arrays empty, strings "", serializable classes and structs filled.
 	static void Fill(object o, int depth = 0)
 	{
@@ -43,7 +77,9 @@ public static class Scenes
 				Type ft = f.FieldType;
 				object v = f.GetValue(o);
 				if (ft == typeof(string) && v == null) f.SetValue(o, "");
+				else if (v == null && Asset(ft) != null) f.SetValue(o, Asset(ft));
 				else if (ft.IsArray && v == null) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>) && v == null) f.SetValue(o, Activator.CreateInstance(ft));
 				else if (depth < 4 && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsEnum && !ft.IsPrimitive && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.Namespace == null)
 				{
 					if (v == null) { if (ft.IsArray || ft.GetConstructor(Type.EmptyTypes) == null) continue; v = Activator.CreateInstance(ft); }
@@ -51,6 +87,16 @@ public static class Scenes
 					f.SetValue(o, v);
 				}
 			}
+	}
+	// Blank placeholder art for an asset field.
+	static object Asset(Type t)
+	{
+		if (t == typeof(Texture) || t == typeof(Texture2D)) return Host.Texture(64, 64);
+		if (t == typeof(AudioClip)) return Host.Clip("clip", 1f);
+		if (t == typeof(Material)) return Host.Material();
+		if (t == typeof(Font)) return Host.Font();
+		if (t == typeof(Sprite)) return Host.Sprite();
+		return null;
 	}
 	static Texture Tex() { return Host.Texture(64, 64); }
 	static Texture[] Texs(int n) { Texture[] a = new Texture[n]; for (int i = 0; i < n; i++) a[i] = Tex(); return a; }
@@ -216,5 +262,83 @@ public static class Scenes
 		Managers();
 		GUITile[] top;
 		Cockpit(out top);
+
+		// the plane
+		GameObject plane = Obj("Player", null, "Player");
+		plane.transform.position = new Vector3(0, 100, 0);
+		Add<Rigidbody>(plane, "mass", 1f, "drag", 0.1f, "angularDrag", 2f);
+		Add<BoxCollider>(plane, "size", new Vector3(1f, 0.2f, 1.5f));
+		Add<AudioSource>(plane);
+		Player player = Add<Player>(plane);
+		Parts(player, "Wing_Left", "Wing_Right", "Wing_Left_DragPoint", "Wing_Right_DragPoint", "Wing_Left_LiftPoint", "Wing_Right_LiftPoint",
+			"Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right", "SubShell", "FuelGauge", "ShockCone", "ThrusterJet", "BoosterCone",
+			"PaperStrike", "PaperSpark", "GravelBlaster", "ScrapeTrail", "Contrail_Left", "Contrail_Right", "TrajectoryRing", "PlayerRing", "RollPointer");
+		foreach (string jet in new[] { "ThrusterJet", "BoosterCone" }) Add<AudioSource>(plane.transform.Find(jet).gameObject);
+		Add<ParticleSystem>(plane.transform.Find("GravelBlaster").gameObject);
+		Add<PlaneController>(plane);
+		Add<StuntTracker>(plane);
+
+		// the chase camera
+		GameObject cam = Obj("ChaseCamera", null, "MainCamera");
+		Add<Camera>(cam); Add<AudioSource>(cam, "clip", Host.Clip("Wind", 10f)); Add<AudioReverbZone>(cam);
+		Add<NoiseAndGrain>(cam); Add<AlphaSortedGlobalFog>(cam);
+		Add<SunShafts>(cam, "sunTransform", Obj("Sun").transform);
+		ChaseCamera chase = Add<ChaseCamera>(cam, "electronController", Add<Electron>(cam), "vignetFX", Add<Vignetting>(cam), "ChaseTarget", plane.transform);
+		Parts(chase, "skyParticles", "KeyLight", "BounceLight", "DarkSpotBG");
+		Mesh(chase.transform.Find("DarkSpotBG").gameObject);
+
+		// the level: a pool of pillars, each with its gate, rumble speaker, dust and ghost box
+		GameObject pillar = Prefab("Pillar", "Obstacle");
+		pillar.layer = LayerMask.NameToLayer("Obstacle");
+		Mesh(pillar); Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16));
+		GameObject gate = Obj("Gate", pillar.transform, "Gate");
+		gate.layer = LayerMask.NameToLayer("Gate");
+		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true);
+		Parts(Add<Gate>(gate, "_color", Color.white), "_bullsEye", "_ring");
+		Pillar pillarScript = Add<Pillar>(pillar, "gateObject", gate);
+		Parts(pillarScript, "rumbleSpeaker");
+		Add<AudioSource>(pillarScript.rumbleSpeaker);
+		GameObject dust = Obj("Dust", pillar.transform); Add<ParticleSystem>(dust);
+		Host.Set(pillarScript, "_particleSystem", dust);
+		GameObject ghost = Obj("GhostBox", pillar.transform); Mesh(ghost);
+		Host.Set(pillarScript, "_ghostBox", Add<GhostBox>(ghost));
+		GameObject level = Obj("EndlessLevelManager");
+		Add<ObjectPool>(level, "poolObject", pillar, "Length", 32);
+		Add<EndlessLevelManager>(level);
+
+		GameObject warning = Prefab("ProximityWarning");
+		Mesh(warning); Add<AudioSource>(warning); Add<ProximityWarning>(warning, "clearWhite", new Color(1, 1, 1, 0));
+		GameObject proximity = Obj("ProximityManager");
+		Add<ObjectVisPool>(proximity, "poolObject", warning, "Length", 8);
+		Add<ProximityManager>(proximity);
+
+		Parts(Add<ScoreHUD>("ScoreHUD"), "bsideTimerScore", "stuntScore", "ringScore", "ringHighScore", "phrase", "divider");
+		Parts(Add<ScoreCard>("ScoreCard"), "card", "countText", "symbolText", "nameText", "valueText");
+
+		MusicalScore[] scores = new MusicalScore[2];
+		for (int i = 0; i < scores.Length; i++)
+		{
+			MusicalScore.ClipGroup[] groups = new MusicalScore.ClipGroup[3];
+			for (int g = 0; g < groups.Length; g++)
+				groups[g] = new MusicalScore.ClipGroup { variations = new[] { new MusicalScore.Variation { clip = Host.Clip("score" + i + "group" + g, g == 1 ? 4f : 32f), loop = g != 1, scale = new[] { OptionMusic.Note._5C, OptionMusic.Note._5E, OptionMusic.Note._5G } } } };
+			scores[i] = Add<MusicalScore>("Score" + i, null, "timeInfo", new MusicalScore.TimeInfo { drops = new MusicalScore.TimeInfo.Drop[0] }, "clipGroups", groups);
+		}
+		MusicChannel[] channels = new MusicChannel[3];
+		for (int i = 0; i < channels.Length; i++) { channels[i] = Add<MusicChannel>("MusicChannel" + i); Add<AudioSource>(channels[i].gameObject); }
+		Add<SuperConductor>("SuperConductor", null, "scores", scores, "channels", channels);
+
+		GameObject note = Prefab("RingNote");
+		Add<AudioSource>(note); Add<RingNote>(note);
+		GameObject notes = Obj("RingNoteManager");
+		Add<ObjectPool>(notes, "poolObject", note, "Length", 8);
+		Add<RingNoteManager>(notes);
+
+		ColourProfile[] profiles = new ColourProfile[8];
+		for (int i = 0; i < profiles.Length; i++)
+		{
+			ColourProfile.Profile look = new ColourProfile.Profile { skyColor = Color.Lerp(Color.blue, Color.magenta, i / 7f), horizonColor = Color.white, groundColor = Color.black, skyFogColor = Color.white, horizonFogColor = Color.white, groundFogColor = Color.white };
+			profiles[i] = Add<ColourProfile>("ColourProfile" + i, null, "profile", new[] { look, look });
+		}
+		Add<ColourManager>("ColourManager", null, "colourProfiles", profiles);
 	}
 }
