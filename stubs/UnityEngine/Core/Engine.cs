@@ -133,7 +133,7 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            Coroutine co = new Coroutine { owner = owner, methodName = methodName, root = routine };
+            Coroutine co = new Coroutine { owner = owner, methodName = methodName, root = routine, frame = Time.frameCount };
             co.stack.Push(routine);
             if (!owner.gameObject.activeInHierarchy) { co.done = true; return co; }
             coroutines.Add(co);
@@ -176,6 +176,7 @@ namespace UnityEngine
         {
             object w = co.waitFor;
             if (w is WaitForFixedUpdate || w is WaitForEndOfFrame) return false;
+            if (co.frame == Time.frameCount && !(w is Coroutine)) return false; // started in this frame's Update: resumes next frame
             if (w is WaitForSeconds) return Time.time >= co.resumeAt;
             if (w is Coroutine inner) return inner.done;
             return true;

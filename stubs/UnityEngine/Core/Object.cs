@@ -140,6 +140,7 @@ namespace UnityEngine
         internal IEnumerator root;
         internal object waitFor;
         internal float resumeAt;
+        internal int frame;
         internal bool done;
         internal bool Runs(IEnumerator e) { return ReferenceEquals(root, e); }
     }
