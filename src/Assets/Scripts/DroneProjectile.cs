@@ -7,12 +7,9 @@ public class DroneProjectile : MonoBehaviour {
 	public float damagePerShot;
 	
 	public virtual void OnEnable(){
-		renderer.enabled = true;
 	}
 	
 	public virtual void Destroy(){
-		target = null;
-		owner = null;
 		gameObject.SetActive(false);
 	}
 }

@@ -24,8 +24,6 @@ public class TutorialSequence : MonoBehaviour
     private void ShowStep()
     {
         for (int i = 0; i < steps.Length; i++)
-        {
-            if (steps[i]) steps[i].SetActive(i == step);
-        }
+            steps[i].SetActive(i == step);
     }
 }

@@ -90,7 +90,6 @@ public class ControlRemapper : MonoBehaviour
                 hid.BindingMap[parameter] = new HIDInputHandler.Binding(hid.controlMoved, hid.origin, hid.maximum);
                 hid.SaveMapping();
             }
-            PlayerPrefs.Save();
         }
         isRemapping = OptionControl.controlCapture = _remapKeyPressed = _isMappingHIDAxis = false;
         _remapTimeout = 0f;
