@@ -38,6 +38,7 @@ public class Tempo : MonoBehaviour {
                 {
                     _timing.measure += 1;
                 }
+                timing = _timing;
                 if (onBeat != null)
                 {
                     onBeat();
