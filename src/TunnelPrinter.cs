@@ -36,6 +36,14 @@ public class TunnelPrinter : MonoBehaviour {
 		nodes = new List<GameObject>();
 	}
 	
+	private void Update() {
+		if (rebuild) {
+			rebuild = false;
+			Clear();
+			Rebuild();
+		}
+	}
+	
 	private void Clear() {
 		foreach (GameObject g in nodes) {
 			DestroyImmediate(g);
@@ -46,6 +54,8 @@ public class TunnelPrinter : MonoBehaviour {
 	private void Rebuild() {
 		
 		_simplex = new SimplexNoiseGenerator();
+		_tileObject = tileObject;
+		_perlinNoiseParameters = perlinNoiseParameters;
 		
 		this.printHead = new GameObject("PrintHead");
 		this.nodes.Add(printHead);

@@ -47,8 +47,8 @@ public class DroneMissile : DroneProjectile {
 		exhaust.renderer.enabled = false;
 		exhaust.localScale = Vector3.one*0.1f;
 		rigidbody.isKinematic = false;
-		rigidbody.mass = emptyMass + Mathf.InverseLerp(0.0f, maxFuel, fuel)*fuelMass;
 		fuel = maxFuel;
+		rigidbody.mass = emptyMass + Mathf.InverseLerp(0.0f, maxFuel, fuel)*fuelMass;
 		
 		hasExploded = false;
 	}
