@@ -48,6 +48,7 @@ public class TutorialAI : MonoBehaviour
             }
             switch(tutorialAIlesson)
             {
+                case TutorialAILesson.Fly:
                 case TutorialAILesson.Accelerate:
                     tutorialAIaction = (tutorialAIstate == TutorialAIState.Diving) ? TutorialAIAction.Climb : TutorialAIAction.Dive;                                   
                 break;

@@ -59,7 +59,7 @@ public class MU_ObjectFreezer : MapUtil
 	
 	public override void OnDisable ()
 	{
-		base.OnEnable();
+		base.OnDisable();
 		if (config.triggerTarget && config.triggerTarget.rigidbody)
 		{
 			config.triggerTarget.rigidbody.isKinematic = false;

@@ -26,7 +26,7 @@ public class MU_TimeScaler : MapUtil
 	public override void OnDisable ()
 	{
 		_targetTimeScale = 1.0f;
-		base.OnEnable();
+		base.OnDisable();
 	}
 	
 	IEnumerator AdjustTime()

@@ -1,0 +1,146 @@
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : EngineTest
+{
+	static InputHandler Inputs()
+	{
+		GameObject go = new GameObject("Input");
+		go.AddComponent<KeyInputHandler>(); go.AddComponent<XboxInputHandler>();
+		go.AddComponent<HIDInputHandler>(); go.AddComponent<TouchInputHandler>();
+		return go.AddComponent<InputHandler>();
+	}
+
+	static Player Plane()
+	{
+		GameObject go = new GameObject("Player");
+		go.AddComponent<Rigidbody>().useGravity = false;
+		Player p = go.AddComponent<Player>();
+		Host.Set(p, "NoPhysics", true);
+		foreach (string n in new[] { "Wing_Left", "Wing_Right", "Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right", "TrajectoryRing" })
+		{
+			GameObject part = new GameObject(n);
+			part.AddComponent<MeshRenderer>().sharedMaterial = Host.Material();
+			part.transform.parent = go.transform;
+			Host.Set(p, n, part.transform);
+		}
+		return p;
+	}
+
+	static T Gui<T>(float x, float y) where T : Component
+	{
+		T c = Make<T>();
+		c.transform.position = new Vector3(x, y, 0);
+		c.transform.localScale = new Vector3(0.1f, 0.1f, 1);
+		return c;
+	}
+
+	[Fact]
+	public void AutopilotFliesTheFlyLessonAndBacksOffForTheHuman()
+	{
+		EventManager.paused = false;
+		Inputs();
+		Player p = Plane();
+		p.gameObject.AddComponent<PlaneController>();
+		TutorialAI ai = p.gameObject.AddComponent<TutorialAI>();
+		TutorialHUD hud = Make<TutorialHUD>();
+		foreach (string n in new[] { "airspeed", "tutorialmessage", "lessonname", "autopilotmessage" }) Host.Set(hud, n, Make<GUIText>());
+		Host.Set(hud, "prevButton", Gui<GUITexture>(0.1f, 0.1f));
+		Host.Set(hud, "nextButton", Gui<GUITexture>(0.9f, 0.1f));
+		Host.Set(hud, "leftFingerSpot", Gui<GUITexture>(0.25f, 0.5f));
+		Host.Set(hud, "rightFingerSpot", Gui<GUITexture>(0.75f, 0.5f));
+		Host.Set(hud, "playerCtrl", p);
+		Host.Set(hud, "tutorialAI", ai);
+		Host.Frames(3);
+		Host.Click(new Vector2(1152, 72));
+		Host.Frames(6);
+		Assert.Equal(TutorialAI.TutorialAILesson.Fly, ai.tutorialAIlesson);
+		Assert.Equal("How fly forwards at a steady speed", hud.lessonname.text);
+		Assert.Equal(TutorialAI.TutorialAIAction.Climb, ai.tutorialAIaction);
+		Assert.Equal(1f, p.leftAileronPitch);
+		Assert.Equal("Slide both thumbs down to climb", hud.tutorialmessage.text);
+		p.transform.rotation = Quaternion.Euler(-30, 0, 0);
+		Host.Frames(3);
+		Assert.Equal(TutorialAI.TutorialAIState.Climbing, ai.tutorialAIstate);
+		Assert.Equal(TutorialAI.TutorialAIAction.Dive, ai.tutorialAIaction);
+		Host.Frames(30);
+		Assert.Equal(0.5f + 0.866f / 4, hud.leftFingerSpot.transform.localPosition.y, 2);
+		Host.Key(KeyCode.S, true);
+		Host.Frames(2);
+		Host.Key(KeyCode.S, false);
+		Host.Frames(60);
+		Assert.InRange(ai.handsOffTime, 4f, 4.6f);
+		Assert.StartsWith("Manual control enabled.", hud.autopilotmessage.text);
+	}
+
+	static Camera MainCamera()
+	{
+		Camera cam = Make<Camera>();
+		cam.gameObject.tag = "MainCamera";
+		return cam;
+	}
+
+	static GameObject Step<T>(GameObject[] steps, int i) where T : Component
+	{
+		steps[i] = new GameObject("step" + i);
+		steps[i].AddComponent<T>();
+		return steps[i];
+	}
+
+	[Fact]
+	public void SequenceStepsEachCompleteAndTheSequenceMovesOn()
+	{
+		Plane();
+		Camera cam = MainCamera();
+		Make<EventManager>();
+		GameObject[] steps = new GameObject[5];
+		Renderer target = Make<MeshRenderer>();
+		target.sharedMaterial = Host.Material();
+		Callout callout = Step<Callout>(steps, 0).GetComponent<Callout>();
+		Host.Set(callout, "visibilityTime", 1f);
+		Host.Set(callout, "target", target.transform);
+		SpriteRenderer sprite = Step<SpriteRenderer>(steps, 1).GetComponent<SpriteRenderer>();
+		Host.Set(steps[1].AddComponent<FlyingMessage>(), "_sprites", new[] { Host.Sprite() });
+		Animator animator = Make<Animator>();
+		RemoteAnimationTrigger trigger = Step<RemoteAnimationTrigger>(steps, 2).GetComponent<RemoteAnimationTrigger>();
+		Host.Set(trigger, "_animator", animator);
+		Host.Set(trigger, "_animationProperty", "Lesson");
+		Host.Set(trigger, "_animationPropertyValue", 3);
+		Host.Set(trigger, "_autoAdvance", 0.5f);
+		Host.Set(Step<GameStageChanger>(steps, 3).GetComponent<GameStageChanger>(), "gamestage", EventManager.GameStage.running);
+		Step<AnimatedTutorialSequenceEnd>(steps, 4);
+		Host.Set(Make<TutorialSequence>(), "steps", steps);
+		Host.Frame();
+		Assert.True(steps[0].activeSelf && !steps[1].activeSelf);
+		steps[0].SendMessage("Show");
+		Host.Frames(30);
+		Assert.True(target.enabled);
+		Host.Seconds(2f);
+		Assert.True(steps[0] == null && steps[1].activeSelf);
+
+		steps[1].SendMessage("Show", 0);
+		Host.Frames(10);
+		Assert.True(sprite.enabled);
+		Assert.Equal(87.31f, steps[1].transform.position.z, 1);
+		Assert.Equal(-21.83f, steps[1].transform.position.y, 1);
+		cam.transform.position = new Vector3(0, 0, 30);
+		Host.Seconds(0.5f);
+		cam.transform.position = new Vector3(0, 0, 100);
+		Host.Frames(5);
+		Assert.True(steps[1] == null && steps[2].activeSelf);
+
+		EventManager.gamestage = EventManager.GameStage.intro;
+		steps[2].SendMessage("Play");
+		Assert.Equal(3, animator.GetInteger("Lesson"));
+		Host.Seconds(0.3f);
+		Assert.True(steps[2].activeSelf);
+		Host.Seconds(0.3f);
+		Assert.True(steps[3].activeSelf);
+		steps[3].SendMessage("TriggerStage");
+		Assert.Equal(EventManager.GameStage.running, EventManager.gamestage);
+		Host.Frames(2);
+		Assert.True(steps[4].activeSelf);
+		steps[4].SendMessage("EndSequence");
+		Assert.False(steps[4].activeSelf);
+	}
+}
