@@ -143,4 +143,71 @@ public class TutorialTests : EngineTest
 		steps[4].SendMessage("EndSequence");
 		Assert.False(steps[4].activeSelf);
 	}
+
+	static T Off<T>(GameObject go) where T : Behaviour
+	{
+		T c = go.AddComponent<T>();
+		c.enabled = false;
+		return c;
+	}
+
+	[Fact]
+	public void TypewriterTypesMessagesConfirmAndBackMoveAndTheCameraFollowsTheControl()
+	{
+		EventManager.paused = false;
+		InputHandler input = Inputs();
+		input.tutorialNavigation = true;
+		Plane();
+		Off<GUIMain>(new GameObject("GUIMain"));
+		GameObject oc = new GameObject("Controls");
+		oc.AddComponent<GUITexture>();
+		OptionControl options = Off<OptionControl>(oc);
+		Host.Set(options, "textures", new[] { Host.Texture(1, 1) });
+		GameObject icon = new GameObject("icon");
+		icon.AddComponent<GUITexture>();
+		MultiTexture frames = icon.AddComponent<MultiTexture>();
+		frames.frames = new[] { Host.Texture(1, 1) };
+		Host.Set(options, "_XBoxMappingIconTexture", frames);
+		var bind = new OptionControl.BindCameraCoordinates { playerControlParameter = InputHandler.PlayerControlParameter.rightAileron, goalOffset = new Vector3(2, 1, 0) };
+		Host.Set(options, "_bindCameraCoordinates", new[] { bind });
+		ChaseCamera chase = Off<ChaseCamera>(new GameObject("Chase"));
+		Host.Set(chase, "skyParticles", Make<ParticleSystem>());
+		ChaseCameraRemote remote = Make<ChaseCameraRemote>();
+		TextChanger typer = Make<TextChanger>();
+		AudioSource audio = typer.gameObject.AddComponent<AudioSource>();
+		UnityEngine.UI.Text text = typer.gameObject.AddComponent<UnityEngine.UI.Text>();
+		var msgs = new TextChanger.messageList[2];
+		msgs[0].message = "Hi. You";
+		msgs[0].focusedControls = new[] { InputHandler.PlayerControlParameter.leftAileron };
+		msgs[1].message = "Go";
+		msgs[1].focusedControls = new[] { InputHandler.PlayerControlParameter.rightAileron };
+		var o = new TextChanger.Options { activated = true, typeOnEffect = true, autoAdvance = true, autoAdvancePause = 30, charactersPerSecond = 10, typeSound = Host.Clip("type", 0.1f), cursorBlinkRate = 2 };
+		Host.Set(typer, "_messageList", msgs);
+		Host.Set(typer, "_options", o);
+		Host.Set(typer, "_textComponent", text);
+		Host.Set(typer, "_chaseCameraRemote", remote);
+		Host.Frames(12);
+		Assert.Equal("Hi_", text.text);
+		Assert.Same(o.typeSound, audio.clip);
+		Assert.True(chase.chaseOverride);
+		Assert.Equal(InputHandler.PlayerControlParameter.leftAileron, options.currentBindingParameter);
+		Host.Seconds(2);
+		Assert.StartsWith("Hi. You", text.text);
+		Host.Key(KeyCode.Return, true);
+		Host.Frame();
+		Host.Key(KeyCode.Return, false);
+		Host.Frames(5);
+		Assert.Equal("G_", text.text);
+		Assert.Equal(1f, typer.pMessageIndex);
+		Assert.Equal(InputHandler.PlayerControlParameter.rightAileron, options.currentBindingParameter);
+		Assert.Equal(new Vector3(2, 1, 0), chase.tempGoalPos);
+		Host.Seconds(1);
+		Host.Key(KeyCode.Backspace, true);
+		Host.Frames(9);
+		Assert.Equal("Hi. _", text.text);
+		Assert.Equal(0f, typer.pMessageIndex);
+		Host.Key(KeyCode.Backspace, false);
+		Host.Seconds(1);
+		Assert.Equal(InputHandler.PlayerControlParameter.leftAileron, options.currentBindingParameter);
+	}
 }
