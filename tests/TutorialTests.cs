@@ -210,4 +210,26 @@ public class TutorialTests : EngineTest
 		Host.Seconds(1);
 		Assert.Equal(InputHandler.PlayerControlParameter.leftAileron, options.currentBindingParameter);
 	}
+
+	[Fact]
+	public void GateSpawnerKeepsFiveVisibleGatesAheadOneASecond()
+	{
+		MainCamera();
+		Rigidbody player = Make<Rigidbody>("Player");
+		GameObject gate = new GameObject("Gate");
+		gate.tag = "Gate";
+		gate.AddComponent<MeshRenderer>();
+		gate.transform.position = new Vector3(0, 0, -50);
+		TutorialGateSpawner spawner = Make<TutorialGateSpawner>();
+		spawner.GateObject = gate;
+		spawner.player = player.transform;
+		Host.Frame();
+		GameObject[] gates = GameObject.FindGameObjectsWithTag("Gate");
+		Assert.Equal(2, gates.Length);
+		Assert.InRange(gates[1].transform.position.z, 99.9f, 100.1f);
+		Host.Seconds(3.5f);
+		Assert.Equal(5, GameObject.FindGameObjectsWithTag("Gate").Length);
+		Host.Seconds(5);
+		Assert.Equal(6, GameObject.FindGameObjectsWithTag("Gate").Length);
+	}
 }
