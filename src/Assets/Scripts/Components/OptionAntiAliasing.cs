@@ -74,11 +74,11 @@ public class OptionAntiAliasing : GUITile
         else
         {
             _aamode = _pendingAAmode;
-            QualitySettings.antiAliasing = _aamode == AntiAliasing.off ? 0 : (_aamode == AntiAliasing.AA2x ? 2 :
-                _aamode == AntiAliasing.AA4x ? 4 : _aamode == AntiAliasing.AA8x ? 8 : 0);
             UpdateAntiAliasing();
             SavePrefs();
         }
+        QualitySettings.antiAliasing = _aamode == AntiAliasing.off ? 0 : (_aamode == AntiAliasing.AA2x ? 2 :
+            _aamode == AntiAliasing.AA4x ? 4 : _aamode == AntiAliasing.AA8x ? 8 : 0);
     }
     #endregion
 

@@ -104,6 +104,7 @@ public class OptionSound : GUITile {
 		GUITile.TileState t = (sound) ? (soundLevel > 0 ? TileState.normal : TileState.pending) : TileState.disabled;
 		tilestate = t;
 		OptionAudio.optionaudio.tilestate = t;
+		AudioListener.volume = sound ? soundLevel : 0;
 		bool oldOpen = open;
 		openAutomatically = (sound && soundLevel > 0) ? true : false;
 		open = openAutomatically && OptionAudio.optionaudio.open;

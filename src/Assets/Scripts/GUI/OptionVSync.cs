@@ -43,7 +43,7 @@ public class OptionVSync : GUITile {
 		vsyncmode = (VSyncMode)PlayerPrefs.GetInt("options.vsyncmode", (int)VSyncMode.off);
 		pendingvsyncmode = vsyncmode; 
 		hacks.overrideTextureIndex = (int)vsyncmode;
-		ApplyVSync();
+		QualitySettings.vSyncCount = (int)vsyncmode;
 	}
 	
 	float _dragOffset = 0;

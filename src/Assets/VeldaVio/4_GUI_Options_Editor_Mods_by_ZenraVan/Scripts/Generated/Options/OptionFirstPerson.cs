@@ -25,6 +25,7 @@ public class OptionFirstPerson : GUITile
 	{
 		optionFirstPerson = this;
 		base.Awake ();
+		LoadPrefs ();
 	}
 
 	public override void OnPress ()
