@@ -326,104 +326,104 @@ public class HIDInputHandler : MonoBehaviour {
 	
 		PlayerPrefs.SetInt("hidMapping.leftAileron.index", (int)BindingMap[InputHandler.PlayerControlParameter.leftAileron].index);
 		PlayerPrefs.SetInt("hidMapping.leftAileron.origin", BindingMap[InputHandler.PlayerControlParameter.leftAileron].origin);
-		PlayerPrefs.SetFloat("hidMapping.leftAileron.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.leftAileron].maximum);
+		PlayerPrefs.SetFloat("hidMapping.leftAileron.maximum", BindingMap[InputHandler.PlayerControlParameter.leftAileron].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.rightAileron.index", (int)BindingMap[InputHandler.PlayerControlParameter.rightAileron].index);
 		PlayerPrefs.SetInt("hidMapping.rightAileron.origin", BindingMap[InputHandler.PlayerControlParameter.rightAileron].origin);
-		PlayerPrefs.SetFloat("hidMapping.rightAileron.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.rightAileron].maximum);
+		PlayerPrefs.SetFloat("hidMapping.rightAileron.maximum", BindingMap[InputHandler.PlayerControlParameter.rightAileron].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.leftAileron_.index", (int)BindingMap[InputHandler.PlayerControlParameter.leftAileron_].index);
 		PlayerPrefs.SetInt("hidMapping.leftAileron_.origin", BindingMap[InputHandler.PlayerControlParameter.leftAileron_].origin);
-		PlayerPrefs.SetFloat("hidMapping.leftAileron_.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.leftAileron_].maximum);
+		PlayerPrefs.SetFloat("hidMapping.leftAileron_.maximum", BindingMap[InputHandler.PlayerControlParameter.leftAileron_].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.rightAileron_.index", (int)BindingMap[InputHandler.PlayerControlParameter.rightAileron_].index);
 		PlayerPrefs.SetInt("hidMapping.rightAileron_.origin", BindingMap[InputHandler.PlayerControlParameter.rightAileron_].origin);
-		PlayerPrefs.SetFloat("hidMapping.rightAileron_.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.rightAileron_].maximum);
+		PlayerPrefs.SetFloat("hidMapping.rightAileron_.maximum", BindingMap[InputHandler.PlayerControlParameter.rightAileron_].maximum);
 			
 		PlayerPrefs.SetInt("hidMapping.leftAirbrake.index", (int)BindingMap[InputHandler.PlayerControlParameter.leftAirbrake].index);
 		PlayerPrefs.SetInt("hidMapping.leftAirbrake.origin", BindingMap[InputHandler.PlayerControlParameter.leftAirbrake].origin);
-		PlayerPrefs.SetFloat("hidMapping.leftAirbrake.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.leftAirbrake].maximum);
+		PlayerPrefs.SetFloat("hidMapping.leftAirbrake.maximum", BindingMap[InputHandler.PlayerControlParameter.leftAirbrake].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.leftAirbrake2.index", (int)BindingMap[InputHandler.PlayerControlParameter.leftAirbrake2].index);
 		PlayerPrefs.SetInt("hidMapping.leftAirbrake2.origin", BindingMap[InputHandler.PlayerControlParameter.leftAirbrake2].origin);
-		PlayerPrefs.SetFloat("hidMapping.leftAirbrake2.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.leftAirbrake2].maximum);
+		PlayerPrefs.SetFloat("hidMapping.leftAirbrake2.maximum", BindingMap[InputHandler.PlayerControlParameter.leftAirbrake2].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.rightAirbrake.index", (int)BindingMap[InputHandler.PlayerControlParameter.rightAirbrake].index);
 		PlayerPrefs.SetInt("hidMapping.rightAirbrake.origin", BindingMap[InputHandler.PlayerControlParameter.rightAirbrake].origin);
-		PlayerPrefs.SetFloat("hidMapping.rightAirbrake.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.rightAirbrake].maximum);
+		PlayerPrefs.SetFloat("hidMapping.rightAirbrake.maximum", BindingMap[InputHandler.PlayerControlParameter.rightAirbrake].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.rightAirbrake2.index", (int)BindingMap[InputHandler.PlayerControlParameter.rightAirbrake2].index);
 		PlayerPrefs.SetInt("hidMapping.rightAirbrake2.origin", BindingMap[InputHandler.PlayerControlParameter.rightAirbrake2].origin);
-		PlayerPrefs.SetFloat("hidMapping.rightAirbrake2.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.rightAirbrake2].maximum);
+		PlayerPrefs.SetFloat("hidMapping.rightAirbrake2.maximum", BindingMap[InputHandler.PlayerControlParameter.rightAirbrake2].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.pitch.index", (int)BindingMap[InputHandler.PlayerControlParameter.pitch].index);
 		PlayerPrefs.SetInt("hidMapping.pitch.origin", BindingMap[InputHandler.PlayerControlParameter.pitch].origin);
-		PlayerPrefs.SetFloat("hidMapping.pitch.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.pitch].maximum);
+		PlayerPrefs.SetFloat("hidMapping.pitch.maximum", BindingMap[InputHandler.PlayerControlParameter.pitch].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.pitch_.index", (int)BindingMap[InputHandler.PlayerControlParameter.pitch_].index);
 		PlayerPrefs.SetInt("hidMapping.pitch_.origin", BindingMap[InputHandler.PlayerControlParameter.pitch_].origin);
-		PlayerPrefs.SetFloat("hidMapping.pitch_.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.pitch_].maximum);
+		PlayerPrefs.SetFloat("hidMapping.pitch_.maximum", BindingMap[InputHandler.PlayerControlParameter.pitch_].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.yaw.index", (int)BindingMap[InputHandler.PlayerControlParameter.yaw].index);
 		PlayerPrefs.SetInt("hidMapping.yaw.origin", BindingMap[InputHandler.PlayerControlParameter.yaw].origin);
-		PlayerPrefs.SetFloat("hidMapping.yaw.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.yaw].maximum);
+		PlayerPrefs.SetFloat("hidMapping.yaw.maximum", BindingMap[InputHandler.PlayerControlParameter.yaw].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.yaw_.index", (int)BindingMap[InputHandler.PlayerControlParameter.yaw_].index);
 		PlayerPrefs.SetInt("hidMapping.yaw_.origin", BindingMap[InputHandler.PlayerControlParameter.yaw_].origin);
-		PlayerPrefs.SetFloat("hidMapping.yaw_.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.yaw_].maximum);
+		PlayerPrefs.SetFloat("hidMapping.yaw_.maximum", BindingMap[InputHandler.PlayerControlParameter.yaw_].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.roll.index", (int)BindingMap[InputHandler.PlayerControlParameter.roll].index);
 		PlayerPrefs.SetInt("hidMapping.roll.origin", BindingMap[InputHandler.PlayerControlParameter.roll].origin);
-		PlayerPrefs.SetFloat("hidMapping.roll.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.roll].maximum);
+		PlayerPrefs.SetFloat("hidMapping.roll.maximum", BindingMap[InputHandler.PlayerControlParameter.roll].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.roll_.index", (int)BindingMap[InputHandler.PlayerControlParameter.roll_].index);
 		PlayerPrefs.SetInt("hidMapping.roll_.origin", BindingMap[InputHandler.PlayerControlParameter.roll_].origin);
-		PlayerPrefs.SetFloat("hidMapping.roll_.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.roll_].maximum);
+		PlayerPrefs.SetFloat("hidMapping.roll_.maximum", BindingMap[InputHandler.PlayerControlParameter.roll_].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.brake.index", (int)BindingMap[InputHandler.PlayerControlParameter.brake].index);
 		PlayerPrefs.SetInt("hidMapping.brake.origin", BindingMap[InputHandler.PlayerControlParameter.brake].origin);
-		PlayerPrefs.SetFloat("hidMapping.brake.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.brake].maximum);
+		PlayerPrefs.SetFloat("hidMapping.brake.maximum", BindingMap[InputHandler.PlayerControlParameter.brake].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.tuckLeft.index", (int)BindingMap[InputHandler.PlayerControlParameter.tuckLeft].index);
 		PlayerPrefs.SetInt("hidMapping.tuckLeft.origin", BindingMap[InputHandler.PlayerControlParameter.tuckLeft].origin);
-		PlayerPrefs.SetFloat("hidMapping.tuckLeft.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.tuckLeft].maximum);
+		PlayerPrefs.SetFloat("hidMapping.tuckLeft.maximum", BindingMap[InputHandler.PlayerControlParameter.tuckLeft].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.tuckRight.index", (int)BindingMap[InputHandler.PlayerControlParameter.tuckRight].index);
 		PlayerPrefs.SetInt("hidMapping.tuckRight.origin", BindingMap[InputHandler.PlayerControlParameter.tuckRight].origin);
-		PlayerPrefs.SetFloat("hidMapping.tuckRight.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.tuckRight].maximum);	
+		PlayerPrefs.SetFloat("hidMapping.tuckRight.maximum", BindingMap[InputHandler.PlayerControlParameter.tuckRight].maximum);	
 		
 		
 		PlayerPrefs.SetInt("hidMapping.start.index", (int)BindingMap[InputHandler.PlayerControlParameter.start].index);
 		PlayerPrefs.SetInt("hidMapping.start.origin", BindingMap[InputHandler.PlayerControlParameter.start].origin);
-		PlayerPrefs.SetFloat("hidMapping.start.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.start].maximum);
+		PlayerPrefs.SetFloat("hidMapping.start.maximum", BindingMap[InputHandler.PlayerControlParameter.start].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.back.index", (int)BindingMap[InputHandler.PlayerControlParameter.back].index);
 		PlayerPrefs.SetInt("hidMapping.back.origin", BindingMap[InputHandler.PlayerControlParameter.back].origin);
-		PlayerPrefs.SetFloat("hidMapping.back.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.back].maximum);
+		PlayerPrefs.SetFloat("hidMapping.back.maximum", BindingMap[InputHandler.PlayerControlParameter.back].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.confirm.index", (int)BindingMap[InputHandler.PlayerControlParameter.confirm].index);
 		PlayerPrefs.SetInt("hidMapping.confirm.origin", BindingMap[InputHandler.PlayerControlParameter.confirm].origin);
-		PlayerPrefs.SetFloat("hidMapping.confirm.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.confirm].maximum);
+		PlayerPrefs.SetFloat("hidMapping.confirm.maximum", BindingMap[InputHandler.PlayerControlParameter.confirm].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.cancel.index", (int)BindingMap[InputHandler.PlayerControlParameter.cancel].index);
 		PlayerPrefs.SetInt("hidMapping.cancel.origin", BindingMap[InputHandler.PlayerControlParameter.cancel].origin);
-		PlayerPrefs.SetFloat("hidMapping.cancel.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.cancel].maximum);
+		PlayerPrefs.SetFloat("hidMapping.cancel.maximum", BindingMap[InputHandler.PlayerControlParameter.cancel].maximum);
 	
 		PlayerPrefs.SetInt("hidMapping.east.index", (int)BindingMap[InputHandler.PlayerControlParameter.east].index);
 		PlayerPrefs.SetInt("hidMapping.east.origin", BindingMap[InputHandler.PlayerControlParameter.east].origin);
-		PlayerPrefs.SetFloat("hidMapping.east.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.east].maximum);
+		PlayerPrefs.SetFloat("hidMapping.east.maximum", BindingMap[InputHandler.PlayerControlParameter.east].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.south.index", (int)BindingMap[InputHandler.PlayerControlParameter.south].index);
 		PlayerPrefs.SetInt("hidMapping.south.origin", BindingMap[InputHandler.PlayerControlParameter.south].origin);
-		PlayerPrefs.SetFloat("hidMapping.south.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.south].maximum);
+		PlayerPrefs.SetFloat("hidMapping.south.maximum", BindingMap[InputHandler.PlayerControlParameter.south].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.west.index", (int)BindingMap[InputHandler.PlayerControlParameter.west].index);
 		PlayerPrefs.SetInt("hidMapping.west.origin", BindingMap[InputHandler.PlayerControlParameter.west].origin);
-		PlayerPrefs.SetFloat("hidMapping.west.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.west].maximum);
+		PlayerPrefs.SetFloat("hidMapping.west.maximum", BindingMap[InputHandler.PlayerControlParameter.west].maximum);
 		
 		PlayerPrefs.SetInt("hidMapping.north.index", (int)BindingMap[InputHandler.PlayerControlParameter.north].index);
 		PlayerPrefs.SetInt("hidMapping.north.origin", BindingMap[InputHandler.PlayerControlParameter.north].origin);
-		PlayerPrefs.SetFloat("hidMapping.north.maximum", (int)BindingMap[InputHandler.PlayerControlParameter.north].maximum);
+		PlayerPrefs.SetFloat("hidMapping.north.maximum", BindingMap[InputHandler.PlayerControlParameter.north].maximum);
 		
 	}
 
