@@ -278,6 +278,7 @@ public class OptionControl : GUITile {
 	void LoadPrefs() {
 		InputHandler.inputhandler.useStandardControls = PlayerPrefs.GetInt("inputhandler.useStandardControls",0)==0?false:true;
 		TouchInputHandler.touchinputhandler.controllerEnabled = PlayerPrefs.GetInt("inputhandler.touchInputHandler.controllerEnabled",1)==0?false:true;
+		TouchInputHandler.touchinputhandler.ControllerActivation();
 		// All set
 		_guitile_xbox.tilestate = XboxInputHandler.xboxinputhandler.controllerEnabled		? TileState.normal : TileState.disabled;
 		_guitile_keyboard.tilestate = KeyInputHandler.keyinputhandler.controllerEnabled		? TileState.normal : TileState.disabled;

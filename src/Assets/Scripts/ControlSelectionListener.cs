@@ -37,6 +37,7 @@ public class ControlSelectionListener : MonoBehaviour {
 			int HIDScanIndex = -1;
 			HIDInputHandler.hidinputhandler.scanControls = true;
 			HIDInputHandler.hidinputhandler.scanOnlyButtons = true;
+			HIDInputHandler.hidinputhandler.controllerEnabled = true;
 			
 			while(_listenForControl){
 				if(XboxInputHandler.xboxinputhandler.XInput_GetValue(XboxInputHandler.XInput_Index.a) == 1.0f){

@@ -15,11 +15,11 @@ public class TouchInputHandler : MonoBehaviour {
 		this.rightTouchAnchor = new Vector2(Screen.width*0.75f,Screen.height*0.5f);
 		this.leftTouch = -1;
 		this.rightTouch = -1;
-		this.dragDist = new Vector2(InputHandler.dpi*0.5f,InputHandler.dpi*0.5f);
 	}
 	IEnumerator TouchInput () {
 		while(controllerEnabled){
 			yield return null;
+			this.dragDist = new Vector2(InputHandler.dpi*0.5f,InputHandler.dpi*0.5f);
 			if(Input.touchCount > 0){
 				for(int i=0; i<Input.touchCount; i++){
 					Touch touchPt = Input.GetTouch(i);
@@ -76,7 +76,7 @@ public class TouchInputHandler : MonoBehaviour {
 			}
 		}
 	}
-	void ControllerActivation(){
+	public void ControllerActivation(){
 		if(controllerEnabled){
 			StartCoroutine(TouchInput());
 		}
