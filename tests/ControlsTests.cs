@@ -1,9 +1,80 @@
 using UnityEngine;
 using XInputDotNetPure;
 using Xunit;
+using P = InputHandler.PlayerControlParameter;
 
 public class ControlsTests : EngineTest
 {
+	static T Add<T>(GameObject go, params object[] f) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		for (int i = 0; i < f.Length; i += 2) Host.Set(c, (string)f[i], f[i + 1]);
+		return c;
+	}
+	static T Add<T>(params object[] f) where T : Component { return Add<T>(new GameObject(typeof(T).Name), f); }
+	static Texture[] Texs(int n) { Texture[] a = new Texture[n]; for (int i = 0; i < n; i++) a[i] = Host.Texture(8, 8); return a; }
+	static GUITexture Pic(Rect r = default(Rect))
+	{
+		GUITexture g = Add<GUITexture>();
+		g.transform.localScale = Vector3.zero;
+		g.pixelInset = r;
+		g.texture = Host.Texture(8, 8);
+		return g;
+	}
+	static T Tile<T>(Transform parent, float y, params object[] f) where T : GUITile
+	{
+		GUITexture g = Pic(new Rect(760, 20 + y, 120, 60));
+		g.transform.parent = parent;
+		T t = Add<T>(g.gameObject, f);
+		Host.Set(t, "textures", Texs(3));
+		t.hacks.overrideTexture = new Texture[0];
+		t.hacks.layoutOffset = new Vector2(0, y);
+		return t;
+	}
+
+	// the Menu's controls parent: GUIMain, cursor, help popup, OptionControl with its device tiles and mapping HUD
+	static OptionControl Menu()
+	{
+		Host.AddScene("Menu", () =>
+		{
+			Add<EventManager>(); Rig(); Add<ControlRemapper>(); Plane();
+			GUIMain m = Add<GUIMain>("GUISounds", new AudioClip[7], "SoundLevels", new float[7], "quitmessage", Add<GUIText>(),
+				"vignette", Pic(), "blackScreen", Pic(), "progressRingTextures", Texs(8));
+			m.gameObject.AddComponent<AudioSource>();
+			Add<GUICursor>("rectTransform", Add<RectTransform>(), "cursorImage", Add<UnityEngine.UI.Image>());
+			Add<HelpPopup>(Pic().gameObject, "guitext", Add<GUIText>(), "languages", new[] { new HelpPopup.Language { popups = new HelpPopup.Popup[0] } });
+			OptionControl.BindCameraCoordinates[] bcc = new OptionControl.BindCameraCoordinates[26];
+			for (int i = 0; i < 26; i++) bcc[i] = new OptionControl.BindCameraCoordinates { playerControlParameter = (P)i, HighlightRenderers = new Renderer[0] };
+			GUITexture icon = Pic();
+			OptionControl oc = Tile<OptionControl>(new GameObject("GUITiles").transform, 0, "_XBoxMappingIcon", icon, "_XBoxMappingIconTexture", Add<MultiTexture>(icon.gameObject, "frames", Texs(25)), "_bindCameraCoordinates", bcc);
+			Transform t = oc.transform;
+			GUITexture frame = Pic();
+			frame.gameObject.AddComponent<MultiTexture>().frames = Texs(20);
+			MappingLabel label = Tile<MappingLabel>(t, 60, "_text", Add<GUIText>(), "leftGrip", Pic(), "rightGrip", Pic());
+			MappingGauge gauge = Tile<MappingGauge>(t, 120, "_text", Add<GUIText>(), "_frame", frame, "_indicator", Pic(), "_timeoutTexture", Pic());
+			label.noAutoShow = gauge.noAutoShow = true;
+			Host.Set(oc, "_controlhud", Add<ControlHUD>("_mappingLabelTile", label, "_mappingLabel", label, "_mappingGaugeTile", gauge, "_mappingGauge", gauge, "_mappingPreviewRenderTexture", Pic()));
+			Host.Set(oc, "_guitile_keyboard", Tile<GUITile_Keyboard>(t, 180));
+			Host.Set(oc, "_guitile_xbox", Tile<GUITile_XBox>(t, 240));
+			Host.Set(oc, "_guitile_hid", Tile<GUITile_HID>(t, 300));
+			Tile<GUITile_MappingTest>(t, 360);
+		});
+		Host.LoadLevel("Menu");
+		Host.Seconds(1.5f);
+		return OptionControl.optioncontrol;
+	}
+
+	// the mouse over a tile, the button held for some seconds
+	static void Hold(GUITile t, float seconds)
+	{
+		Host.Mouse(t.guiTexture.GetScreenRect().center);
+		Host.Frames(2);
+		Host.Button(0, true);
+		Host.Seconds(seconds);
+		Host.Button(0, false);
+		Host.Frames(2);
+	}
+
 	static InputHandler Rig(bool standard = false)
 	{
 		GameObject go = new GameObject("InputHandler");
@@ -110,7 +181,7 @@ public class ControlsTests : EngineTest
 		GUITexture[] t = new GUITexture[8];
 		InputDisplayHUD hud = Make<InputDisplayHUD>();
 		string[] names = { "leftAileron", "rightAileron", "leftAileron_", "rightAileron_", "leftAirbrake", "rightAirbrake", "leftWingTuck", "rightWingTuck" };
-		for (int i = 0; i < 8; i++) Host.Set(hud, "_guitexture_" + names[i], t[i] = Make<GUITexture>());
+		for (int i = 0; i < 8; i++) Host.Set(hud, "_guitexture_" + names[i], t[i] = Pic());
 		hud.enabled = false; hud.enabled = true;
 		Host.Key(KeyCode.S, true); Host.Key(KeyCode.O, true);
 		Host.Frames(2);
@@ -143,5 +214,84 @@ public class ControlsTests : EngineTest
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.deviceIndex"));
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.hidinputhandler.controllerEnabled"));
 		Assert.False(csl.activated);
+	}
+
+	[Fact]
+	public void HoldingTheControlsTileThreeSecondsSwitchesTheScheme()
+	{
+		OptionControl oc = Menu();
+		Hold(oc, 0.2f);
+		Host.Seconds(1);
+		Assert.True(oc.open);
+		Hold(oc, 2f);
+		Assert.False(InputHandler.inputhandler.useStandardControls);
+		Hold(oc, 3.2f);
+		Assert.True(InputHandler.inputhandler.useStandardControls);
+		Assert.Equal(1, PlayerPrefs.GetInt("inputhandler.useStandardControls"));
+		Assert.Equal(P.pitch, oc.currentBindingParameter);
+		Assert.Empty(Host.errors);
+	}
+
+	static OptionControl OpenMenu()
+	{
+		OptionControl oc = Menu();
+		Hold(oc, 0.1f);
+		Host.Seconds(1);
+		return oc;
+	}
+	static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+	[Fact]
+	public void HoldingADeviceTileThreeSecondsResetsItsMapping()
+	{
+		PlayerPrefs.SetInt("xboxMapping.leftAileron.index", (int)XboxInputHandler.XInput_Index.a);
+		OptionControl oc = OpenMenu();
+		XboxInputHandler x = XboxInputHandler.xboxinputhandler;
+		Assert.Equal(XboxInputHandler.XInput_Index.a, x.BindingMap[P.leftAileron]);
+		Hold(Find<GUITile_XBox>(), 3.2f);
+		Assert.Equal(XboxInputHandler.XInput_Index.leftThumbSouth, x.BindingMap[P.leftAileron]);
+		Assert.False(PlayerPrefs.HasKey("xboxMapping.leftAileron.index"));
+		Assert.False(x.controllerEnabled);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void DeviceTileClicksSwitchTheControllerAndItsIndicators()
+	{
+		OptionControl oc = OpenMenu();
+		GUITile_HID hid = Find<GUITile_HID>();
+		Assert.Equal(GUITile.TileState.disabled, hid.tilestate);
+		Assert.True(Find<GUITile_Keyboard>().hacks.useOverrideTexture);
+		Hold(hid, 0.1f);
+		Assert.True(HIDInputHandler.hidinputhandler.controllerEnabled);
+		Assert.Equal(InputHandler.Controller.hid, InputHandler.inputhandler.controller);
+		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.hidinputhandler.controllerEnabled"));
+		Assert.Equal(GUITile.TileState.normal, hid.tilestate);
+		Assert.False(Find<GUITile_Keyboard>().hacks.useOverrideTexture);
+		Hold(hid, 0.1f);
+		Assert.False(HIDInputHandler.hidinputhandler.controllerEnabled);
+		Assert.Equal(InputHandler.Controller.keyboard, InputHandler.inputhandler.controller);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void MappingTestModeCountsDownAndFollowsThePushedControl()
+	{
+		OptionControl oc = OpenMenu();
+		GUITile_MappingTest test = Find<GUITile_MappingTest>();
+		Hold(test, 0.1f);
+		Assert.True(oc._testMode);
+		Host.Seconds(1);
+		Assert.InRange(test.hacks.overrideTextureIndex, 8, 12);
+		Host.Key(KeyCode.I, true);
+		Host.Frames(3);
+		Assert.Equal(P.rightAileron_, oc.currentBindingParameter);
+		Host.Key(KeyCode.I, false);
+		Host.Seconds(2);
+		Assert.True(oc._testMode);
+		Host.Seconds(1.2f);
+		Assert.False(oc._testMode);
+		Assert.Equal(30, test.hacks.overrideTextureIndex);
+		Assert.Empty(Host.errors);
 	}
 }
