@@ -46,6 +46,7 @@ public class ObjectPool : MonoBehaviour
 				}
 			}
 		}
+		distance = furthestFromPointDistance;
 		return furthestFromPointObject;
 	}
  

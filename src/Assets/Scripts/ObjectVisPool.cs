@@ -44,6 +44,7 @@ public class ObjectVisPool : MonoBehaviour
 				}
 			}
 		}
+		distance = furthestFromPointDistance;
 		return furthestFromPointObject;
 	}
  
