@@ -270,6 +270,10 @@ public static class Scenes
 		Add<BoxCollider>(plane, "size", new Vector3(1f, 0.2f, 1.5f));
 		Add<AudioSource>(plane);
 		Player player = Add<Player>(plane);
+		Host.Set(player, "aerodynamics", new Player.Aerodynamics { Wing_Drag_Strength = 1, Wing_Accel_Strength = 0.5f, Wing_Lift_Strength = 1, Keel_Drag_Strength = 0.5f, Keel_Deflection_Strength = 0.5f,
+			Aileron_Deflection_Strength = 1, Airbrake_Deflection_Strength = 1, Autolevel_Torque_Strength = 0.1f, Overall_Drag_Strength = 0.01f, Overall_Angular_Drag_Strength = 1, Ground_Effect_Strength = 1,
+			Ground_Effect_AntiDrag_Strength = 2, Wing_Drag_DragPoint = new Vector3(0, 0, -0.25f), Aileron_Left_DragPoint = new Vector3(-0.5f, 0, -0.5f), Aileron_Right_DragPoint = new Vector3(0.5f, 0, -0.5f) });
+		Host.Set(player, "engine", new Player.Engine { maxFuel = 3, fuel = 3 });
 		Parts(player, "Wing_Left", "Wing_Right", "Wing_Left_DragPoint", "Wing_Right_DragPoint", "Wing_Left_LiftPoint", "Wing_Right_LiftPoint",
 			"Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right", "SubShell", "FuelGauge", "ShockCone", "ThrusterJet", "BoosterCone",
 			"PaperStrike", "PaperSpark", "GravelBlaster", "ScrapeTrail", "Contrail_Left", "Contrail_Right", "TrajectoryRing", "PlayerRing", "RollPointer");
