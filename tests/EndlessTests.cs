@@ -1,0 +1,119 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EndlessTests : EngineTest
+{
+	// the player's way in: the Menu (which starts the run), then the Endless scene
+	static Player Endless(float seconds = 0)
+	{
+		Scenes.Register();
+		Host.LoadLevel("Menu"); Host.Frame();
+		Host.LoadLevel("Endless"); Host.Frame();
+		Host.Seconds(seconds);
+		return Player.player;
+	}
+
+	static Gate[] Gates() { return Object.FindObjectsOfType<Gate>().Where(g => g.gameObject.activeInHierarchy && !g.touched).ToArray(); }
+
+	// the plane placed 2 units before a gate, flying through it along its normal, offset sideways
+	static Gate FlyThrough(Player p, float offset, float speed = 20)
+	{
+		Gate gate = Gates()[0];
+		p.transform.rotation = Quaternion.LookRotation(gate.transform.up);
+		p.transform.position = gate.transform.position + gate.transform.right * offset - gate.transform.up * 2;
+		p.rigidbody.velocity = gate.transform.up * speed;
+		p.rigidbody.angularVelocity = Vector3.zero;
+		Host.Frames(10);
+		return gate;
+	}
+
+	[Fact]
+	public void FlightAileronsRollThePlaneAndTheAfterburnerIgnitesOnTheNextBarOrBeat()
+	{
+		Player p = Endless(0.1f);
+		SuperConductor.ScoreTime time = SuperConductor._superConductor._scoreTime;
+		Assert.True(p.engine.ignition);
+		Assert.Equal(0, p.engine.nextBoost % 16);
+		Assert.True(p.engine.nextBoost > time._timeSixteenth + 8);
+		Host.Key(KeyCode.A, true); Host.Key(KeyCode.L, true);
+		Host.Frames(3);
+		Assert.True(p.engine.hold);
+		Host.Key(KeyCode.A, false); Host.Key(KeyCode.L, false);
+		Host.Seconds(1);
+		Assert.InRange(p.engine.fuel, 2.3f, 2.5f);
+		Host.Key(KeyCode.Q, true); Host.Key(KeyCode.O, true);
+		Host.Frames(4);
+		Host.Key(KeyCode.Q, false); Host.Key(KeyCode.O, false);
+		Assert.True(p.engine.ignition);
+		Assert.Equal(0, p.engine.nextBoost % 4);
+		Assert.InRange(p.engine.nextBoost - time._timeSixteenth, 1, 4);
+		while (!p.engine.burn) Host.Frame();
+		Assert.Equal(p.engine.nextBoost, time._timeSixteenth);
+		float speed = p.rigidbody.velocity.magnitude;
+		Host.Seconds(1);
+		Assert.True(p.rigidbody.velocity.magnitude > speed + 5);
+		while (p.engine.burn) Host.Frame();
+		Assert.Equal(0f, p.engine.fuel);
+		Host.Frames(5);
+		Assert.False(p.engine.ignition);
+		Host.Key(KeyCode.S, true); Host.Key(KeyCode.I, true);
+		Host.Frames(20);
+		Assert.Equal(1f, p.leftAileronPitch);
+		Assert.Equal(-1f, p.rightAileronPitch);
+		Assert.True(p.transform.InverseTransformDirection(p.rigidbody.angularVelocity).z > 0.1f);
+	}
+
+	[Fact]
+	public void PillarsSpawnInAnArcAheadOnceThePlaneMovedRiseAndReturnToThePoolFarBehind()
+	{
+		Player p = Endless(0.1f);
+		EndlessLevelManager level = EndlessLevelManager.endlesslevelmanager;
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Obstacle"));
+		while ((level.SpawnPos - Vector3.Scale(p.transform.position, new Vector3(1, 0, 1))).magnitude <= 20) Host.Frame();
+		Host.Frames(12);
+		GameObject[] pillars = GameObject.FindGameObjectsWithTag("Obstacle");
+		Assert.InRange(pillars.Length, 6, 12);
+		foreach (GameObject g in pillars)
+		{
+			Vector3 at = g.GetComponent<Pillar>().slamAnchorPosition;
+			Assert.InRange(Vector3.Scale(at - level.SpawnPos, new Vector3(1, 0, 1)).magnitude, 94.9f, 125.1f);
+			Assert.Equal(50 + 100 * Mathf.Sign(at.y - level.worldAltitude - 50), at.y - level.worldAltitude, 1);
+		}
+		Host.Seconds(3);
+		Pillar risen = pillars[0].GetComponent<Pillar>();
+		Assert.True(risen.transform.localScale.z > 1 && risen.gateObject.activeSelf);
+		Vector3 old = pillars[0].GetComponent<Pillar>().slamAnchorPosition;
+		p.transform.position += new Vector3(0, 0, 1000);
+		Host.Seconds(2);
+		Assert.All(GameObject.FindGameObjectsWithTag("Obstacle"), g => Assert.True((g.GetComponent<Pillar>().slamAnchorPosition - old).magnitude > 500));
+		Assert.Contains(pillars[0], level.objectpool.pool);
+	}
+
+	[Fact]
+	public void RingsScoreABullseyeABoostedBullseyeAndAPlainRingRefuelAndPlayTheirNote()
+	{
+		Player p = Endless(4);
+		p.engine.fuel = 0;
+		Host.Frames(3);
+		Gate gate = FlyThrough(p, 0);
+		Assert.True(gate.touched);
+		Assert.Equal(5, p.ringScore);
+		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BullsEye].score);
+		Assert.Equal(5, LocalData.localData.lData[(int)LocalData.DataID.ringScore].score);
+		AudioSource note = RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool.First(n => n.activeSelf).audio;
+		Assert.Equal(OptionMusic.optionmusic.ringBullsEyeNotes[(int)gate._note], note.clip);
+		p.engine.burn = true; p.engine.fuel = 1;
+		FlyThrough(p, 0);
+		Assert.Equal(5 + 25, p.ringScore);
+		Assert.Equal(p.engine.maxFuel, p.engine.fuel);
+		Assert.Equal(10, p.burnBonus);
+		p.engine.burn = false; p.engine.fuel = 1;
+		FlyThrough(p, 3);
+		Assert.Equal(5 + 25 + 10 + 1, p.ringScore);
+		Assert.Equal(1.25f, p.engine.fuel, 2);
+		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].score);
+		Host.Seconds(1);
+		Assert.False(gate.gameObject.activeSelf);
+	}
+}
