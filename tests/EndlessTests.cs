@@ -116,4 +116,40 @@ public class EndlessTests : EngineTest
 		Host.Seconds(1);
 		Assert.False(gate.gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void ProximityNearAPillarGivesProximityPlacesAWarningAndRumbles()
+	{
+		Player p = Endless(3);
+		p.engine.fuel = 0;
+		GameObject pillar = GameObject.FindGameObjectsWithTag("Obstacle")[0];
+		Transform t = pillar.transform;
+		p.transform.position = t.TransformPoint(new Vector3(8 + 4 / t.lossyScale.x, 0, 0));
+		p.transform.rotation = Quaternion.LookRotation(-t.right);
+		p.rigidbody.velocity = -t.right * 30;
+		Host.Frames(2);
+		ProximityManager pm = ProximityManager.proximitymanager;
+		Assert.True(pm.collisionProximity > 0.5f && pm.rawProximity > 0);
+		Assert.InRange(ProximityManager.minimumProximity, 0.5f, 4.1f);
+		ProximityWarning warning = pm.GetComponent<ObjectVisPool>().pool.Select(w => w.GetComponent<ProximityWarning>()).Single(w => w.renderer.enabled);
+		Assert.Same(pillar, warning.linkedObstacle);
+		Assert.True(warning.audio.isPlaying);
+		Assert.True(ChaseCamera.chasecamera.rumble > 0);
+	}
+
+	[Fact]
+	public void PoolsHandBackTheFurthestActiveObjectAndItsDistance()
+	{
+		Endless();
+		foreach (Component c in new Component[] { EndlessLevelManager.endlesslevelmanager.objectpool, ProximityManager.proximitymanager.GetComponent<ObjectVisPool>() })
+		{
+			System.Collections.Generic.List<GameObject> pool = c is ObjectPool ? ((ObjectPool)c).pool : ((ObjectVisPool)c).pool;
+			for (int i = 0; i < pool.Count; i++) { pool[i].SetActive(i < 3); pool[i].transform.position = new Vector3(i == 1 ? 50 : i, 0, 0); }
+			float distance; int count;
+			GameObject far = c is ObjectPool ? ((ObjectPool)c).GetFurthestFromPoint(Vector3.zero, out distance, out count) : ((ObjectVisPool)c).GetFurthestFromPoint(Vector3.zero, out distance, out count);
+			Assert.Same(pool[1], far);
+			Assert.Equal(50f, distance);
+			Assert.Equal(3, count);
+		}
+	}
 }
