@@ -143,7 +143,7 @@ public static class Scenes
 		Add<KeyInputHandler>(input); Add<XboxInputHandler>(input); Add<HIDInputHandler>(input); Add<TouchInputHandler>(input);
 		Add<InputHandler>(input);
 		Add<ControlRemapper>("ControlRemapper");
-		Add<LocalData>("LocalData");
+		if (!LocalData.localData) UnityEngine.Object.DontDestroyOnLoad(Add<LocalData>("LocalData").gameObject);
 	}
 
 	// GUIMain with its fade, quit message, cursor, help popup and the controls tile; returns the tiles' root.
