@@ -152,4 +152,77 @@ public class EndlessTests : EngineTest
 			Assert.Equal(3, count);
 		}
 	}
+
+	[Fact]
+	public void StuntsARollShowsItsBannerAndScoreCardAndAHeadOnEndsTheChain()
+	{
+		Player p = Endless(3);
+		p.engine.fuel = 0;
+		for (int i = 0; i < 150; i++) { p.rigidbody.angularVelocity = p.transform.forward * 6; Host.Frame(); }
+		StuntTracker st = StuntTracker.stuntTracker;
+		Assert.True(p.stuntScore >= 2);
+		Assert.True(StuntTracker.stuntsPulled >= 1);
+		GUIShade banner = st.GetComponent<ObjectPool>().pool.Select(g => g.GetComponent<GUIShade>()).First(g => g.message == "LEFT AILERON ROLL");
+		Assert.True(banner._isVisible);
+		Assert.True(banner.score >= 1);
+		Assert.True(ScoreCard.scorecard._visible);
+		int before = p.stuntScore;
+		StuntTracker.collision_headOn = true;
+		Host.Frames(2);
+		Assert.Equal(0, StuntTracker.stuntsPulled);
+		Assert.StartsWith("LENGTH", st._statistics[0].name);
+		Assert.False(ScoreCard.scorecard._visible);
+	}
+
+	static string MenuHiScore()
+	{
+		return ((GUIText)typeof(GUIMainMenu).GetField("hiscoretext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GUIMainMenu._guiMainMenu)).text;
+	}
+
+	[Fact]
+	public void ScoresANewBestShowsOnTheHudIsSavedAndShowsOnTheMenuAfterReturnAndRestart()
+	{
+		Player p = Endless(4);
+		p.engine.fuel = 0;
+		Host.Frames(3);
+		FlyThrough(p, 0);
+		Host.Seconds(2);
+		Assert.Equal("5", ScoreHUD.scoreHUD.ringScore.text);
+		Assert.Equal("5!", ScoreHUD.scoreHUD.ringHighScore.text);
+		Assert.Equal(5, PlayerPrefs.GetInt("ringHiScore"));
+
+		Assert.Equal(5, GhostPrefs.GetInt("ringHiScore", 0));
+		string best = p.stuntScore + " points\n5 rings";
+		Assert.Equal(p.stuntScore, GhostPrefs.GetInt("stuntHiScore", 0));
+		Host.LoadLevel("Menu"); Host.Frame();
+		Assert.Equal(best, MenuHiScore());
+		Application.Quit(); Host.Reset();
+		Player.ringHiScore = Player.stuntHiScore = 0;
+		Scenes.Register(); Host.LoadLevel("Menu"); Host.Frame();
+		Assert.Equal(best, MenuHiScore());
+	}
+
+	[Fact]
+	public void GameOverRestingOnAPillarCollapsesTheLevelResetsTheScoreAndRunsAgain()
+	{
+		Player p = Endless(3);
+		p.engine.fuel = 0;
+		p.ringScore = 3;
+		Transform pillar = GameObject.FindGameObjectsWithTag("Obstacle")[0].transform;
+		p.rigidbody.useGravity = false; p.rigidbody.mass = 1e6f;
+		p.transform.position = pillar.TransformPoint(new Vector3(8, 0, 0));
+		p.rigidbody.velocity = p.rigidbody.angularVelocity = Vector3.zero;
+		Host.Seconds(1.5f);
+		Assert.Equal(EventManager.GameStage.outro, EventManager.gamestage);
+		Host.Seconds(1);
+		Assert.True(ChaseCamera.chasecamera.lightMult < 0.8f);
+		while (EventManager.gamestage == EventManager.GameStage.outro && Time.time < 60) Host.Frame();
+		Assert.Equal(EventManager.GameStage.cleanup, EventManager.gamestage);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Obstacle"));
+		Assert.Equal(3, p.ringScore);
+		while (EventManager.gamestage == EventManager.GameStage.cleanup && Time.time < 60) Host.Frame();
+		Assert.Equal(EventManager.GameStage.running, EventManager.gamestage);
+		Assert.Equal(0, p.ringScore);
+		Assert.Equal(1f, ChaseCamera.chasecamera.lightMult);
+	}
 }
