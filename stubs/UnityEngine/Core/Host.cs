@@ -24,6 +24,35 @@ namespace UnityEngine
             Application.loadedLevelName = ""; Application.loadedLevel = -1; Application.isLoadingLevel = false;
             quitRequested = false;
             errors.Clear();
+            ResetStatics();
+        }
+
+        // A restart starts the game's scripts with their static fields as they were first initialized.
+        static List<KeyValuePair<FieldInfo, object>> statics;
+        static void ResetStatics()
+        {
+            const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            if (statics != null)
+            {
+                foreach (var s in statics) s.Key.SetValue(null, Copy(s.Value));
+                return;
+            }
+            statics = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                if (a.GetName().Name == "Assembly-CSharp")
+                    foreach (Type t in a.GetTypes())
+                    {
+                        if (t.ContainsGenericParameters) continue;
+                        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                        foreach (FieldInfo f in t.GetFields(flags))
+                            if (!f.IsLiteral && !f.IsInitOnly) statics.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
+                    }
+        }
+        static object Copy(object v)
+        {
+            if (v is Array a) return a.Clone();
+            if (v is ICollection && v.GetType().IsGenericType) return Activator.CreateInstance(v.GetType(), v);
+            return v;
         }
 
         public static void AddScene(string name, Action build)
