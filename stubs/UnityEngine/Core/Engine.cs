@@ -19,6 +19,8 @@ namespace UnityEngine
 
         internal static void Clear()
         {
+            // the old world ends as on quit: its behaviours get OnDisable and OnDestroy
+            foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             objects.Clear(); pending.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             levelToLoad = null; fixedAccumulator = 0f;
         }
