@@ -24,6 +24,7 @@ hold Escape 3
 wait 1";
 
 	static readonly Dictionary<string, string> shown = new Dictionary<string, string>();
+	static readonly Dictionary<string, float> shownAt = new Dictionary<string, float>();
 	static float clock;
 
 	public static int Main(string[] args)
@@ -46,10 +47,10 @@ wait 1";
 				case "click": Host.Click(new Vector2(F(1), F(2))); Run(2 / 60f); break;
 				case "mouse": Host.Mouse(new Vector2(F(1), F(2))); Run(1 / 60f); break;
 				case "axis": Host.Axis(w[1], F(2)); break;
-				case "restart": Application.Quit(); shown.Clear(); Start(); break;
-				case "level": Host.LoadLevel(w[1]); Run(1 / 60f); break;
+				case "restart": Application.Quit(); Start(); break;
 				default: Console.WriteLine("? unknown command " + w[0]); break;
 			}
+			Show(true);
 		}
 		if (Host.quitRequested) Console.WriteLine("quit requested by the game");
 		Console.WriteLine("errors: " + Host.errors.Count);
@@ -75,8 +76,8 @@ wait 1";
 		}
 	}
 
-	// Prints what changed on the screen since the last frame.
-	static void Show()
+	// Prints what changed on the screen: a value that keeps changing at most every quarter second (the flight every second).
+	static void Show(bool flush = false)
 	{
 		Dictionary<string, string> now = new Dictionary<string, string>();
 		now["level"] = Application.loadedLevelName;
@@ -87,16 +88,26 @@ wait 1";
 			now["fade"] = black.color.a.ToString("0.0", CultureInfo.InvariantCulture);
 			now["open"] = GUIMain.guimain.currentOpenedParent ? GUIMain.guimain.currentOpenedParent.name : "-";
 		}
+		List<string> tiles = new List<string>();
+		foreach (GUITile tile in UnityEngine.Object.FindObjectsOfType<GUITile>()) if (tile.visible && tile.visibility == 1f) tiles.Add(tile.name);
+		now["tiles"] = string.Join(" ", tiles);
 		now["paused"] = EventManager.paused.ToString();
-		if (Player.player) now["score"] = Player.player.ringScore + " rings, " + Player.player.stuntScore + " points";
+		if (Player.player)
+		{
+			now["score"] = Player.player.ringScore + " rings, " + Player.player.stuntScore + " points";
+			now["flight"] = "speed " + Mathf.Round(Player.player.rigidbody.velocity.magnitude) + ", altitude " + Mathf.Round(Player.player.transform.position.y) + ", pillars " + GameObject.FindGameObjectsWithTag("Obstacle").Length;
+		}
 		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>())
 			if (t.enabled && !string.IsNullOrEmpty(t.text) && t.color.a > 0.05f) now["text " + t.name] = t.text.Replace("\n", "\\n");
 		foreach (var pair in now)
-			if (!shown.TryGetValue(pair.Key, out string old) || old != pair.Value)
+		{
+			if ((!shown.TryGetValue(pair.Key, out string old) || old != pair.Value) && (flush || !shownAt.ContainsKey(pair.Key) || clock - shownAt[pair.Key] >= (pair.Key == "flight" ? 1f : 0.25f)))
+			{
 				Console.WriteLine(clock.ToString("0.00", CultureInfo.InvariantCulture) + "  " + pair.Key + ": " + pair.Value);
-		foreach (var pair in shown)
-			if (!now.ContainsKey(pair.Key)) Console.WriteLine(clock.ToString("0.00", CultureInfo.InvariantCulture) + "  " + pair.Key + " gone");
-		shown.Clear();
-		foreach (var pair in now) shown[pair.Key] = pair.Value;
+				shown[pair.Key] = pair.Value; shownAt[pair.Key] = clock;
+			}
+		}
+		foreach (string key in new List<string>(shown.Keys))
+			if (!now.ContainsKey(key)) { Console.WriteLine(clock.ToString("0.00", CultureInfo.InvariantCulture) + "  " + key + " gone"); shown.Remove(key); shownAt.Remove(key); }
 	}
 }

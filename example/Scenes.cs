@@ -96,6 +96,7 @@ public static class Scenes
 		if (t == typeof(Material)) return Host.Material();
 		if (t == typeof(Font)) return Host.Font();
 		if (t == typeof(Sprite)) return Host.Sprite();
+		if (t == typeof(Gradient)) return new Gradient();
 		return null;
 	}
 	static Texture Tex() { return Host.Texture(64, 64); }
@@ -171,24 +172,73 @@ public static class Scenes
 		Host.Set(help, "balloons", balloons);
 
 		Transform tiles = Obj("GUITiles").transform;
-		Transform controls = OptionControls(tiles);
-		top = new GUITile[] { controls.GetComponent<GUITile>() };
+		GUIPauseHandler pause = Tile<GUIPauseHandler>("Pause", tiles, 1120, 20, "QuitNotifier", Text("PauseQuitNotifier", null, "", 20));
+		pause.hacks.permanentTile = true;
+		top = new GUITile[] { pause, Acoustics(tiles, 320), Optics(tiles, 460), OptionControls(tiles, 600) };
+		Host.Set(main, "graphicsTile", top[2]);
 		return tiles;
 	}
 
+	// The acoustics parent: sound, which opens music and the audio mode; music's scale of note buttons.
+	static GUITile Acoustics(Transform tiles, float x)
+	{
+		OptionAudio audio = Tile<OptionAudio>("Acoustics", tiles, x, 20);
+		OptionSound sound = Tile<OptionSound>("Sound", audio.transform, 0, 0);
+		Parts(sound, "_indicatorTexture", "_indicatorText", "_indicatorBGTexture");
+		AudioClip[] notes = Clips("note", 21), bullseyes = Clips("bullseye", 21), sings = Clips("sing", 21);
+		OptionMusic music = Tile<OptionMusic>("Music", sound.transform, 0, 0, "ringNotes", notes, "ringBullsEyeNotes", bullseyes, "ringSing", sings, "ringCymbals", Clips("cymbal", 3), "_soundTile", sound);
+		Parts(music, "_indicatorTexture", "_indicatorText", "_indicatorBGTexture");
+		GUITile scale = Tile<GUITile>("Scale", music.transform, 0, 0);
+		scale.noAutoShow = true;
+		Host.Set(music, "_scaleTile", scale);
+		GUITile[] keys = new GUITile[22];
+		for (int i = 0; i < 21; i++) { keys[i] = Tile<NoteButton>("Note" + (OptionMusic.Note)i, scale.transform, 0, 0, "note", (OptionMusic.Note)i); keys[i].opendirection = GUITile.OpenDirection.east; }
+		keys[21] = Tile<NoteClearButton>("NoteClear", scale.transform, 0, 0);
+		GUITile_AudioMode mode = Tile<GUITile_AudioMode>("AudioMode", sound.transform, 0, 0);
+		Column(audio, sound); Column(sound, music, mode);
+		Help(audio, "Acoustics", "Sound, music and ring notes");
+		return audio;
+	}
+	static AudioClip[] Clips(string name, int n) { AudioClip[] a = new AudioClip[n]; for (int i = 0; i < n; i++) a[i] = Host.Clip(name + i, 1f); return a; }
+
+	// The optics parent: one tile an option.
+	static GUITile Optics(Transform tiles, float x)
+	{
+		GUITile optics = Tile<GUITile>("Optics", tiles, x, 20);
+		ResolutionController screens = Add<ResolutionController>("ResolutionController");
+		OptionResolution resolution = Tile<OptionResolution>("Resolution", optics.transform, 0, 0, "resolutioncontroller", screens);
+		Add<GUIText>(resolution.gameObject);
+		Parts(resolution, "_GUIframe", "_fpsCounter");
+		Add<MultiTexture>(resolution.transform.Find("_GUIframe").gameObject, "frames", Texs(4));
+		GUITile full = Tile<OptionFullscreen>("Fullscreen", optics.transform, 0, 0, "_controller", screens);
+		full.hacks.overrideTexture = Texs(3);
+		GUITile ui = Tile<OptionUIScale>("UIScale", optics.transform, 0, 0);
+		Add<GUIText>(ui.gameObject);
+		GUITile first = Tile<OptionFirstPerson>("FirstPerson", optics.transform, 0, 0);
+		first.hacks.overrideTexture = Texs(1);
+		Column(optics, resolution, full, Tile<OptionVSync>("VSync", optics.transform, 0, 0), Tile<OptionAntiAliasing>("AntiAliasing", optics.transform, 0, 0),
+			Tile<OptionShadows>("Shadows", optics.transform, 0, 0), Tile<OptionSSAO>("SSAO", optics.transform, 0, 0), Tile<OptionSunShafts>("SunShafts", optics.transform, 0, 0),
+			Tile<OptionGlow>("Glow", optics.transform, 0, 0), Tile<OptionShaderDetail>("ShaderDetail", optics.transform, 0, 0), ui,
+			Tile<OptionColorBlind>("ColorBlind", optics.transform, 0, 0), Tile<OptionFOV>("FOV", optics.transform, 0, 0), first);
+		Help(optics, "Optics", "Screen and effects");
+		return optics;
+	}
+
 	// OptionControl: the device tiles (keyboard, Xbox, HID) and the mapping HUD.
-	static Transform OptionControls(Transform tiles)
+	static GUITile OptionControls(Transform tiles, float x)
 	{
 		GUITexture icon = Pic("XBoxMappingIcon");
 		MultiTexture iconFrames = Add<MultiTexture>(icon.gameObject, "frames", Texs(20));
 		GUITile_Keyboard keyboard = null; GUITile_XBox xbox = null; GUITile_HID hid = null;
-		OptionControl control = Tile<OptionControl>("OptionControl", tiles, 760, 20, "_XBoxMappingIcon", icon, "_XBoxMappingIconTexture", iconFrames);
+		OptionControl control = Tile<OptionControl>("OptionControl", tiles, x, 20, "_XBoxMappingIcon", icon, "_XBoxMappingIconTexture", iconFrames);
 		keyboard = Tile<GUITile_Keyboard>("Keyboard", control.transform, 0, 0);
 		xbox = Tile<GUITile_XBox>("XBox", control.transform, 0, 0);
 		hid = Tile<GUITile_HID>("HID", control.transform, 0, 0);
 		Host.Set(hid, "hacks", new GUITile.Hacks { overrideTexture = Texs(22) });
 		Host.Set(hid, "textures", Texs(3));
-		Column(control, keyboard, xbox, hid);
+		GUITile_MappingTest test = Tile<GUITile_MappingTest>("MappingTest", control.transform, 0, 0);
+		test.hacks.overrideTexture = Texs(31);
+		Column(control, keyboard, xbox, hid, test);
 		MappingLabel label = Tile<MappingLabel>("MappingLabel", control.transform, 0, 0, "_text", Text("MappingLabelText"), "leftGrip", Pic("LeftGrip"), "rightGrip", Pic("RightGrip"));
 		label.noAutoShow = true;
 		MappingGauge gauge = Tile<MappingGauge>("MappingGauge", control.transform, 0, 0, "_text", Text("MappingGaugeText"), "_frame", Pic("GaugeFrame"), "_indicator", Pic("GaugeIndicator"), "_timeoutTexture", Pic("GaugeTimeout"));
@@ -198,7 +248,8 @@ public static class Scenes
 		Host.Set(control, "_guitile_keyboard", keyboard);
 		Host.Set(control, "_guitile_xbox", xbox);
 		Host.Set(control, "_guitile_hid", hid);
-		return control.transform;
+		Help(control, "Controls", "");
+		return control;
 	}
 
 	public static void BuildMenu()
@@ -206,7 +257,7 @@ public static class Scenes
 		Managers();
 		GUITile[] top;
 		Transform tiles = Cockpit(out top);
-		OptionControl control = (OptionControl)top[0];
+		OptionControl control = (OptionControl)top[3];
 
 		PlayButton play = Tile<PlayButton>("PlayButton", tiles, 40, 20);
 		OptionPlay optionPlay = Tile<OptionPlay>("OptionPlay", tiles, 180, 20);
@@ -218,11 +269,11 @@ public static class Scenes
 			"tabs", new[] { new GUITile_SlideShow.Tab { name = "MODES", slides = new[] { endless, salvo } } },
 			"_gamePreview", Pic("GamePreview"), "_previewBackground", Pic("PreviewBackground"), "_textLayerPrefab", layerText.gameObject,
 			"_textLayerCount", 4, "_staggeredFaderCount", 3);
-		Row(play, optionPlay, control);
+		Row(play, optionPlay, top[1], top[2], control);
 		Column(optionPlay, slides);
 		play.hacks.permanentTile = true;
 		Host.Set(Find<GUIMain>(), "defaultFocus", play);
-		Help(play, "Play", "Start a flight"); Help(optionPlay, "Modes", "Pick a game mode"); Help(control, "Controls", "");
+		Help(play, "Play", "Start a flight"); Help(optionPlay, "Modes", "Pick a game mode");
 
 		GUIText hiscore = Text("HiScore", null, "", 24), version = Text("Version", null, "", 12), user = Text("UserName", null, "", 12), quit = Text("QuitNotifier", null, "", 20);
 		GUIText[] credits = new GUIText[4];
@@ -239,7 +290,7 @@ public static class Scenes
 		Add<TitleTexture>(Pic("TitleTexture").gameObject, "titleLayouts", layouts);
 
 		GameObject cam = Obj("MenuCamera", null, "MainCamera");
-		Add<Camera>(cam); Add<AudioSource>(cam, "clip", Host.Clip("MenuMusic", 60f));
+		Add<Camera>(cam); Add<AudioSource>(cam, "clip", Host.Clip("MenuMusic", 60f)); Effects(cam);
 		GameObject dark = Obj("DarkSpotBG", cam.transform);
 		Add<MeshRenderer>(dark).material = Host.Material();
 		Add<MenuMainCamera>(cam, "DarkSpotBG", dark);
@@ -255,6 +306,13 @@ public static class Scenes
 		help.languages[0].popups = popups;
 	}
 
+	// The main camera's image effects, which the options switch.
+	static void Effects(GameObject cam)
+	{
+		Add<SunShafts>(cam, "sunTransform", Obj("Sun").transform);
+		Add<Bloom>(cam); Add<FastBloom>(cam); Add<AmbientObscurance>(cam); Add<NoiseAndGrain>(cam); Add<Vignetting>(cam); Add<AlphaSortedGlobalFog>(cam);
+	}
+
 	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
 	public static void BuildEndless()
@@ -262,6 +320,8 @@ public static class Scenes
 		Managers();
 		GUITile[] top;
 		Cockpit(out top);
+		Row(top);
+		Host.Set(Find<GUIMain>(), "defaultFocus", top[0]);
 
 		// the plane
 		GameObject plane = Obj("Player", null, "Player");
@@ -276,24 +336,28 @@ public static class Scenes
 		foreach (string jet in new[] { "ThrusterJet", "BoosterCone" }) Add<AudioSource>(plane.transform.Find(jet).gameObject);
 		Add<ParticleSystem>(plane.transform.Find("GravelBlaster").gameObject);
 		Add<PlaneController>(plane);
-		Add<StuntTracker>(plane);
+		GameObject message = Obj("FlyingMessage", plane.transform);
+		Add<SpriteRenderer>(message);
+		GameObject shade = Prefab("GUIShade");
+		Parts(Add<GUIShade>(shade), "bgTexture", "label", "indicatorRing", "indicatorText");
+		Add<ObjectPool>(plane, "poolObject", shade, "Length", 6);
+		Add<StuntTracker>(plane, "_flyingMessage", Add<FlyingMessage>(message, "_sprites", new[] { Host.Sprite(), Host.Sprite(), Host.Sprite() }));
 
 		// the chase camera
 		GameObject cam = Obj("ChaseCamera", null, "MainCamera");
 		Add<Camera>(cam); Add<AudioSource>(cam, "clip", Host.Clip("Wind", 10f)); Add<AudioReverbZone>(cam);
-		Add<NoiseAndGrain>(cam); Add<AlphaSortedGlobalFog>(cam);
-		Add<SunShafts>(cam, "sunTransform", Obj("Sun").transform);
-		ChaseCamera chase = Add<ChaseCamera>(cam, "electronController", Add<Electron>(cam), "vignetFX", Add<Vignetting>(cam), "ChaseTarget", plane.transform);
+		Effects(cam);
+		ChaseCamera chase = Add<ChaseCamera>(cam, "electronController", Add<Electron>(cam), "vignetFX", cam.GetComponent<Vignetting>(), "ChaseTarget", plane.transform);
 		Parts(chase, "skyParticles", "KeyLight", "BounceLight", "DarkSpotBG");
 		Mesh(chase.transform.Find("DarkSpotBG").gameObject);
 
 		// the level: a pool of pillars, each with its gate, rumble speaker, dust and ghost box
 		GameObject pillar = Prefab("Pillar", "Obstacle");
 		pillar.layer = LayerMask.NameToLayer("Obstacle");
-		Mesh(pillar); Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16));
+		Mesh(pillar); Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16)); Add<Rigidbody>(pillar, "isKinematic", true);
 		GameObject gate = Obj("Gate", pillar.transform, "Gate");
 		gate.layer = LayerMask.NameToLayer("Gate");
-		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true);
+		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true); Add<AudioSource>(gate);
 		Parts(Add<Gate>(gate, "_color", Color.white), "_bullsEye", "_ring");
 		Pillar pillarScript = Add<Pillar>(pillar, "gateObject", gate);
 		Parts(pillarScript, "rumbleSpeaker");
