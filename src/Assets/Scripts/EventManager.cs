@@ -49,6 +49,11 @@ public class EventManager : MonoBehaviour
 		_bSide = SuperConductor._bSideActive;
 	}
 
+	void Start()
+	{
+		SetGameStage(gamestage, true);
+	}
+
 	public void SetGameStage(GameStage stage, bool force = false)
 	{
 		if (gamestage == stage && !force)
