@@ -48,6 +48,7 @@ wait 1";
 				case "mouse": Host.Mouse(new Vector2(F(1), F(2))); Run(1 / 60f); break;
 				case "axis": Host.Axis(w[1], F(2)); break;
 				case "restart": Application.Quit(); Start(); break;
+				case "level": Host.LoadLevel(w[1]); Run(1 / 60f); break;
 				default: Console.WriteLine("? unknown command " + w[0]); break;
 			}
 			Show(true);
@@ -62,6 +63,7 @@ wait 1";
 	{
 		Host.Reset();
 		Scenes.Register();
+		Host.AddScene("OldMenu", Scenes.BuildOldMenu);
 		Host.LoadLevel("Menu");
 		Show();
 	}

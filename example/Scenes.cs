@@ -77,7 +77,7 @@ public static class Scenes
 				Type ft = f.FieldType;
 				object v = f.GetValue(o);
 				if (ft == typeof(string) && v == null) f.SetValue(o, "");
-				else if (v == null && Asset(ft) != null) f.SetValue(o, Asset(ft));
+				else if (v == null && depth == 0 && Asset(ft) != null) f.SetValue(o, Asset(ft));
 				else if (ft.IsArray && v == null) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>) && v == null) f.SetValue(o, Activator.CreateInstance(ft));
 				else if (depth < 4 && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsEnum && !ft.IsPrimitive && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.Namespace == null)
@@ -159,7 +159,7 @@ public static class Scenes
 		AudioClip[] sounds = new AudioClip[7];
 		foreach (GUIMain.GUISound s in Enum.GetValues(typeof(GUIMain.GUISound))) sounds[(int)s] = Host.Clip(s.ToString(), 0.2f);
 		Host.Set(main, "GUISounds", sounds);
-		Host.Set(main, "SoundLevels", new float[] { 1, 1, 1, 1, 1, 1, 1 });
+		Host.Set(main, "SoundLevels", new float[] { 0.4f, 0.5f, 0.6f, 0.7f, 0.8f, 0.9f, 1f });
 		Host.Set(main, "mainFont", Host.Font());
 		Host.Set(main, "quitmessage", Text("QuitMessage", null, "", 32));
 		Host.Set(main, "vignette", Pic("Vignette"));
@@ -269,6 +269,7 @@ public static class Scenes
 			"tabs", new[] { new GUITile_SlideShow.Tab { name = "MODES", slides = new[] { endless, salvo } } },
 			"_gamePreview", Pic("GamePreview"), "_previewBackground", Pic("PreviewBackground"), "_textLayerPrefab", layerText.gameObject,
 			"_textLayerCount", 4, "_staggeredFaderCount", 3);
+		slides.hacks.easyDPadAdjustments = slides.hacks.horizontalDPadAdjustments = true;
 		Row(play, optionPlay, top[1], top[2], control);
 		Column(optionPlay, slides);
 		play.hacks.permanentTile = true;
@@ -284,7 +285,7 @@ public static class Scenes
 		Add<GUIMainMenu>("GUIMainMenu", null, "hiscoretext", hiscore, "versiontext", version, "usernameText", user, "creditsScroller", scroller, "quitNotifier", quit);
 
 		TitleTexture.TitleLayout[] layouts = new TitleTexture.TitleLayout[5];
-		GUITile[] titleTiles = { null, null, control, null, optionPlay };
+		GUITile[] titleTiles = { null, top[1], control, top[2], optionPlay };
 		for (int i = 0; i < layouts.Length; i++)
 			layouts[i] = new TitleTexture.TitleLayout { tile = titleTiles[i], textures = new[] { new TitleTexture.AnchoredTexture { texture = Tex(), anchor = new Vector2(0.5f, 0.5f) } }, positionScaleAdjustment = new Rect(0, 0, 1, 1) };
 		Add<TitleTexture>(Pic("TitleTexture").gameObject, "titleLayouts", layouts);
@@ -314,6 +315,20 @@ public static class Scenes
 	}
 
 	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	// The older menu: MainMenuGUI's Play, Tutorial, About and Exit buttons.
+	public static void BuildOldMenu()
+	{
+		Managers();
+		Add<VirtualUIReticleHUD>(Pic("Reticle").gameObject);
+		GameObject cam = Obj("MenuCamera", null, "MainCamera");
+		Add<Camera>(cam);
+		MainMenuGUI menu = Add<MainMenuGUI>("MainMenuGUI", null, "musicSource", Add<AudioSource>(cam, "clip", Host.Clip("MenuMusic", 60f)));
+		Parts(menu, "hiscoretext", "versiontext", "blackScreen", "titlelogo", "vignette", "button_play", "label_play", "button_tutorial", "label_tutorial",
+			"button_about", "label_about", "button_exit", "label_exit");
+		foreach (GUITexture g in menu.GetComponentsInChildren<GUITexture>()) g.texture = Tex();
+		menu.label_play.text = "PLAY"; menu.label_tutorial.text = "TUTORIAL"; menu.label_about.text = "ABOUT"; menu.label_exit.text = "EXIT";
+	}
 
 	public static void BuildEndless()
 	{

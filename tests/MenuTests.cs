@@ -1,0 +1,155 @@
+using UnityEngine;
+using Xunit;
+
+// The start (issue 5): the example's scenes, driven as a player would.
+public class MenuTests : EngineTest
+{
+	static void Load(string level) { Scenes.Register(); Host.AddScene("OldMenu", Scenes.BuildOldMenu); Host.LoadLevel(level); }
+	static void Press(KeyCode key, float seconds = 0.1f) { Host.Key(key, true); Host.Seconds(seconds); Host.Key(key, false); Host.Frame(); }
+	static string Text(string name) { return GameObject.Find(name).guiText.text; }
+	static float Fade() { return GameObject.Find("BlackScreen").guiTexture.color.a; }
+	static GUITile Tile(string name) { return GameObject.Find(name).GetComponent<GUITile>(); }
+
+	[Fact]
+	public void MenuFadesInWithHiScoresVersionUserAndQuitHint()
+	{
+		Load("Menu");
+		Host.Frames(2);
+		Assert.InRange(Fade(), 0.45f, 0.5f);
+		Host.Seconds(1.5f);
+		Assert.Equal(0f, Fade());
+		Assert.Equal("0 points\n0 rings", Text("HiScore"));
+		Assert.Equal("com.zallarel.StratoPro v1.0", Text("Version"));
+		Assert.Equal("Welcome, " + SteamStrato.userName + "!", Text("UserName"));
+		Assert.Equal("Hold ESC to exit.", Text("QuitNotifier"));
+	}
+
+	[Fact]
+	public void MouseFocusesClickOpensArrowsMoveEscapeClosesPopupAndSoundsFollow()
+	{
+		Load("Menu");
+		Host.Seconds(1.5f);
+		Host.Mouse(new Vector2(100, 50));
+		Host.Seconds(0.2f);
+		Assert.Same(PlayButton.playbutton, GUIMain.guimain.focus);
+		Assert.Equal("Play", Text("HelpPopupText"));
+		Assert.Equal(0.9f, GUIMain.guimain.audio.volume, 3);
+		Host.Click(new Vector2(380, 50));
+		Host.Seconds(1f);
+		GUITile acoustics = Tile("Acoustics"), sound = Tile("Sound");
+		Assert.Same(acoustics, GUIMain.guimain.currentOpenedParent);
+		Assert.Equal(1f, sound.visibility);
+		Assert.Equal("Acoustics", Text("HelpPopupText"));
+		Host.Seconds(3.5f);
+		Press(KeyCode.UpArrow);
+		Assert.Same(sound, GUIMain.guimain.focus);
+		Press(KeyCode.Escape);
+		Host.Seconds(0.5f);
+		Assert.Null(GUIMain.guimain.currentOpenedParent);
+		Assert.Equal(0f, sound.visibility);
+	}
+
+	[Fact]
+	public void EnterOnPlayLoadsEndlessAndTheSlideShowPicksTheMode()
+	{
+		Load("Menu");
+		Host.Seconds(1.5f);
+		Host.Click(new Vector2(240, 50));
+		Host.Seconds(4f);
+		Press(KeyCode.UpArrow);
+		Assert.IsType<GUITile_SlideShow>(GUIMain.guimain.focus);
+		Press(KeyCode.RightArrow);
+		Host.Seconds(1f);
+		Assert.Equal(GUIMain.Transition.startSalvo, PlayButton.playbutton.transition);
+		Press(KeyCode.Escape);
+		Host.Seconds(0.5f);
+		Assert.Equal(GUIMain.Transition.startEndless, PlayButton.playbutton.transition);
+		Press(KeyCode.DownArrow);
+		Press(KeyCode.LeftArrow);
+		Press(KeyCode.LeftArrow);
+		Assert.Same(PlayButton.playbutton, GUIMain.guimain.focus);
+		Press(KeyCode.Return);
+		Host.Seconds(0.5f);
+		Assert.Equal("LOADING...", Text("QuitMessage"));
+		Host.Seconds(1f);
+		Assert.Equal("Endless", Application.loadedLevelName);
+		Assert.True(Player.player);
+	}
+
+	[Fact]
+	public void HoldingEscapeQuitsAndLettingGoEarlyCancels()
+	{
+		Load("Menu");
+		Host.Seconds(1.5f);
+		Press(KeyCode.Escape, 0.5f);
+		Host.Seconds(2f);
+		Assert.False(Host.quitRequested);
+		Assert.Equal(GUIMain.Transition.none, GUIMain.transition);
+		Host.Key(KeyCode.Escape, true);
+		Host.Seconds(0.6f);
+		Assert.Equal("THANKS FOR PLAYING!", Text("QuitMessage"));
+		Host.Seconds(1f);
+		Assert.True(Host.quitRequested);
+	}
+
+	[Fact]
+	public void CreditsRollWhenIdleAndStopWhenAParentOpens()
+	{
+		Load("Menu");
+		Host.Seconds(11f);
+		Assert.False(GUIMainMenu._guiMainMenu.creditsScroller.visible);
+		Host.Seconds(2f);
+		Assert.True(GUIMainMenu._guiMainMenu.creditsScroller.visible);
+		Assert.Equal("stratO", Text("Credits0"));
+		Host.Click(new Vector2(520, 50));
+		Host.Seconds(1f);
+		Assert.False(GUIMainMenu._guiMainMenu.creditsScroller.visible);
+	}
+
+	[Fact]
+	public void EscapePausesAndResumesEndlessHoldingItOrLevelLoaderReturnsToMenu()
+	{
+		Load("Endless");
+		Host.Seconds(2f);
+		Press(KeyCode.Escape);
+		Host.Seconds(0.5f);
+		Assert.True(EventManager.paused);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(1f, Tile("Optics").visibility);
+		Press(KeyCode.Escape);
+		Host.Frame();
+		Assert.False(EventManager.paused);
+		Assert.Equal(1f, Time.timeScale);
+		Host.Key(KeyCode.Escape, true);
+		Host.Seconds(0.5f);
+		Assert.StartsWith("QUITTING: ", Text("QuitMessage"));
+		Host.Seconds(1f);
+		Assert.Equal("Menu", Application.loadedLevelName);
+		Host.Key(KeyCode.Escape, false);
+		Host.LoadLevel("Endless");
+		Host.Seconds(1f);
+		new GameObject("Loader").AddComponent<LevelLoader>().LoadLevel();
+		Host.Seconds(1.5f);
+		Assert.Equal("Menu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void OldMainMenuPlaysTutorialsAboutAndExitsByMouse()
+	{
+		foreach (var (x, y, level, errors) in new[] { (500f, 190f, "OldMenu", 1), (640f, 300f, "Endless", 0), (640f, 80f, "OldMenu", 0) })
+		{
+			Host.Reset();
+			Load("OldMenu");
+			Host.Seconds(1.5f);
+			Host.Click(new Vector2(900, 190));
+			Host.Seconds(0.5f);
+			Host.Click(new Vector2(640, 360));
+			Host.Seconds(0.5f);
+			Host.Click(new Vector2(x, y));
+			Host.Seconds(1.5f);
+			Assert.Equal(level, Application.loadedLevelName);
+			Assert.Equal(errors, Host.errors.Count);
+		}
+		Assert.True(Host.quitRequested);
+	}
+}
