@@ -3,14 +3,14 @@ using Xunit;
 
 public class InputTests : EngineTest
 {
-	static void Handlers()
+	internal static void Handlers()
 	{
 		GameObject go = new GameObject("Input");
 		go.AddComponent<InputHandler>(); go.AddComponent<TouchInputHandler>(); go.AddComponent<HIDInputHandler>();
 		go.AddComponent<XboxInputHandler>(); go.AddComponent<KeyInputHandler>();
 	}
 
-	static T Tile<T>(string name) where T : GUITile
+	internal static T Tile<T>(string name) where T : GUITile
 	{
 		GameObject go = new GameObject(name);
 		go.AddComponent<GUITexture>();
@@ -21,7 +21,7 @@ public class InputTests : EngineTest
 
 	static GUITexture Tex(string name) { return new GameObject(name).AddComponent<GUITexture>(); }
 
-	static void ControlsScreen()
+	internal static void ControlsScreen()
 	{
 		Handlers();
 		new GameObject("Events").AddComponent<EventManager>();
