@@ -1,0 +1,344 @@
+// The game's scenes "Menu" and "Endless", built in code as Unity would load them from their scene files:
+// the game's own components, serialized fields set through Host.Set, blank placeholder art.
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	public static void Register()
+	{
+		Host.AddScene("Menu", BuildMenu);
+		Host.AddScene("Endless", BuildEndless);
+	}
+
+	// ---- helpers: what a scene file holds ----
+	static GameObject Obj(string name, Transform parent = null, string tag = null)
+	{
+		GameObject go = new GameObject(name);
+		if (parent) go.transform.parent = parent;
+		if (tag != null) go.tag = tag;
+		return go;
+	}
+	static T Add<T>(GameObject go, params object[] fields) where T : Component
+	{
+		T c = go.AddComponent<T>();
+		Fill(c);
+		for (int i = 0; i < fields.Length; i += 2) Host.Set(c, (string)fields[i], fields[i + 1]);
+		return c;
+	}
+	static T Add<T>(string name, Transform parent = null, params object[] fields) where T : Component
+	{
+		return Add<T>(Obj(name, parent), fields);
+	}
+	static Component Add(GameObject go, Type type)
+	{
+		Component c = go.AddComponent(type);
+		Fill(c);
+		return c;
+	}
+	// Child objects for the named fields of c, each holding the field's component (a Transform part gets a mesh).
+	static void Parts(Component c, params string[] fields)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (string name in fields)
+		{
+			Type ft = null;
+			for (Type t = c.GetType(); ft == null && t != null; t = t.BaseType) ft = t.GetField(name, flags | BindingFlags.DeclaredOnly)?.FieldType;
+			GameObject go = Obj(name, c.transform);
+			if (ft == typeof(Transform)) Mesh(go);
+			else if (ft != typeof(GameObject)) Add(go, ft);
+			if (ft == typeof(GUITexture)) go.transform.localScale = Vector3.zero;
+			Host.Set(c, name, ft == typeof(GameObject) ? go : ft == typeof(Transform) ? go.transform : (object)go.GetComponent(ft));
+		}
+	}
+	static MeshRenderer Mesh(GameObject go)
+	{
+		MeshRenderer r = Add<MeshRenderer>(go);
+		r.sharedMaterial = Host.Material();
+		return r;
+	}
+	// A prefab asset: kept under an inactive holder, so it never runs itself; Instantiate makes live roots of it.
+	static GameObject Prefab(string name, string tag = null)
+	{
+		GameObject holder = GameObject.Find("Prefabs") ?? Obj("Prefabs");
+		holder.SetActive(false);
+		return Obj(name, holder.transform, tag);
+	}
+	// A scene file holds every serialized field: arrays empty, strings "", serializable classes and structs filled.
+	static void Fill(object o, int depth = 0)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(flags))
+			{
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+				Type ft = f.FieldType;
+				object v = f.GetValue(o);
+				if (ft == typeof(string) && v == null) f.SetValue(o, "");
+				else if (v == null && Asset(ft) != null) f.SetValue(o, Asset(ft));
+				else if (ft.IsArray && v == null) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>) && v == null) f.SetValue(o, Activator.CreateInstance(ft));
+				else if (depth < 4 && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsEnum && !ft.IsPrimitive && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.Namespace == null)
+				{
+					if (v == null) { if (ft.IsArray || ft.GetConstructor(Type.EmptyTypes) == null) continue; v = Activator.CreateInstance(ft); }
+					Fill(v, depth + 1);
+					f.SetValue(o, v);
+				}
+			}
+	}
+	// Blank placeholder art for an asset field.
+	static object Asset(Type t)
+	{
+		if (t == typeof(Texture) || t == typeof(Texture2D)) return Host.Texture(64, 64);
+		if (t == typeof(AudioClip)) return Host.Clip("clip", 1f);
+		if (t == typeof(Material)) return Host.Material();
+		if (t == typeof(Font)) return Host.Font();
+		if (t == typeof(Sprite)) return Host.Sprite();
+		return null;
+	}
+	static Texture Tex() { return Host.Texture(64, 64); }
+	static Texture[] Texs(int n) { Texture[] a = new Texture[n]; for (int i = 0; i < n; i++) a[i] = Tex(); return a; }
+	static GUIText Text(string name, Transform parent = null, string text = "", int size = 16)
+	{
+		GUIText t = Add<GUIText>(name, parent);
+		t.text = text; t.fontSize = size;
+		return t;
+	}
+	static GUITexture Pic(string name, Transform parent = null, Rect inset = default(Rect))
+	{
+		GUITexture g = Add<GUITexture>(name, parent);
+		g.transform.localScale = Vector3.zero;
+		g.texture = Tex(); g.pixelInset = inset;
+		return g;
+	}
+	// A cockpit tile: a GUITexture with its rect in pixels, the tile script and its state textures.
+	static T Tile<T>(string name, Transform parent, float x, float y, params object[] fields) where T : GUITile
+	{
+		GameObject go = Pic(name, parent, new Rect(x, y, 120, 60)).gameObject;
+		T tile = Add<T>(go, fields);
+		Host.Set(tile, "textures", Texs(3));
+		tile.opendirection = GUITile.OpenDirection.north;
+		return tile;
+	}
+	static void Row(params GUITile[] tiles)
+	{
+		for (int i = 0; i + 1 < tiles.Length; i++) { tiles[i].eastGUI = tiles[i + 1]; tiles[i + 1].westGUI = tiles[i]; }
+	}
+	static void Column(params GUITile[] tiles)
+	{
+		for (int i = 0; i + 1 < tiles.Length; i++)
+		{
+			tiles[i].northGUI = tiles[i + 1]; tiles[i + 1].southGUI = tiles[i];
+			tiles[i + 1].hacks.layoutOffset = new Vector2(0, 60 * i);
+		}
+	}
+
+	// ---- what both scenes hold: managers and input ----
+	static void Managers()
+	{
+		Add<EventManager>("EventManager");
+		GameObject input = Obj("InputHandler");
+		Add<KeyInputHandler>(input); Add<XboxInputHandler>(input); Add<HIDInputHandler>(input); Add<TouchInputHandler>(input);
+		Add<InputHandler>(input);
+		Add<ControlRemapper>("ControlRemapper");
+		Add<LocalData>("LocalData");
+	}
+
+	// GUIMain with its fade, quit message, cursor, help popup and the controls tile; returns the tiles' root.
+	static Transform Cockpit(out GUITile[] top)
+	{
+		GUIMain main = Add<GUIMain>(Obj("GUIMain"));
+		Add<AudioSource>(main.gameObject);
+		Add<GUICursor>("Cursor", null, "rectTransform", Add<RectTransform>(Obj("CursorRect")), "cursorImage", Add<UnityEngine.UI.Image>(Obj("CursorImage")));
+		GUITexture black = Pic("BlackScreen"); black.transform.position = new Vector3(0, 0, 10);
+		Host.Set(main, "blankButton", Tex());
+		Host.Set(main, "progressRingTextures", Texs(8));
+		AudioClip[] sounds = new AudioClip[7];
+		foreach (GUIMain.GUISound s in Enum.GetValues(typeof(GUIMain.GUISound))) sounds[(int)s] = Host.Clip(s.ToString(), 0.2f);
+		Host.Set(main, "GUISounds", sounds);
+		Host.Set(main, "SoundLevels", new float[] { 1, 1, 1, 1, 1, 1, 1 });
+		Host.Set(main, "mainFont", Host.Font());
+		Host.Set(main, "quitmessage", Text("QuitMessage", null, "", 32));
+		Host.Set(main, "vignette", Pic("Vignette"));
+		Host.Set(main, "blackScreen", black);
+
+		GUITexture popupBack = Pic("HelpPopup");
+		HelpPopup help = Add<HelpPopup>(popupBack.gameObject, "guitext", Text("HelpPopupText", null, "", 24));
+		HelpPopup.Balloon[] balloons = new HelpPopup.Balloon[12];
+		for (int i = 0; i < balloons.Length; i++) balloons[i] = new HelpPopup.Balloon { popupBGTexture = Tex(), offset = new Vector2(0.5f, 0f) };
+		Host.Set(help, "balloons", balloons);
+
+		Transform tiles = Obj("GUITiles").transform;
+		Transform controls = OptionControls(tiles);
+		top = new GUITile[] { controls.GetComponent<GUITile>() };
+		return tiles;
+	}
+
+	// OptionControl: the device tiles (keyboard, Xbox, HID) and the mapping HUD.
+	static Transform OptionControls(Transform tiles)
+	{
+		GUITexture icon = Pic("XBoxMappingIcon");
+		MultiTexture iconFrames = Add<MultiTexture>(icon.gameObject, "frames", Texs(20));
+		GUITile_Keyboard keyboard = null; GUITile_XBox xbox = null; GUITile_HID hid = null;
+		OptionControl control = Tile<OptionControl>("OptionControl", tiles, 760, 20, "_XBoxMappingIcon", icon, "_XBoxMappingIconTexture", iconFrames);
+		keyboard = Tile<GUITile_Keyboard>("Keyboard", control.transform, 0, 0);
+		xbox = Tile<GUITile_XBox>("XBox", control.transform, 0, 0);
+		hid = Tile<GUITile_HID>("HID", control.transform, 0, 0);
+		Host.Set(hid, "hacks", new GUITile.Hacks { overrideTexture = Texs(22) });
+		Host.Set(hid, "textures", Texs(3));
+		Column(control, keyboard, xbox, hid);
+		MappingLabel label = Tile<MappingLabel>("MappingLabel", control.transform, 0, 0, "_text", Text("MappingLabelText"), "leftGrip", Pic("LeftGrip"), "rightGrip", Pic("RightGrip"));
+		label.noAutoShow = true;
+		MappingGauge gauge = Tile<MappingGauge>("MappingGauge", control.transform, 0, 0, "_text", Text("MappingGaugeText"), "_frame", Pic("GaugeFrame"), "_indicator", Pic("GaugeIndicator"), "_timeoutTexture", Pic("GaugeTimeout"));
+		gauge.noAutoShow = true;
+		ControlHUD hud = Add<ControlHUD>("ControlHUD", null, "_mappingLabelTile", label, "_mappingLabel", label, "_mappingGaugeTile", gauge, "_mappingGauge", gauge, "_mappingPreviewRenderTexture", Pic("MappingPreview"));
+		Host.Set(control, "_controlhud", hud);
+		Host.Set(control, "_guitile_keyboard", keyboard);
+		Host.Set(control, "_guitile_xbox", xbox);
+		Host.Set(control, "_guitile_hid", hid);
+		return control.transform;
+	}
+
+	public static void BuildMenu()
+	{
+		Managers();
+		GUITile[] top;
+		Transform tiles = Cockpit(out top);
+		OptionControl control = (OptionControl)top[0];
+
+		PlayButton play = Tile<PlayButton>("PlayButton", tiles, 40, 20);
+		OptionPlay optionPlay = Tile<OptionPlay>("OptionPlay", tiles, 180, 20);
+		Host.Set(optionPlay, "hacks", new GUITile.Hacks { overrideTexture = Texs(1) });
+		GUITile_SlideShow.Tab.Slide endless = new GUITile_SlideShow.Tab.Slide { name = "ENDLESS", transition = GUIMain.Transition.startEndless, StaggeredLerpObjects = new GUITile_SlideShow.Tab.Slide.StaggeredLerpObject[0], _layouttext = new GUITile_SlideShow.Tab.Slide.LayoutText[0] };
+		GUITile_SlideShow.Tab.Slide salvo = endless; salvo.name = "SALVO"; salvo.transition = GUIMain.Transition.startSalvo;
+		GUIText layerText = Text("MultiplaneText"); layerText.gameObject.SetActive(false);
+		GUITile_SlideShow slides = Tile<GUITile_SlideShow>("SlideShow", optionPlay.transform, 0, 0,
+			"tabs", new[] { new GUITile_SlideShow.Tab { name = "MODES", slides = new[] { endless, salvo } } },
+			"_gamePreview", Pic("GamePreview"), "_previewBackground", Pic("PreviewBackground"), "_textLayerPrefab", layerText.gameObject,
+			"_textLayerCount", 4, "_staggeredFaderCount", 3);
+		Row(play, optionPlay, control);
+		Column(optionPlay, slides);
+		play.hacks.permanentTile = true;
+		Host.Set(Find<GUIMain>(), "defaultFocus", play);
+		Help(play, "Play", "Start a flight"); Help(optionPlay, "Modes", "Pick a game mode"); Help(control, "Controls", "");
+
+		GUIText hiscore = Text("HiScore", null, "", 24), version = Text("Version", null, "", 12), user = Text("UserName", null, "", 12), quit = Text("QuitNotifier", null, "", 20);
+		GUIText[] credits = new GUIText[4];
+		for (int i = 0; i < credits.Length; i++) { credits[i] = Text("Credits" + i); credits[i].enabled = false; }
+		TextScroller scroller = Add<TextScroller>("Credits", null, "guiTexts", credits, "textEntries", new[] {
+			new TextScroller.TextEntry { text = "stratO", fontSize = 48, entrySpacing = 40, bold = true },
+			new TextScroller.TextEntry { text = "Thanks for playing", fontSize = 24, entrySpacing = 30 } });
+		Add<GUIMainMenu>("GUIMainMenu", null, "hiscoretext", hiscore, "versiontext", version, "usernameText", user, "creditsScroller", scroller, "quitNotifier", quit);
+
+		TitleTexture.TitleLayout[] layouts = new TitleTexture.TitleLayout[5];
+		GUITile[] titleTiles = { null, null, control, null, optionPlay };
+		for (int i = 0; i < layouts.Length; i++)
+			layouts[i] = new TitleTexture.TitleLayout { tile = titleTiles[i], textures = new[] { new TitleTexture.AnchoredTexture { texture = Tex(), anchor = new Vector2(0.5f, 0.5f) } }, positionScaleAdjustment = new Rect(0, 0, 1, 1) };
+		Add<TitleTexture>(Pic("TitleTexture").gameObject, "titleLayouts", layouts);
+
+		GameObject cam = Obj("MenuCamera", null, "MainCamera");
+		Add<Camera>(cam); Add<AudioSource>(cam, "clip", Host.Clip("MenuMusic", 60f));
+		GameObject dark = Obj("DarkSpotBG", cam.transform);
+		Add<MeshRenderer>(dark).material = Host.Material();
+		Add<MenuMainCamera>(cam, "DarkSpotBG", dark);
+	}
+
+	static void Help(GUITile tile, string text, string extended)
+	{
+		HelpPopup help = Find<HelpPopup>();
+		if (help.languages.Length == 0) help.languages = new[] { new HelpPopup.Language { popups = new HelpPopup.Popup[0] } };
+		HelpPopup.Popup[] popups = help.languages[0].popups;
+		Array.Resize(ref popups, popups.Length + 1);
+		popups[popups.Length - 1] = new HelpPopup.Popup { targetTile = tile, text = text, extendedText = extended, textColor = Color.white, backgroundColor = new Color(0.5f, 0.5f, 0.5f, 0.5f), anchor = new Vector2(0.5f, 1f) };
+		help.languages[0].popups = popups;
+	}
+
+	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	public static void BuildEndless()
+	{
+		Managers();
+		GUITile[] top;
+		Cockpit(out top);
+
+		// the plane
+		GameObject plane = Obj("Player", null, "Player");
+		plane.transform.position = new Vector3(0, 100, 0);
+		Add<Rigidbody>(plane, "mass", 1f, "drag", 0.1f, "angularDrag", 2f);
+		Add<BoxCollider>(plane, "size", new Vector3(1f, 0.2f, 1.5f));
+		Add<AudioSource>(plane);
+		Player player = Add<Player>(plane);
+		Parts(player, "Wing_Left", "Wing_Right", "Wing_Left_DragPoint", "Wing_Right_DragPoint", "Wing_Left_LiftPoint", "Wing_Right_LiftPoint",
+			"Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right", "SubShell", "FuelGauge", "ShockCone", "ThrusterJet", "BoosterCone",
+			"PaperStrike", "PaperSpark", "GravelBlaster", "ScrapeTrail", "Contrail_Left", "Contrail_Right", "TrajectoryRing", "PlayerRing", "RollPointer");
+		foreach (string jet in new[] { "ThrusterJet", "BoosterCone" }) Add<AudioSource>(plane.transform.Find(jet).gameObject);
+		Add<ParticleSystem>(plane.transform.Find("GravelBlaster").gameObject);
+		Add<PlaneController>(plane);
+		Add<StuntTracker>(plane);
+
+		// the chase camera
+		GameObject cam = Obj("ChaseCamera", null, "MainCamera");
+		Add<Camera>(cam); Add<AudioSource>(cam, "clip", Host.Clip("Wind", 10f)); Add<AudioReverbZone>(cam);
+		Add<NoiseAndGrain>(cam); Add<AlphaSortedGlobalFog>(cam);
+		Add<SunShafts>(cam, "sunTransform", Obj("Sun").transform);
+		ChaseCamera chase = Add<ChaseCamera>(cam, "electronController", Add<Electron>(cam), "vignetFX", Add<Vignetting>(cam), "ChaseTarget", plane.transform);
+		Parts(chase, "skyParticles", "KeyLight", "BounceLight", "DarkSpotBG");
+		Mesh(chase.transform.Find("DarkSpotBG").gameObject);
+
+		// the level: a pool of pillars, each with its gate, rumble speaker, dust and ghost box
+		GameObject pillar = Prefab("Pillar", "Obstacle");
+		pillar.layer = LayerMask.NameToLayer("Obstacle");
+		Mesh(pillar); Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16));
+		GameObject gate = Obj("Gate", pillar.transform, "Gate");
+		gate.layer = LayerMask.NameToLayer("Gate");
+		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true);
+		Parts(Add<Gate>(gate, "_color", Color.white), "_bullsEye", "_ring");
+		Pillar pillarScript = Add<Pillar>(pillar, "gateObject", gate);
+		Parts(pillarScript, "rumbleSpeaker");
+		Add<AudioSource>(pillarScript.rumbleSpeaker);
+		GameObject dust = Obj("Dust", pillar.transform); Add<ParticleSystem>(dust);
+		Host.Set(pillarScript, "_particleSystem", dust);
+		GameObject ghost = Obj("GhostBox", pillar.transform); Mesh(ghost);
+		Host.Set(pillarScript, "_ghostBox", Add<GhostBox>(ghost));
+		GameObject level = Obj("EndlessLevelManager");
+		Add<ObjectPool>(level, "poolObject", pillar, "Length", 32);
+		Add<EndlessLevelManager>(level);
+
+		GameObject warning = Prefab("ProximityWarning");
+		Mesh(warning); Add<AudioSource>(warning); Add<ProximityWarning>(warning, "clearWhite", new Color(1, 1, 1, 0));
+		GameObject proximity = Obj("ProximityManager");
+		Add<ObjectVisPool>(proximity, "poolObject", warning, "Length", 8);
+		Add<ProximityManager>(proximity);
+
+		Parts(Add<ScoreHUD>("ScoreHUD"), "bsideTimerScore", "stuntScore", "ringScore", "ringHighScore", "phrase", "divider");
+		Parts(Add<ScoreCard>("ScoreCard"), "card", "countText", "symbolText", "nameText", "valueText");
+
+		MusicalScore[] scores = new MusicalScore[2];
+		for (int i = 0; i < scores.Length; i++)
+		{
+			MusicalScore.ClipGroup[] groups = new MusicalScore.ClipGroup[3];
+			for (int g = 0; g < groups.Length; g++)
+				groups[g] = new MusicalScore.ClipGroup { variations = new[] { new MusicalScore.Variation { clip = Host.Clip("score" + i + "group" + g, g == 1 ? 4f : 32f), loop = g != 1, scale = new[] { OptionMusic.Note._5C, OptionMusic.Note._5E, OptionMusic.Note._5G } } } };
+			scores[i] = Add<MusicalScore>("Score" + i, null, "timeInfo", new MusicalScore.TimeInfo { drops = new MusicalScore.TimeInfo.Drop[0] }, "clipGroups", groups);
+		}
+		MusicChannel[] channels = new MusicChannel[3];
+		for (int i = 0; i < channels.Length; i++) { channels[i] = Add<MusicChannel>("MusicChannel" + i); Add<AudioSource>(channels[i].gameObject); }
+		Add<SuperConductor>("SuperConductor", null, "scores", scores, "channels", channels);
+
+		GameObject note = Prefab("RingNote");
+		Add<AudioSource>(note); Add<RingNote>(note);
+		GameObject notes = Obj("RingNoteManager");
+		Add<ObjectPool>(notes, "poolObject", note, "Length", 8);
+		Add<RingNoteManager>(notes);
+
+		ColourProfile[] profiles = new ColourProfile[8];
+		for (int i = 0; i < profiles.Length; i++)
+		{
+			ColourProfile.Profile look = new ColourProfile.Profile { skyColor = Color.Lerp(Color.blue, Color.magenta, i / 7f), horizonColor = Color.white, groundColor = Color.black, skyFogColor = Color.white, horizonFogColor = Color.white, groundFogColor = Color.white };
+			profiles[i] = Add<ColourProfile>("ColourProfile" + i, null, "profile", new[] { look, look });
+		}
+		Add<ColourManager>("ColourManager", null, "colourProfiles", profiles);
+	}
+}
