@@ -90,4 +90,129 @@ public class ComponentTests : EngineTest
 		Assert.Equal(7, GhostPrefs.GetInt("rings", 0));
 		Assert.Equal(3, GhostPrefs.GetInt("stunts", 0));
 	}
+
+	[Fact]
+	public void TurntableTurnsConstrainedCopiesAndLightKeepsItsOffsetAimedAtTheTarget()
+	{
+		TutorialTests.MainCamera().transform.position = new Vector3(0, 0, 0);
+		CameraTurntable turntable = Make<CameraTurntable>();
+		Transform target = new GameObject("target").transform;
+		target.position = new Vector3(1, 2, 20);
+		target.rotation = Quaternion.Euler(0, 30, 0);
+		ConstrainedTransform copy = Make<ConstrainedTransform>();
+		copy.constrainedTarget = target;
+		lightMover light = Make<lightMover>();
+		light.target = target;
+		light.distance = 10; light.altitude = 5; light.right = 2;
+		Host.Seconds(1);
+		Assert.Equal(45f, turntable.transform.eulerAngles.y, 1);
+		Assert.Equal(target.position, copy.transform.position);
+		Assert.Equal(30f, copy.transform.eulerAngles.y, 3);
+		Assert.Equal(new Vector3(2, 5, 10), light.transform.position);
+		Assert.Equal(0f, ((target.position - light.transform.position).normalized - light.transform.forward).magnitude, 3);
+	}
+
+	[Fact]
+	public void ParticleGridSnapsAroundThePointAheadOfThePlayer()
+	{
+		ParticleSystem particles = Make<ParticleSystem>();
+		particles.Emit(30);
+		particle3DGrid grid = Make<particle3DGrid>();
+		grid.particles = particles;
+		grid.player = new GameObject("player").transform;
+		grid.player.position = new Vector3(12, 1, 0);
+		Host.Frame();
+		ParticleSystem.Particle[] p = new ParticleSystem.Particle[30];
+		Assert.Equal(30, particles.GetParticles(p));
+		Assert.Equal(new Vector3(4, -8, -4), p[0].position);
+		Assert.Equal(new Vector3(8, -8, 0), p[26].position);
+	}
+
+	[Fact]
+	public void MultiSpriteShowsSpriteByIndexAndNegativeHides()
+	{
+		SpriteRenderer sr = Make<SpriteRenderer>();
+		MultiSprite multi = sr.gameObject.AddComponent<MultiSprite>();
+		Sprite[] sprites = { Host.Sprite(), Host.Sprite() };
+		Host.Set(multi, "sprites", sprites);
+		Host.Frame();
+		Assert.False(sr.enabled);
+		multi.SetSprite(3);
+		Assert.True(sr.enabled);
+		Assert.Same(sprites[1], sr.sprite);
+		multi.SetSprite(-1);
+		Assert.False(sr.enabled);
+		Assert.Null(sr.sprite);
+	}
+
+	[Fact]
+	public void RepliTileSpawnerLaysTheBarsOfARandomTileAroundItsOpening()
+	{
+		GameObject tile = new GameObject("tile");
+		tile.transform.position = new Vector3(0, 0, -100);
+		tile.AddComponent<RepliTile>();
+		RepliTile_PassageCap cap = tile.AddComponent<RepliTile_PassageCap>();
+		cap.top = Make<MeshRenderer>("top").transform; cap.bottom = Make<MeshRenderer>("bottom").transform;
+		cap.left = Make<MeshRenderer>("left").transform; cap.right = Make<MeshRenderer>("right").transform;
+		foreach (Transform t in new[] { cap.top, cap.bottom, cap.left, cap.right }) t.parent = tile.transform;
+		RepliTile_Spawner spawner = Make<RepliTile_Spawner>();
+		spawner.transform.position = new Vector3(5, 0, 0);
+		spawner.Tiles = new System.Collections.Generic.List<GameObject> { tile };
+		Host.Frames(2);
+		RepliTile_PassageCap made = System.Array.Find(Object.FindObjectsOfType<RepliTile_PassageCap>(), c => c.transform.position.x == 5);
+		Assert.True(made.GetComponent<RepliTile>().inner);
+		Assert.Equal(new Vector3(-1, 1, 0), made.top.localPosition);
+		Assert.Equal(new Vector3(1, -1, 0), made.bottom.localPosition);
+		Assert.Equal(new Vector3(2 + made.outerRight, made.outerTop, 1), made.top.localScale);
+		Assert.Equal(new Vector3(2 + made.outerTop, made.outerLeft, 1), made.left.localScale);
+		Assert.InRange(made.outerLeft, 0, 4);
+	}
+
+	[Fact]
+	public void PillarScaleAndPivotDriveShaderColliderAndTopAndTypePicksTheMaterial()
+	{
+		MeshRenderer r = Make<MeshRenderer>("Pillar");
+		PillarController pillar = r.gameObject.AddComponent<PillarController>();
+		BoxCollider box = r.gameObject.AddComponent<BoxCollider>();
+		Transform top = new GameObject("top").transform;
+		Material[] mats = { Host.Material(), Host.Material(), Host.Material(), Host.Material() };
+		r.sharedMaterial = mats[0];
+		Host.Set(pillar, "_pillarTop", top);
+		Host.Set(pillar, "_boxCollider", box);
+		Host.Set(pillar, "_materials", mats);
+		Host.Set(pillar, "_modelCenter", new Vector3(0, 0, 5));
+		Host.Set(pillar, "_modelSize", new Vector3(2, 2, 10));
+		pillar.material = PillarController.MaterialType.Glass;
+		Host.Frame();
+		Assert.Same(mats[1], r.sharedMaterial);
+		pillar.scale = new Vector3(1, 1, 2);
+		pillar.pivot = new Vector3(0, 0, 1);
+		Assert.Equal(new Vector4(1, 1, 2, 1), r.sharedMaterial.GetVector("_VertexScale"));
+		Assert.Equal(new Vector4(0, 0, 1, 1), r.sharedMaterial.GetVector("_PivotPoint"));
+		Assert.Equal(new Vector3(2, 2, 20), box.size);
+		Assert.Equal(new Vector3(0, 0, 7), box.center);
+		Assert.Equal(new Vector3(0, 0, 17), top.localPosition);
+	}
+
+	[Fact]
+	public void TrajectoryPlotStopsAtTheFirstWallAndFlagMasksBits()
+	{
+		Rigidbody body = Make<Rigidbody>();
+		body.velocity = new Vector3(0, 10, 10);
+		BoxCollider wall = Make<BoxCollider>();
+		wall.transform.position = new Vector3(0, 0, 5);
+		wall.size = new Vector3(10, 100, 1);
+		TrajectoryPlotter plot = Make<TrajectoryPlotter>();
+		plot.target = body.transform;
+		Host.Frame();
+		plot.SendMessage("OnRenderObject");
+		Assert.Equal(28, Field(plot, "_trajectoryLength"));
+		Assert.Equal(10f - 9.81f / 2, plot.PlotTrajectoryAtTime(Vector3.zero, body.velocity, 1f).y, 3);
+		Flag flag = new Flag(5);
+		Assert.Equal(7, flag.TurnOn(2));
+		Assert.Equal(6, flag.TurnOff(1));
+		Assert.Equal(2, flag.Toggle(4));
+		Assert.True(flag.Check(2));
+		Assert.False(flag.Check(3));
+	}
 }

@@ -3,7 +3,7 @@ using Xunit;
 
 public class TutorialTests : EngineTest
 {
-	static InputHandler Inputs()
+	internal static InputHandler Inputs()
 	{
 		GameObject go = new GameObject("Input");
 		go.AddComponent<KeyInputHandler>(); go.AddComponent<XboxInputHandler>();
@@ -11,7 +11,7 @@ public class TutorialTests : EngineTest
 		return go.AddComponent<InputHandler>();
 	}
 
-	static Player Plane()
+	internal static Player Plane()
 	{
 		GameObject go = new GameObject("Player");
 		go.AddComponent<Rigidbody>().useGravity = false;
@@ -73,7 +73,7 @@ public class TutorialTests : EngineTest
 		Assert.StartsWith("Manual control enabled.", hud.autopilotmessage.text);
 	}
 
-	static Camera MainCamera()
+	internal static Camera MainCamera()
 	{
 		Camera cam = Make<Camera>();
 		cam.gameObject.tag = "MainCamera";
@@ -144,20 +144,15 @@ public class TutorialTests : EngineTest
 		Assert.False(steps[4].activeSelf);
 	}
 
-	static T Off<T>(GameObject go) where T : Behaviour
+	internal static T Off<T>(GameObject go) where T : Behaviour
 	{
 		T c = go.AddComponent<T>();
 		c.enabled = false;
 		return c;
 	}
 
-	[Fact]
-	public void TypewriterTypesMessagesConfirmAndBackMoveAndTheCameraFollowsTheControl()
+	internal static OptionControl Options()
 	{
-		EventManager.paused = false;
-		InputHandler input = Inputs();
-		input.tutorialNavigation = true;
-		Plane();
 		Off<GUIMain>(new GameObject("GUIMain"));
 		GameObject oc = new GameObject("Controls");
 		oc.AddComponent<GUITexture>();
@@ -168,6 +163,17 @@ public class TutorialTests : EngineTest
 		MultiTexture frames = icon.AddComponent<MultiTexture>();
 		frames.frames = new[] { Host.Texture(1, 1) };
 		Host.Set(options, "_XBoxMappingIconTexture", frames);
+		return options;
+	}
+
+	[Fact]
+	public void TypewriterTypesMessagesConfirmAndBackMoveAndTheCameraFollowsTheControl()
+	{
+		EventManager.paused = false;
+		InputHandler input = Inputs();
+		input.tutorialNavigation = true;
+		Plane();
+		OptionControl options = Options();
 		var bind = new OptionControl.BindCameraCoordinates { playerControlParameter = InputHandler.PlayerControlParameter.rightAileron, goalOffset = new Vector3(2, 1, 0) };
 		Host.Set(options, "_bindCameraCoordinates", new[] { bind });
 		ChaseCamera chase = Off<ChaseCamera>(new GameObject("Chase"));
