@@ -215,4 +215,54 @@ public class ComponentTests : EngineTest
 		Assert.True(flag.Check(2));
 		Assert.False(flag.Check(3));
 	}
+
+	[Fact]
+	public void ShadeTestShowsASampleStuntThenItsRating()
+	{
+		Make<Player>().enabled = false;
+		Host.Set(TutorialTests.Off<GUIMain>(new GameObject("GUIMain")), "progressRingTextures", new[] { Host.Texture(1, 1) });
+		GUIShade_Test shade = Make<GUIShade_Test>();
+		foreach (string n in new[] { "bgTexture", "indicatorRing" }) Host.Set(shade, n, Make<GUITexture>());
+		foreach (string n in new[] { "label", "indicatorText" }) Host.Set(shade, n, Make<GUIText>());
+		shade.BackgroundColor = new Gradient();
+		var seen = new System.Collections.Generic.List<string>();
+		for (int i = 0; i < 600; i++)
+		{
+			Host.Frame();
+			if (shade.message != null && !seen.Contains(shade.message)) seen.Add(shade.message);
+		}
+		string[] banners = { "BARREL ROLL", "BACKFLIP", "FRONTFLIP", "NEAR MISS" }, ratings = { "GOOD! +100", "GREAT! +200", "EXCELLENT! +300", "SUPER! +400" };
+		Assert.Equal(ratings[System.Array.IndexOf(banners, seen[0])], seen[1]);
+		Assert.Contains(seen[2], banners);
+	}
+
+	[Fact]
+	public void EffigyCameraFollowsThePreviewTargetAndTheCursorFollowsTheMouseAndFades()
+	{
+		TutorialTests.Options();
+		Camera cam = Make<Camera>();
+		cam.targetTexture = new RenderTexture(64, 64, 16);
+		Transform stand = new GameObject("stand").transform;
+		stand.position = new Vector3(0, 5, -10);
+		Effigy_Camera effigy = cam.gameObject.AddComponent<Effigy_Camera>();
+		Host.Set(effigy, "_followTargets", new[] { new Effigy_Camera.FollowTarget(), new Effigy_Camera.FollowTarget { transform = stand, fov = 40 } });
+		Effigy_Camera._followTarget = Effigy_Camera.FollowTargetIndex.Turntable_Camera;
+		GUICursor cursor = Make<GUICursor>();
+		RectTransform rect = cursor.gameObject.AddComponent<RectTransform>();
+		UnityEngine.UI.Image image = cursor.gameObject.AddComponent<UnityEngine.UI.Image>();
+		Host.Set(cursor, "rectTransform", rect);
+		Host.Set(cursor, "cursorImage", image);
+		cursor.visible = true;
+		Host.Mouse(new Vector2(300, 200));
+		Host.Seconds(0.5f);
+		Assert.True(image.enabled);
+		Assert.Equal(1f, image.color.a);
+		Assert.Equal(new Vector3(300, 200, 0), rect.position);
+		cursor.visible = false;
+		Host.Seconds(2);
+		Assert.False(image.enabled);
+		Assert.True(cam.enabled);
+		Assert.Equal(stand.position, cam.transform.position);
+		Assert.Equal(40f, cam.fieldOfView, 2);
+	}
 }
