@@ -265,4 +265,57 @@ public class ComponentTests : EngineTest
 		Assert.Equal(stand.position, cam.transform.position);
 		Assert.Equal(40f, cam.fieldOfView, 2);
 	}
+
+	[Fact]
+	public void VanishingPointTurnsTheCameraAwayFromTheOpenTiles()
+	{
+		Camera cam = TutorialTests.MainCamera();
+		GUIMain main = TutorialTests.Off<GUIMain>(new GameObject("GUIMain"));
+		GameObject go = new GameObject("tile");
+		go.AddComponent<GUITexture>().pixelInset = new Rect(0, 0, 100, 100);
+		go.transform.position = new Vector3(0.5f, 0.5f, 0);
+		go.transform.localScale = Vector3.zero;
+		GUITile tile = TutorialTests.Off<GUITile>(go);
+		tile.textures = new[] { Host.Texture(1, 1) };
+		main.GUIActive = true;
+		main.currentOpenedParent = tile;
+		Make<EventManager>();
+		Make<GUI_VanishingPoint>();
+		Host.Frame();
+		tile.visible = true;
+		Host.Seconds(3);
+		Assert.Equal(new Vector2(640, 360), GUI_VanishingPoint.gui_vanishingpoint.GUICorner);
+		Assert.True(cam.transform.forward.x > 0.15f && cam.transform.forward.y < -0.08f);
+	}
+
+	[Fact]
+	public void ReticleMovesBetweenGUIInfoNeighboursOnTheMenu()
+	{
+		EventManager.paused = false;
+		VirtualUIReticleHUD reticle = null;
+		GUITexture first = null, east = null;
+		Host.AddScene("Menu", () =>
+		{
+			TutorialTests.Inputs();
+			first = Make<GUITexture>();
+			east = Make<GUITexture>();
+			east.transform.position = new Vector3(0.7f, 0.2f, 0);
+			first.gameObject.AddComponent<GUIInfo>().eastGUI = east;
+			reticle = Make<GUITexture>().gameObject.AddComponent<VirtualUIReticleHUD>();
+			reticle.highlightedGUI = first;
+			reticle.reticleEnabled = true;
+		});
+		Host.LoadLevel("Menu");
+		Host.Frames(2);
+		GUITexture[] expect = { first, east };
+		for (int i = 0; i < 2; i++)
+		{
+			Host.Key(KeyCode.RightArrow, true);
+			Host.Frames(3);
+			Host.Key(KeyCode.RightArrow, false);
+			Host.Frames(3);
+			Assert.True(reticle.reticleActive && reticle.highlightedGUI == expect[i]);
+		}
+		Assert.Equal(0.7f, reticle.transform.position.x);
+	}
 }
