@@ -286,6 +286,7 @@ public class ComponentTests : EngineTest
 		Host.Seconds(3);
 		Assert.Equal(new Vector2(640, 360), GUI_VanishingPoint.gui_vanishingpoint.GUICorner);
 		Assert.True(cam.transform.forward.x > 0.15f && cam.transform.forward.y < -0.08f);
+		GUI_VanishingPoint.gui_vanishingpoint.gameObject.SetActive(false);
 	}
 
 	[Fact]
@@ -317,5 +318,6 @@ public class ComponentTests : EngineTest
 			Assert.True(reticle.reticleActive && reticle.highlightedGUI == expect[i]);
 		}
 		Assert.Equal(0.7f, reticle.transform.position.x);
+		reticle.gameObject.SetActive(false);
 	}
 }
