@@ -15,8 +15,6 @@ public class ComponentTests : EngineTest
 	[Fact]
 	public void MapTriggersFreezeATargetAndEaseTheGameTimeThereAndBack()
 	{
-		EventManager.paused = false;
-		EventManager.playerTimeScale = EventManager.scriptedEventTimeScale = 1f;
 		Make<EventManager>();
 		Rigidbody body = Make<Rigidbody>();
 		body.useGravity = false;
@@ -47,7 +45,6 @@ public class ComponentTests : EngineTest
 		scaler.SetTimeScale();
 		Host.Seconds(0.5f);
 		Assert.Equal(0.25f, EventManager.scriptedEventTimeScale);
-		EventManager.scriptedEventTimeScale = 1f;
 	}
 
 	static object Field(object o, string name)
@@ -286,13 +283,11 @@ public class ComponentTests : EngineTest
 		Host.Seconds(3);
 		Assert.Equal(new Vector2(640, 360), GUI_VanishingPoint.gui_vanishingpoint.GUICorner);
 		Assert.True(cam.transform.forward.x > 0.15f && cam.transform.forward.y < -0.08f);
-		GUI_VanishingPoint.gui_vanishingpoint.gameObject.SetActive(false);
 	}
 
 	[Fact]
 	public void ReticleMovesBetweenGUIInfoNeighboursOnTheMenu()
 	{
-		EventManager.paused = false;
 		VirtualUIReticleHUD reticle = null;
 		GUITexture first = null, east = null;
 		Host.AddScene("Menu", () =>
@@ -318,6 +313,5 @@ public class ComponentTests : EngineTest
 			Assert.True(reticle.reticleActive && reticle.highlightedGUI == expect[i]);
 		}
 		Assert.Equal(0.7f, reticle.transform.position.x);
-		reticle.gameObject.SetActive(false);
 	}
 }

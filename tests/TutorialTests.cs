@@ -38,7 +38,6 @@ public class TutorialTests : EngineTest
 	[Fact]
 	public void AutopilotFliesTheFlyLessonAndBacksOffForTheHuman()
 	{
-		EventManager.paused = false;
 		Inputs();
 		Player p = Plane();
 		p.gameObject.AddComponent<PlaneController>();
@@ -169,7 +168,6 @@ public class TutorialTests : EngineTest
 	[Fact]
 	public void TypewriterTypesMessagesConfirmAndBackMoveAndTheCameraFollowsTheControl()
 	{
-		EventManager.paused = false;
 		InputHandler input = Inputs();
 		input.tutorialNavigation = true;
 		Plane();
