@@ -58,6 +58,16 @@ public class ControlsTests : EngineTest
 			Host.Set(oc, "_guitile_xbox", Tile<GUITile_XBox>(t, 240));
 			Host.Set(oc, "_guitile_hid", Tile<GUITile_HID>(t, 300));
 			Tile<GUITile_MappingTest>(t, 360);
+			System.Type ty = typeof(ControlLayoutDisplay).GetNestedType("TextMeshControlDisplay", System.Reflection.BindingFlags.NonPublic);
+			object d = System.Activator.CreateInstance(ty);
+			TextMesh tm = Add<TextMesh>();
+			tm.gameObject.AddComponent<MeshRenderer>();
+			ty.GetField("playerControlParameter").SetValue(d, P.leftAileron_);
+			ty.GetField("textmesh").SetValue(d, tm);
+			ty.GetField("spriteRenderer").SetValue(d, Add<SpriteRenderer>());
+			System.Array a = System.Array.CreateInstance(ty, 1);
+			a.SetValue(d, 0);
+			Add<ControlLayoutDisplay>("textmeshcontroldisplays", a);
 		});
 		Host.LoadLevel("Menu");
 		Host.Seconds(1.5f);
@@ -293,5 +303,44 @@ public class ControlsTests : EngineTest
 		Assert.False(oc._testMode);
 		Assert.Equal(30, test.hacks.overrideTextureIndex);
 		Assert.Empty(Host.errors);
+	}
+
+	static GUIText Text(GUITile t) { return (GUIText)typeof(MappingGauge).GetField("_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(t); }
+
+	[Fact]
+	public void RemapCalibratesAnHidAxisShowsItAndKeepsItAfterRestart()
+	{
+		PlayerPrefs.SetInt("HIDInputHandler.hidinputhandler.controllerEnabled", 1);
+		OptionControl oc = OpenMenu();
+		Hold(Find<GUITile_HID>(), 0.1f);
+		Assert.Equal(InputHandler.Controller.hid, InputHandler.inputhandler.controller);
+		MappingLabel label = Find<MappingLabel>();
+		Vector2 at = label.guiTexture.GetScreenRect().center;
+		Host.Mouse(at); Host.Frames(2);
+		Host.Button(0, true);
+		for (int i = 1; i <= 10; i++) { Host.Mouse(at - new Vector2(0, 5 * i)); Host.Frames(3); }
+		Host.Button(0, false);
+		Host.Seconds(0.5f);
+		Assert.Equal(P.leftAileron_, oc.currentBindingParameter);
+		MappingGauge gauge = Find<MappingGauge>();
+		Hold(gauge, 0.05f);
+		Assert.True(ControlRemapper.controlremapper.isRemapping);
+		Host.Frames(5);
+		Host.Axis("j1x3", 0.8f);
+		Host.Frames(5);
+		Assert.Equal("Move axis to neutral", Text(gauge).text);
+		Host.Axis("j1x3", 0f);
+		Host.Frames(5);
+		Assert.False(ControlRemapper.controlremapper.isRemapping);
+		Assert.Equal("joyAxis3 +", Text(gauge).text);
+		Assert.Equal("joyAxis3 +", Find<TextMesh>().text);
+		Assert.Empty(Host.errors);
+		Application.Quit();
+		Host.Reset();
+		Menu();
+		Host.Axis("j1x3", 0.8f);
+		Host.Frames(3);
+		Assert.Equal(1f, InputHandler.inputhandler.playercontrolstate.leftAileron_);
+		Assert.Equal(-1f, Player.player.leftAileronPitch);
 	}
 }

@@ -94,6 +94,7 @@ public class ControlRemapper : MonoBehaviour
         }
         isRemapping = OptionControl.controlCapture = _remapKeyPressed = _isMappingHIDAxis = false;
         _remapTimeout = 0f;
+        OptionControl.optioncontrol.RefreshControllerStatusIndicators();
         OptionControl.optioncontrol.StartCoroutine(OptionControl.optioncontrol.TwiddleControls());
     }
 }
