@@ -173,6 +173,7 @@ public class ControlsTests : EngineTest
 		Player p = Plane();
 		AITutorialPlayer ai = Make<AITutorialPlayer>();
 		ai.ai_manoeuvre = AITutorialPlayer.AI_Manoeuvre.turnRight;
+		ai.playerControlState.yaw_ = 1f;
 		Host.Key(KeyCode.A, true); Host.Key(KeyCode.Return, true);
 		Host.Frames(3);
 		Assert.Equal(0f, p.leftAirbrakeActuation);
