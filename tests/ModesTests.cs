@@ -276,4 +276,43 @@ public class ModesTests : EngineTest
 		}
 		Assert.Contains(nodes, n => n.wallsMin.x != n.wallsMax.x);
 	}
+
+	[Fact]
+	public void EscapePlacesASegmentAheadOnEachBarAndRunsAgainOnceTheOutroIsClear()
+	{
+		// A fresh start has no beat listeners left over from earlier worlds.
+		typeof(Tempo).GetField("onBeat", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		Player player = World(new Vector3(0, 0, 20));
+		GameObject segment = Prefab("Segment");
+		segment.tag = "Obstacle";
+		GameObject level = new GameObject("Escape");
+		ObjectPool pool = level.AddComponent<ObjectPool>();
+		Host.Set(pool, "poolObject", segment);
+		Host.Set(pool, "Length", 4);
+		Host.Set(level.AddComponent<EscapeLevelManager>(), "_player", player.transform);
+		GameObject music = new GameObject("Tempo", typeof(AudioSource));
+		music.audio.clip = Host.Clip("loop", 16f);
+		music.audio.Play();
+		Host.Set(music.AddComponent<Tempo>(), "_timing", new Tempo.Timing { bpm = 120, signature = 4 });
+		Host.Frame();
+		EventManager.eventmanager.SetGameStage(EventManager.GameStage.running, true);
+		Host.Seconds(5f);
+		GameObject[] placed = Active(pool);
+		Assert.Equal(2, placed.Length);
+		foreach (GameObject g in placed)
+		{
+			Assert.Equal(0f, g.transform.position.x, 3);
+			Assert.Equal(new Vector3(1, 1, 5), g.transform.localScale);
+			Assert.Equal(Vector3.forward, g.transform.forward);
+		}
+		Assert.Equal(90f, placed[1].transform.position.z - placed[0].transform.position.z, 0);
+		EventManager.eventmanager.SetGameStage(EventManager.GameStage.outro);
+		Host.Frames(5);
+		Assert.Equal(EventManager.GameStage.outro, EventManager.gamestage);
+		foreach (GameObject g in placed) g.SetActive(false);
+		Host.Frame();
+		Assert.Equal(EventManager.GameStage.running, EventManager.gamestage);
+		level.SetActive(false);
+		player.gameObject.SetActive(false);
+	}
 }
