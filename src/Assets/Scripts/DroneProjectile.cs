@@ -7,6 +7,7 @@ public class DroneProjectile : MonoBehaviour {
 	public float damagePerShot;
 	
 	public virtual void OnEnable(){
+		renderer.enabled = true;
 	}
 	
 	public virtual void Destroy(){
