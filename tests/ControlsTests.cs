@@ -58,6 +58,16 @@ public class ControlsTests : EngineTest
 			Host.Set(oc, "_guitile_xbox", Tile<GUITile_XBox>(t, 240));
 			Host.Set(oc, "_guitile_hid", Tile<GUITile_HID>(t, 300));
 			Tile<GUITile_MappingTest>(t, 360);
+			System.Type ty = typeof(ControlLayoutDisplay).GetNestedType("TextMeshControlDisplay", System.Reflection.BindingFlags.NonPublic);
+			object d = System.Activator.CreateInstance(ty);
+			TextMesh tm = Add<TextMesh>();
+			tm.gameObject.AddComponent<MeshRenderer>();
+			ty.GetField("playerControlParameter").SetValue(d, P.leftAileron_);
+			ty.GetField("textmesh").SetValue(d, tm);
+			ty.GetField("spriteRenderer").SetValue(d, Add<SpriteRenderer>());
+			System.Array a = System.Array.CreateInstance(ty, 1);
+			a.SetValue(d, 0);
+			Add<ControlLayoutDisplay>("textmeshcontroldisplays", a);
 		});
 		Host.LoadLevel("Menu");
 		Host.Seconds(1.5f);
@@ -85,17 +95,20 @@ public class ControlsTests : EngineTest
 		return ih;
 	}
 
-	static Player Plane()
+	static Player Plane(bool flies = false)
 	{
 		Player p = Make<Player>();
-		Host.Set(p, "NoPhysics", true);
-		foreach (string n in new[] { "Wing_Left", "Wing_Right", "Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right" })
+		if (flies) { p.gameObject.AddComponent<Rigidbody>(); p.gameObject.AddComponent<AudioSource>(); }
+		else Host.Set(p, "NoPhysics", true);
+		string parts = "Wing_Left Wing_Right Aileron_Left Aileron_Right Airbrake_Left Airbrake_Right";
+		foreach (string n in (flies ? parts + " Wing_Left_DragPoint Wing_Right_DragPoint Wing_Left_LiftPoint Wing_Right_LiftPoint SubShell ThrusterJet BoosterCone TrajectoryRing PlayerRing PaperSpark Contrail_Left Contrail_Right" : parts).Split(' '))
 		{
 			MeshRenderer r = Make<MeshRenderer>(n);
 			r.sharedMaterial = Host.Material();
-			Transform t = r.transform;
-			t.parent = p.transform;
-			Host.Set(p, n, t);
+			r.gameObject.AddComponent<AudioSource>();
+			r.transform.parent = p.transform;
+			System.Type ft = typeof(Player).GetField(n, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).FieldType;
+			Host.Set(p, n, ft == typeof(Transform) ? r.transform : r.gameObject.AddComponent(ft));
 		}
 		p.gameObject.AddComponent<PlaneController>();
 		return p;
@@ -163,6 +176,7 @@ public class ControlsTests : EngineTest
 		Player p = Plane();
 		AITutorialPlayer ai = Make<AITutorialPlayer>();
 		ai.ai_manoeuvre = AITutorialPlayer.AI_Manoeuvre.turnRight;
+		ai.playerControlState.yaw_ = 1f;
 		Host.Key(KeyCode.A, true); Host.Key(KeyCode.Return, true);
 		Host.Frames(3);
 		Assert.Equal(0f, p.leftAirbrakeActuation);
@@ -293,5 +307,66 @@ public class ControlsTests : EngineTest
 		Assert.False(oc._testMode);
 		Assert.Equal(30, test.hacks.overrideTextureIndex);
 		Assert.Empty(Host.errors);
+	}
+
+	static GUIText Text(GUITile t) { return (GUIText)typeof(MappingGauge).GetField("_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(t); }
+
+	[Fact]
+	public void RemapCalibratesAnHidAxisShowsItAndKeepsItAfterRestart()
+	{
+		PlayerPrefs.SetInt("HIDInputHandler.hidinputhandler.controllerEnabled", 1);
+		OptionControl oc = OpenMenu();
+		Hold(Find<GUITile_HID>(), 0.1f);
+		Assert.Equal(InputHandler.Controller.hid, InputHandler.inputhandler.controller);
+		MappingLabel label = Find<MappingLabel>();
+		Vector2 at = label.guiTexture.GetScreenRect().center;
+		Host.Mouse(at); Host.Frames(2);
+		Host.Button(0, true);
+		for (int i = 1; i <= 10; i++) { Host.Mouse(at - new Vector2(0, 5 * i)); Host.Frames(3); }
+		Host.Button(0, false);
+		Host.Seconds(0.5f);
+		Assert.Equal(P.leftAileron_, oc.currentBindingParameter);
+		MappingGauge gauge = Find<MappingGauge>();
+		Hold(gauge, 0.05f);
+		Assert.True(ControlRemapper.controlremapper.isRemapping);
+		Host.Frames(5);
+		Host.Axis("j1x3", 0.8f);
+		Host.Frames(5);
+		Assert.Equal("Move axis to neutral", Text(gauge).text);
+		Host.Axis("j1x3", 0f);
+		Host.Frames(5);
+		Assert.False(ControlRemapper.controlremapper.isRemapping);
+		Assert.Equal("joyAxis3 +", Text(gauge).text);
+		Assert.Equal("joyAxis3 +", Find<TextMesh>().text);
+		Assert.Empty(Host.errors);
+		Application.Quit();
+		Host.Reset();
+		Menu();
+		Host.Axis("j1x3", 0.8f);
+		Host.Frames(3);
+		Assert.Equal(1f, InputHandler.inputhandler.playercontrolstate.leftAileron_);
+		Assert.Equal(-1f, Player.player.leftAileronPitch);
+	}
+
+	[Fact]
+	public void HeldAileronKeyChangesTheFlight()
+	{
+		float[] pitch = new float[2];
+		for (int run = 0; run < 2; run++)
+		{
+			Host.Reset();
+			Rig();
+			Player p = Plane(true);
+			p.transform.position = new Vector3(0, 100, 0);
+			p.aerodynamics = new Player.Aerodynamics { Wing_Lift_Strength = 1f, Aileron_Deflection_Strength = 1f, Aileron_Left_DragPoint = new Vector3(-0.5f, 0, -0.5f), Aileron_Right_DragPoint = new Vector3(0.5f, 0, -0.5f), Overall_Angular_Drag_Strength = 1f };
+			Host.Seconds(0.5f);
+			Host.Key(KeyCode.S, run == 1);
+			Host.Seconds(1);
+			pitch[run] = p.transform.forward.y;
+			Assert.Equal(run, p.leftAileronPitch);
+			Assert.Empty(Host.errors);
+		}
+		Assert.Equal(0f, pitch[0], 3);
+		Assert.InRange(pitch[1], 0.05f, 1f);
 	}
 }
