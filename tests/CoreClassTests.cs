@@ -42,7 +42,7 @@ public class CoreClassTests : EngineTest
 	}
 
 	[Fact]
-	public void GhostPrefsValueSurvivesSaveAndARestartAndIsNotPlainText()
+	public void GhostPrefsValueSurvivesSaveAndARestartNotInPlainTextNorUnderThePlainKey()
 	{
 		PlayerPrefs.SetInt("ringHiScore", 7);
 		GhostPrefs.SetInt("ringHiScore", 4242);
