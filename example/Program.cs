@@ -94,6 +94,7 @@ wait 1";
 		foreach (GUITile tile in UnityEngine.Object.FindObjectsOfType<GUITile>()) if (tile.visible && tile.visibility == 1f) tiles.Add(tile.name);
 		now["tiles"] = string.Join(" ", tiles);
 		now["paused"] = EventManager.paused.ToString();
+		if (PlayButton.playbutton) now["play mode"] = PlayButton.playbutton.transition.ToString();
 		if (Player.player)
 		{
 			now["score"] = Player.player.ringScore + " rings, " + Player.player.stuntScore + " points";
