@@ -352,6 +352,7 @@ public static class Scenes
 		Parts(player, "Wing_Left", "Wing_Right", "Wing_Left_DragPoint", "Wing_Right_DragPoint", "Wing_Left_LiftPoint", "Wing_Right_LiftPoint",
 			"Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right", "SubShell", "FuelGauge", "ShockCone", "ThrusterJet", "BoosterCone",
 			"PaperStrike", "PaperSpark", "GravelBlaster", "ScrapeTrail", "Contrail_Left", "Contrail_Right", "TrajectoryRing", "PlayerRing", "RollPointer");
+		Add<CBSwapper>(player.SubShell.gameObject, "bSideShader", Shader.Find("bSide"));
 		foreach (string jet in new[] { "ThrusterJet", "BoosterCone" }) Add<AudioSource>(plane.transform.Find(jet).gameObject);
 		Add<ParticleSystem>(plane.transform.Find("GravelBlaster").gameObject);
 		Add<PlaneController>(plane);
