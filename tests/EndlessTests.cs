@@ -225,4 +225,54 @@ public class EndlessTests : EngineTest
 		Assert.Equal(0, p.ringScore);
 		Assert.Equal(1f, ChaseCamera.chasecamera.lightMult);
 	}
+
+	[Fact]
+	public void BSideStuntsFillGudSkrubPastTenTheShadersSwapAndTheSurvivalTimeCountsAndIsSaved()
+	{
+		Player p = Endless(4);
+		p.engine.fuel = 0;
+		Host.Frames(3);
+		CBSwapper swapper = p.SubShell.GetComponent<CBSwapper>();
+		Shader aSide = p.SubShell.renderer.material.shader;
+		p.ringScore = 600;
+		StuntTracker.stuntsPulled = 70;
+		FlyThrough(p, 0);
+		Assert.InRange(p.gudSkrub, 9.9f, 10f);
+		Assert.True(SuperConductor._superConductor._bSide);
+		while (!SuperConductor._bSideActive && Time.time < 40) Host.Frame();
+		Host.Frame();
+		Assert.Same(swapper.bSideShader, p.SubShell.renderer.material.shader);
+		Host.Seconds(2);
+		Assert.InRange(p.bSideSurvivalTime, 1.5f, 2.1f);
+		Assert.StartsWith("<size=48>00:</size><size=32>0", ScoreHUD.scoreHUD.bsideTimerScore.text);
+		Assert.True(PlayerPrefs.GetInt("bSideSurvivalTimeHiscore") > 1500);
+		EventManager.eventmanager.SetGameStage(EventManager.GameStage.outro);
+		Host.Seconds(2);
+		Assert.Equal(0f, p.bSideSurvivalTime);
+		Assert.True(GhostPrefs.GetInt("bSideSurvivalTimeHiscore", 0) > 1500);
+		Assert.NotSame(aSide, swapper.bSideShader);
+	}
+
+	[Fact]
+	public void ChaseCameraFollowsBehindWidensTheFovUpToTheOptionsMaximumAndCrossfadesProfiles()
+	{
+		int maxFOV = OptionFOV.maxFOV;
+		Player p = Endless(1);
+		Camera cam = Camera.main;
+		Assert.True(Vector3.Dot(cam.transform.position - p.transform.position, p.transform.forward) < 0);
+		OptionFOV.maxFOV = 70;
+		for (int i = 0; i < 120; i++) { p.rigidbody.velocity = p.transform.forward * 40; Host.Frame(); }
+		Assert.InRange(cam.fieldOfView, 68f, 70f);
+		OptionFOV.maxFOV = maxFOV;
+		p.ringScore = 185;
+		Host.Frame();
+		ColourManager cm = ColourManager.colourManager;
+		Assert.Equal(2, cm.ProfileA);
+		Assert.Equal(3, cm.ProfileB);
+		Assert.Equal(Color.Lerp(cm.colourProfiles[2].profile[0].skyColor, cm.colourProfiles[3].profile[0].skyColor, 0.5f), cm.targetColour.skyColor);
+		OptionFirstPerson.isFirstPerson = true;
+		Host.Frame();
+		OptionFirstPerson.isFirstPerson = false;
+		Assert.Equal(p.transform.position, cam.transform.position);
+	}
 }
