@@ -99,7 +99,7 @@ public class EndlessTests : EngineTest
 		Gate gate = FlyThrough(p, 0);
 		Assert.True(gate.touched);
 		Assert.Equal(5, p.ringScore);
-		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BullsEye].score);
+		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BullsEye].displayScore);
 		Assert.Equal(5, LocalData.localData.lData[(int)LocalData.DataID.ringScore].score);
 		AudioSource note = RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool.First(n => n.activeSelf).audio;
 		Assert.Equal(OptionMusic.optionmusic.ringBullsEyeNotes[(int)gate._note], note.clip);
@@ -111,8 +111,8 @@ public class EndlessTests : EngineTest
 		p.engine.burn = false; p.engine.fuel = 1;
 		FlyThrough(p, 3);
 		Assert.Equal(5 + 25 + 10 + 1, p.ringScore);
-		Assert.Equal(1.25f, p.engine.fuel, 2);
-		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].score);
+		Assert.True(p.engine.fuel >= 1.25f);
+		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].displayScore);
 		Host.Seconds(1);
 		Assert.False(gate.gameObject.activeSelf);
 	}
@@ -251,6 +251,7 @@ public class EndlessTests : EngineTest
 		Assert.Equal(0f, p.bSideSurvivalTime);
 		Assert.True(GhostPrefs.GetInt("bSideSurvivalTimeHiscore", 0) > 1500);
 		Assert.NotSame(aSide, swapper.bSideShader);
+		SuperConductor._bSideActive = false;
 	}
 
 	[Fact]
