@@ -369,4 +369,23 @@ public class ControlsTests : EngineTest
 		Assert.Equal(0f, pitch[0], 3);
 		Assert.InRange(pitch[1], 0.05f, 1f);
 	}
+
+	[Fact]
+	public void TwoThumbDragsSetAirbrakesAndAileronsOnceTouchIsLoaded()
+	{
+		Menu();
+		Host.Touches(new Touch { fingerId = 3, position = new Vector2(300, 360), phase = TouchPhase.Began }, new Touch { fingerId = 4, position = new Vector2(900, 360), phase = TouchPhase.Began });
+		Host.Frame();
+		Host.Touches(new Touch { fingerId = 3, position = new Vector2(276, 312), phase = TouchPhase.Moved }, new Touch { fingerId = 4, position = new Vector2(948, 384), phase = TouchPhase.Moved });
+		Host.Frames(3);
+		Player p = Player.player;
+		Assert.Equal(0.5f, p.leftAirbrakeActuation, 3);
+		Assert.Equal(1f, p.leftAileronPitch, 3);
+		Assert.Equal(1f, p.rightAirbrakeActuation, 3);
+		Assert.Equal(-0.5f, p.rightAileronPitch, 3);
+		Host.Touches(new Touch { fingerId = 3, position = new Vector2(276, 312), phase = TouchPhase.Ended });
+		Host.Frames(2);
+		Assert.Equal(0f, p.leftAileronPitch);
+		Assert.Equal(1f, p.rightAirbrakeActuation, 3);
+	}
 }
