@@ -246,6 +246,16 @@ public class ControlsTests : EngineTest
 		Assert.Empty(Host.errors);
 	}
 
+	static void Drag(GUITile t, float dy)
+	{
+		Vector2 at = t.guiTexture.GetScreenRect().center;
+		Host.Mouse(at); Host.Frames(2);
+		Host.Button(0, true);
+		for (int i = 1; i <= 10; i++) { Host.Mouse(at + new Vector2(0, dy * i / 10)); Host.Frames(3); }
+		Host.Button(0, false);
+		Host.Frames(2);
+	}
+
 	static OptionControl OpenMenu()
 	{
 		OptionControl oc = Menu();
@@ -318,12 +328,7 @@ public class ControlsTests : EngineTest
 		OptionControl oc = OpenMenu();
 		Hold(Find<GUITile_HID>(), 0.1f);
 		Assert.Equal(InputHandler.Controller.hid, InputHandler.inputhandler.controller);
-		MappingLabel label = Find<MappingLabel>();
-		Vector2 at = label.guiTexture.GetScreenRect().center;
-		Host.Mouse(at); Host.Frames(2);
-		Host.Button(0, true);
-		for (int i = 1; i <= 10; i++) { Host.Mouse(at - new Vector2(0, 5 * i)); Host.Frames(3); }
-		Host.Button(0, false);
+		Drag(Find<MappingLabel>(), -50);
 		Host.Seconds(0.5f);
 		Assert.Equal(P.leftAileron_, oc.currentBindingParameter);
 		MappingGauge gauge = Find<MappingGauge>();
@@ -387,5 +392,35 @@ public class ControlsTests : EngineTest
 		Host.Frames(2);
 		Assert.Equal(0f, p.leftAileronPitch);
 		Assert.Equal(1f, p.rightAirbrakeActuation, 3);
+	}
+
+	[Fact]
+	public void XboxTileClickTogglesThePadAndDragTogglesRumbleThatReachesThePad()
+	{
+		Host.Pad(0, PadState());
+		OptionControl oc = OpenMenu();
+		GUITile_XBox tile = Find<GUITile_XBox>();
+		XboxInputHandler x = XboxInputHandler.xboxinputhandler;
+		Add<ParticleSystem>().gameObject.AddComponent<ChaseCamera>().enabled = false;
+		Host.Set(Find<ChaseCamera>(), "skyParticles", Find<ParticleSystem>());
+		Host.Frame();
+		ChaseCamera.chasecamera.rumble = 0.5f;
+		Host.Frames(2);
+		Assert.Equal(0.5f, GamePad.LeftMotor(PlayerIndex.One));
+		Hold(tile, 0.1f);
+		Assert.Equal(InputHandler.Controller.xbox, InputHandler.inputhandler.controller);
+		Hold(tile, 0.1f);
+		Assert.False(x.controllerEnabled);
+		Assert.Equal(0, PlayerPrefs.GetInt("XboxInputHandler.xboxinputhandler.controllerEnabled"));
+		Hold(tile, 0.1f);
+		Assert.True(x.controllerEnabled);
+		Drag(tile, -40);
+		Assert.False(x.vibration);
+		Assert.Equal(0, PlayerPrefs.GetInt("XboxInputHandler.xboxinputhandler.vibration"));
+		Assert.Equal(0f, GamePad.LeftMotor(PlayerIndex.One));
+		Drag(tile, 40);
+		Assert.True(x.vibration);
+		Assert.Equal(0.5f, GamePad.LeftMotor(PlayerIndex.One));
+		Assert.Empty(Host.errors);
 	}
 }
