@@ -95,7 +95,7 @@ wait 1";
 		now["tiles"] = string.Join(" ", tiles);
 		now["paused"] = EventManager.paused.ToString();
 		if (PlayButton.playbutton) now["play mode"] = PlayButton.playbutton.transition.ToString();
-		if (Player.player)
+		if (Player.player && Player.player.rigidbody)
 		{
 			now["score"] = Player.player.ringScore + " rings, " + Player.player.stuntScore + " points";
 			now["flight"] = "speed " + Mathf.Round(Player.player.rigidbody.velocity.magnitude) + ", altitude " + Mathf.Round(Player.player.transform.position.y) + ", pillars " + GameObject.FindGameObjectsWithTag("Obstacle").Length;

@@ -224,6 +224,7 @@ public static class Scenes
 		return optics;
 	}
 
+	static GUITexture FramePic() { GUITexture f = Pic("GaugeFrame"); Add<MultiTexture>(f.gameObject, "frames", Texs(20)); return f; }
 	// OptionControl: the device tiles (keyboard, Xbox, HID) and the mapping HUD.
 	static GUITile OptionControls(Transform tiles, float x)
 	{
@@ -241,8 +242,12 @@ public static class Scenes
 		Column(control, keyboard, xbox, hid, test);
 		MappingLabel label = Tile<MappingLabel>("MappingLabel", control.transform, 0, 0, "_text", Text("MappingLabelText"), "leftGrip", Pic("LeftGrip"), "rightGrip", Pic("RightGrip"));
 		label.noAutoShow = true;
-		MappingGauge gauge = Tile<MappingGauge>("MappingGauge", control.transform, 0, 0, "_text", Text("MappingGaugeText"), "_frame", Pic("GaugeFrame"), "_indicator", Pic("GaugeIndicator"), "_timeoutTexture", Pic("GaugeTimeout"));
+		MappingGauge gauge = Tile<MappingGauge>("MappingGauge", control.transform, 0, 0, "_text", Text("MappingGaugeText"), "_frame", FramePic(), "_indicator", Pic("GaugeIndicator"), "_timeoutTexture", Pic("GaugeTimeout"));
 		gauge.noAutoShow = true;
+		label.hacks.layoutOffset = new Vector2(-240, 0); gauge.hacks.layoutOffset = new Vector2(-240, 60);
+		OptionControl.BindCameraCoordinates[] views = new OptionControl.BindCameraCoordinates[(int)InputHandler.PlayerControlParameter._END];
+		for (int i = 0; i < views.Length; i++) views[i] = new OptionControl.BindCameraCoordinates { playerControlParameter = (InputHandler.PlayerControlParameter)i, goalOffset = new Vector3(0, 1, -2), HighlightRenderers = new Renderer[0] };
+		Host.Set(control, "_bindCameraCoordinates", views);
 		ControlHUD hud = Add<ControlHUD>("ControlHUD", null, "_mappingLabelTile", label, "_mappingLabel", label, "_mappingGaugeTile", gauge, "_mappingGauge", gauge, "_mappingPreviewRenderTexture", Pic("MappingPreview"));
 		Host.Set(control, "_controlhud", hud);
 		Host.Set(control, "_guitile_keyboard", keyboard);
@@ -258,6 +263,9 @@ public static class Scenes
 		GUITile[] top;
 		Transform tiles = Cockpit(out top);
 		OptionControl control = (OptionControl)top[3];
+		Player effigy = Add<Player>(Obj("Effigy", null, "Player"), "NoPhysics", true);
+		Parts(effigy, "Wing_Left", "Wing_Right", "Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right");
+		Add<PlaneController>(effigy.gameObject);
 
 		PlayButton play = Tile<PlayButton>("PlayButton", tiles, 40, 20);
 		OptionPlay optionPlay = Tile<OptionPlay>("OptionPlay", tiles, 180, 20);
