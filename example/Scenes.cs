@@ -404,7 +404,7 @@ public static class Scenes
 		Add<ObjectVisPool>(proximity, "poolObject", warning, "Length", 8);
 		Add<ProximityManager>(proximity);
 
-		Parts(Add<ScoreHUD>("ScoreHUD"), "bsideTimerScore", "stuntScore", "ringScore", "ringHighScore", "phrase", "divider");
+		Parts(Add<ScoreHUD>("ScoreHUD", null, "fadeColor", new Color(1, 1, 1, 0.5f), "brightColor", Color.white), "bsideTimerScore", "stuntScore", "ringScore", "ringHighScore", "phrase", "divider");
 		Parts(Add<ScoreCard>("ScoreCard"), "card", "countText", "symbolText", "nameText", "valueText");
 
 		MusicalScore[] scores = new MusicalScore[2];
