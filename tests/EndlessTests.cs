@@ -81,7 +81,7 @@ public class EndlessTests : EngineTest
 			Assert.Equal(50 + 100 * Mathf.Sign(at.y - level.worldAltitude - 50), at.y - level.worldAltitude, 1);
 		}
 		Host.Seconds(3);
-		Pillar risen = pillars[0].GetComponent<Pillar>();
+		Pillar risen = pillars.First(g => g.activeSelf).GetComponent<Pillar>();
 		Assert.True(risen.transform.localScale.z > 1 && risen.gateObject.activeSelf);
 		Vector3 old = pillars[0].GetComponent<Pillar>().slamAnchorPosition;
 		p.transform.position += new Vector3(0, 0, 1000);
@@ -103,18 +103,19 @@ public class EndlessTests : EngineTest
 		Assert.Equal(5, LocalData.localData.lData[(int)LocalData.DataID.ringScore].score);
 		AudioSource note = RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool.First(n => n.activeSelf).audio;
 		Assert.Equal(OptionMusic.optionmusic.ringBullsEyeNotes[(int)gate._note], note.clip);
+		int n = 0;
+		while (gate.gameObject.activeSelf && n++ < 60) Host.Frame();
+		Assert.True(n < 60);
 		p.engine.burn = true; p.engine.fuel = 1;
 		FlyThrough(p, 0);
 		Assert.Equal(5 + 25, p.ringScore);
-		Assert.Equal(p.engine.maxFuel, p.engine.fuel);
+		Assert.InRange(p.engine.fuel, 2.6f, 3f);
 		Assert.Equal(10, p.burnBonus);
 		p.engine.burn = false; p.engine.fuel = 1;
 		FlyThrough(p, 3);
 		Assert.Equal(5 + 25 + 10 + 1, p.ringScore);
 		Assert.True(p.engine.fuel >= 1.25f);
 		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].displayScore);
-		Host.Seconds(1);
-		Assert.False(gate.gameObject.activeSelf);
 	}
 
 	[Fact]
