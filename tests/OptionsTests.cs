@@ -127,15 +127,15 @@ public class OptionsTests : EngineTest
 	}
 
 	[Fact]
-	public void ShadowsSetQualityLevelAndKeepAntiAliasing()
+	public void ShadowsSetQualityLevelAndKeepAntiAliasingAndVSync()
 	{
 		first = () => Tile<OptionAntiAliasing>(parent);
 		OptionShadows t = Open<OptionShadows>();
 		Assert.Equal(3, QualitySettings.GetQualityLevel());
 		Press(t, -25f);
-		Assert.Equal(new[] { 2, 8 }, new[] { QualitySettings.GetQualityLevel(), QualitySettings.antiAliasing });
+		Assert.Equal(new[] { 2, 8, 0 }, new[] { QualitySettings.GetQualityLevel(), QualitySettings.antiAliasing, QualitySettings.vSyncCount });
 		Open<OptionShadows>(null, true);
-		Assert.Equal(new[] { 2, 8 }, new[] { QualitySettings.GetQualityLevel(), QualitySettings.antiAliasing });
+		Assert.Equal(new[] { 2, 8, 0 }, new[] { QualitySettings.GetQualityLevel(), QualitySettings.antiAliasing, QualitySettings.vSyncCount });
 	}
 
 	[Fact]

@@ -23,6 +23,7 @@ public class OptionShadows : GUITile {
 		hacks.useOverrideTexture = _shadowmode >= ShadowMode.medQuality;
 		hacks.overrideTextureIndex = _shadowmode == ShadowMode.medQuality ? 0 : _shadowmode == ShadowMode.highQuality ? 1 : 2;
 		QualitySettings.SetQualityLevel((int)_shadowmode);
+		QualitySettings.vSyncCount = PlayerPrefs.GetInt("options.vsyncmode", 0);
 		OptionAntiAliasing.optionantialiasing.ApplyAntiAliasing();
 	}
 	
