@@ -19,6 +19,7 @@ namespace UnityEngine
 
         internal static void Clear()
         {
+            foreach (GameObject go in objects.ToArray()) if (!go.isDestroyed && go.transform.parent == null) DestroyNow(go);
             objects.Clear(); pending.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             levelToLoad = null; fixedAccumulator = 0f;
         }
