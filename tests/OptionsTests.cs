@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -331,5 +332,58 @@ public class OptionsTests : EngineTest
 		Assert.Equal(AudioSpeakerMode.Stereo, AudioSettings.speakerMode);
 		Audio(true);
 		Assert.Equal(AudioSpeakerMode.Quad, AudioSettings.speakerMode);
+	}
+
+	[Fact]
+	public void LongDragsClampFovAndShadowsAndCycleDisplayModeAndResolution()
+	{
+		OptionShadows shadows = null; OptionFullscreen full = null; OptionResolution res = null;
+		first = () =>
+		{
+			Tile<OptionAntiAliasing>(parent);
+			shadows = Tile<OptionShadows>(parent);
+			Host.Set(full = Tile<OptionFullscreen>(parent), "_controller", Make<ResolutionController>());
+			res = Tile<OptionResolution>(parent);
+			GUITexture frame = Make<GUITexture>();
+			Host.Set(frame.gameObject.AddComponent<MultiTexture>(), "frames", new[] { Host.Texture(1, 1) });
+			Host.Set(res, "_GUIframe", frame);
+			Host.Set(res, "_fpsCounter", Make<GUIText>());
+			Host.Set(res, "resolutioncontroller", Make<ResolutionController>());
+		};
+		OptionFOV fov = Open<OptionFOV>();
+		float[] up = Enumerable.Repeat(25f, 40).ToArray();
+		Press(fov, up);
+		Press(shadows, up);
+		Press(full, 25f, 25f);
+		Press(res, up.Take(5).ToArray());
+		Assert.Equal(new[] { 120, 4, 0 }, new[] { OptionFOV.maxFOV, QualitySettings.GetQualityLevel(), (int)full._pendingScreenmode });
+		Assert.Equal("1366 x 768", res.guiText.text);
+	}
+
+	[Fact]
+	public void FirstPersonToggleIsCancelledByEarlyReleaseOrADrag()
+	{
+		OptionFirstPerson t = Open<OptionFirstPerson>();
+		gm.focus = t;
+		GUIMain._guiEnabled = true;
+		t.OnPress();
+		Host.Seconds(1f);
+		t.OnRelease();
+		t.OnPress();
+		t.OnDrag(Vector3.zero, new Vector3(0, 25, 0), 0);
+		Host.Seconds(3.1f);
+		Assert.False(OptionFirstPerson.isFirstPerson);
+		Assert.Equal(-1, PlayerPrefs.GetInt("options.firstPerson", -1));
+	}
+
+	[Fact]
+	public void WithSoundOffLevelAndSpeakerDragsAreIgnored()
+	{
+		OptionSound s = Audio();
+		Press(s);
+		Press(s, -100f);
+		Press(mode, 25f);
+		Assert.Equal(new[] { 1f, 0f }, new[] { OptionSound.soundLevel, AudioListener.volume });
+		Assert.Equal(1, PlayerPrefs.GetInt("options.audiomode", -1));
 	}
 }
