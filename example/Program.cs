@@ -94,7 +94,8 @@ wait 1";
 		foreach (GUITile tile in UnityEngine.Object.FindObjectsOfType<GUITile>()) if (tile.visible && tile.visibility == 1f) tiles.Add(tile.name);
 		now["tiles"] = string.Join(" ", tiles);
 		now["paused"] = EventManager.paused.ToString();
-		if (Player.player)
+		if (PlayButton.playbutton) now["play mode"] = PlayButton.playbutton.transition.ToString();
+		if (Player.player && Player.player.rigidbody)
 		{
 			now["score"] = Player.player.ringScore + " rings, " + Player.player.stuntScore + " points";
 			now["flight"] = "speed " + Mathf.Round(Player.player.rigidbody.velocity.magnitude) + ", altitude " + Mathf.Round(Player.player.transform.position.y) + ", pillars " + GameObject.FindGameObjectsWithTag("Obstacle").Length;
