@@ -15,9 +15,6 @@ namespace UnityEngine
 
         public static void Reset(int seed = 0)
         {
-            // the old world ends as at quit: OnDisable drops its handlers from the game's static events
-            foreach (MonoBehaviour mb in Engine.Components<MonoBehaviour>())
-                if (mb.awoken && mb.enabled) Engine.Call(mb, "OnDisable", null, false);
             Engine.Clear();
             Time.Reset(); Input.Reset(); Screen.Reset(); QualitySettings.Reset();
             Physics.ResetState(); RenderSettings.ResetState(); AudioSettings.ResetState(); AudioListener.ResetState(); GUI.ResetState();
