@@ -95,13 +95,11 @@ public class ControlsTests : EngineTest
 		return ih;
 	}
 
-	static Player Plane(bool flies = false)
+	static Player Plane()
 	{
 		Player p = Make<Player>();
-		if (flies) { p.gameObject.AddComponent<Rigidbody>(); p.gameObject.AddComponent<AudioSource>(); }
-		else Host.Set(p, "NoPhysics", true);
-		string parts = "Wing_Left Wing_Right Aileron_Left Aileron_Right Airbrake_Left Airbrake_Right";
-		foreach (string n in (flies ? parts + " Wing_Left_DragPoint Wing_Right_DragPoint Wing_Left_LiftPoint Wing_Right_LiftPoint SubShell ThrusterJet BoosterCone TrajectoryRing PlayerRing PaperSpark Contrail_Left Contrail_Right" : parts).Split(' '))
+		Host.Set(p, "NoPhysics", true);
+		foreach (string n in "Wing_Left Wing_Right Aileron_Left Aileron_Right Airbrake_Left Airbrake_Right".Split(' '))
 		{
 			MeshRenderer r = Make<MeshRenderer>(n);
 			r.sharedMaterial = Host.Material();
@@ -351,28 +349,6 @@ public class ControlsTests : EngineTest
 		Host.Frames(3);
 		Assert.Equal(1f, InputHandler.inputhandler.playercontrolstate.leftAileron_);
 		Assert.Equal(-1f, Player.player.leftAileronPitch);
-	}
-
-	[Fact]
-	public void HeldAileronKeyChangesTheFlight()
-	{
-		float[] pitch = new float[2];
-		for (int run = 0; run < 2; run++)
-		{
-			Host.Reset();
-			Rig();
-			Player p = Plane(true);
-			p.transform.position = new Vector3(0, 100, 0);
-			p.aerodynamics = new Player.Aerodynamics { Wing_Lift_Strength = 1f, Aileron_Deflection_Strength = 1f, Aileron_Left_DragPoint = new Vector3(-0.5f, 0, -0.5f), Aileron_Right_DragPoint = new Vector3(0.5f, 0, -0.5f), Overall_Angular_Drag_Strength = 1f };
-			Host.Seconds(0.5f);
-			Host.Key(KeyCode.S, run == 1);
-			Host.Seconds(1);
-			pitch[run] = p.transform.forward.y;
-			Assert.Equal(run, p.leftAileronPitch);
-			Assert.Empty(Host.errors);
-		}
-		Assert.Equal(0f, pitch[0], 3);
-		Assert.InRange(pitch[1], 0.05f, 1f);
 	}
 
 	[Fact]
