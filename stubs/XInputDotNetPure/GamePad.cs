@@ -57,8 +57,6 @@ namespace XInputDotNetPure
         static readonly GamePadState[] states = new GamePadState[4];
         static readonly float[] left = new float[4], right = new float[4];
 
-        public static GamePadState GetState(PlayerIndex playerIndex) { return GetState(playerIndex, GamePadDeadZone.IndependentAxes); }
-
         public static GamePadState GetState(PlayerIndex playerIndex, GamePadDeadZone deadZone)
         {
             GamePadState s = states[(int)playerIndex];
@@ -88,7 +86,6 @@ namespace XInputDotNetPure
         }
 
         public static float LeftMotor(PlayerIndex playerIndex) { return left[(int)playerIndex]; }
-        public static float RightMotor(PlayerIndex playerIndex) { return right[(int)playerIndex]; }
 
         internal static void SetState(int index, GamePadState state) { states[index] = state; }
 

@@ -37,7 +37,6 @@ namespace UnityEngine
         }
         public void Stop() { playing = paused = false; time = 0f; }
         public void Pause() { paused = playing; }
-        public void UnPause() { paused = false; }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots++; lastOneShot = clip; }
 

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1 }
+    public enum TextAnchor { UpperCenter = 1 }
 
     public class RectOffset
     {

@@ -38,7 +38,6 @@ namespace UnityEngine
         public float startLifetime { get; set; } = 5f;
         public int maxParticles { get; set; } = 1000;
         public bool isPlaying { get { return playing; } }
-        public int particleCount { get { return parts.Length; } }
         public void Play() { playing = true; }
         public void Stop() { playing = false; }
         public void Clear() { parts = new Particle[0]; }
@@ -72,7 +71,6 @@ namespace UnityEngine
         internal bool playback;
         public void SetTrigger(string name) { ps = Bag.With(ps, name, true); }
         public void SetBool(string name, bool value) { ps = Bag.With(ps, name, value); }
-        public bool GetBool(string name) { return Bag.Get<bool>(ps, name); }
         public void SetInteger(string name, int value) { ps = Bag.With(ps, name, value); }
         public int GetInteger(string name) { return Bag.Get<int>(ps, name); }
         public void StartPlayback() { playback = true; }

@@ -30,7 +30,6 @@ namespace UnityEngine
     public class Collision
     {
         internal Collider other;
-        public Collider collider { get { return other; } }
         public Rigidbody rigidbody { get { return other.Body(); } }
         public Transform transform { get { Rigidbody r = rigidbody; return r != null ? r.transform : other.transform; } }
         public GameObject gameObject { get { return transform.gameObject; } }

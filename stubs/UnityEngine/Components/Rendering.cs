@@ -52,7 +52,6 @@ namespace UnityEngine
         public Vector2 mainTextureOffset { get { return Bag.Get<Vector2>(props, "_MainTex_Offset"); } set { SetTextureOffset("_MainTex", value); } }
         public void SetInt(string propertyName, int value) { props = Bag.With(props, propertyName, (float)value); }
         public void SetFloat(string propertyName, float value) { props = Bag.With(props, propertyName, value); }
-        public float GetFloat(string propertyName) { return Bag.Get<float>(props, propertyName); }
         public void SetColor(string propertyName, Color color) { props = Bag.With(props, propertyName, color); }
         public Color GetColor(string propertyName) { return Bag.Get<Color>(props, propertyName); }
         public void SetVector(string propertyName, Vector4 vector) { props = Bag.With(props, propertyName, vector); }

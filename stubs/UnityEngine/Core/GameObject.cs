@@ -27,7 +27,6 @@ namespace UnityEngine
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); } }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -61,11 +60,6 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (Component c in components) if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (!c.isDestroyed && c.GetType().Name == type) return c;
             return null;
         }
         public T[] GetComponents<T>() where T : Component
@@ -115,11 +109,6 @@ namespace UnityEngine
                 if (!go.isDestroyed && go.activeInHierarchy && (go.name == name || (name.Contains("/") && go.transform.Path() == name.TrimStart('/'))))
                     return go;
             return null;
-        }
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
         }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

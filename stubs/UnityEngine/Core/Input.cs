@@ -4,14 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3, Canceled = 4 }
     public struct Touch
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
-        public int tapCount;
     }
 
     public sealed class Input
@@ -77,11 +75,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && lastKeys.Contains(key); }
         public static bool GetKey(string name) { return GetKey(ToKeyCode(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(ToKeyCode(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(ToKeyCode(name)); }
-        public static bool GetButton(string name) { return GetAxisRaw(name) != 0f; }
         public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
         public static bool GetMouseButton(int button) { return buttons[button]; }
         public static bool GetMouseButtonDown(int button) { return buttons[button] && !lastButtons[button]; }
@@ -90,7 +84,5 @@ namespace UnityEngine
         public static int touchCount { get { return touches.Length; } }
         public static Vector3 mousePosition { get { return mouse; } }
         public static Vector2 mouseScrollDelta { get { return scroll; } }
-        public static bool anyKey { get { return keys.Count > 0 || buttons[0] || buttons[1] || buttons[2]; } }
-        public static bool anyKeyDown { get { foreach (KeyCode k in keys) if (!lastKeys.Contains(k)) return true; return false; } }
     }
 }

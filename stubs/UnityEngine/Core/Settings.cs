@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public sealed class Time
     {
-        public static float time, deltaTime, unscaledTime, unscaledDeltaTime, realtimeSinceStartup, fixedTime, timeSinceLevelLoad;
+        public static float time, deltaTime, unscaledTime, unscaledDeltaTime, realtimeSinceStartup, fixedTime;
         public static int frameCount;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
@@ -46,7 +46,6 @@ namespace UnityEngine
         public static float dpi { get; internal set; }
         public static bool showCursor { get; set; }
         public static Resolution[] resolutions { get; internal set; }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
@@ -61,7 +60,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ColorSpace { Uninitialized = -1, Gamma = 0, Linear = 1 }
+    public enum ColorSpace { Gamma = 0, Linear = 1 }
     public sealed class QualitySettings
     {
         public static readonly string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
@@ -86,9 +85,6 @@ namespace UnityEngine
         public static bool isLoadingLevel { get; internal set; }
         public static string loadedLevelName { get; internal set; } = "";
         public static int loadedLevel { get; internal set; } = -1;
-        public static bool isEditor { get { return false; } }
-        public static bool runInBackground { get; set; }
-        public static void LoadLevel(int index) { LoadLevel(Host.scenes[index].Key); }
         public static void LoadLevel(string name)
         {
             if (!Host.scenes.Exists(s => s.Key == name))
@@ -110,8 +106,6 @@ namespace UnityEngine
 
     public sealed class Resources
     {
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type systemTypeInstance)
         {
             string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
@@ -125,16 +119,8 @@ namespace UnityEngine
     public sealed class Debug
     {
         public static void Log(object message) { Console.WriteLine("[Debug] " + message); }
-        public static void LogWarning(object message) { Console.WriteLine("[Warning] " + message); }
         public static void LogError(object message) { Host.errors.Add(message + ""); Console.Error.WriteLine("[Error] " + message); }
-        public static void LogException(Exception e) { LogError(e); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void Break() { }
     }
 
     // Kept in memory; Save() writes them to the file named by UNITY_PLAYERPREFS (else PlayerPrefs.txt), read back at first use.
@@ -174,15 +160,12 @@ namespace UnityEngine
         static T Get<T>(string key, T defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is T t ? t : defaultValue; }
         public static int GetInt(string key) { return Get(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-        public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Prefs[key] = value; }
         public static void SetFloat(string key, float value) { Prefs[key] = value; }
         public static void SetString(string key, string value) { Prefs[key] = value; }
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
         public static void DeleteKey(string key) { Prefs.Remove(key); }
-        public static void DeleteAll() { Prefs.Clear(); }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's Matrix4x4: column-vector 4x4 matrix (TRS, products, point/vector transforms, inverse).
+// Stand-in for Unity 4.6's Matrix4x4: column-vector 4x4 matrix (TRS, products).
 using System;
 
 namespace UnityEngine;
@@ -27,7 +27,6 @@ public struct Matrix4x4
             }
         }
     }
-    public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
     public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
     {
         Vector3 x = q * new Vector3(s.x, 0f, 0f), y = q * new Vector3(0f, s.y, 0f), z = q * new Vector3(0f, 0f, s.z);
@@ -40,40 +39,5 @@ public struct Matrix4x4
             for (int j = 0; j < 4; j++)
                 m[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
         return m;
-    }
-    public Vector3 MultiplyPoint(Vector3 v)
-    {
-        float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-        return MultiplyPoint3x4(v) / w;
-    }
-    public Vector3 MultiplyPoint3x4(Vector3 v) => new Vector3(
-        m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23);
-    public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-        m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-    public Matrix4x4 inverse
-    {
-        get
-        {
-            double[,] a = new double[4, 8];
-            for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, i + 4] = 1.0; }
-            for (int c = 0; c < 4; c++)
-            {
-                int p = c;
-                for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                if (Math.Abs(a[p, c]) < 1E-15) return new Matrix4x4();
-                for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
-                double d = a[c, c];
-                for (int j = 0; j < 8; j++) a[c, j] /= d;
-                for (int r = 0; r < 4; r++)
-                {
-                    if (r == c) continue;
-                    double f = a[r, c];
-                    for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j];
-                }
-            }
-            Matrix4x4 m = new Matrix4x4();
-            for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) m[i, j] = (float)a[i, j + 4];
-            return m;
-        }
     }
 }

@@ -7,5 +7,4 @@ public struct Ray
     public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
     public Vector3 origin { get => o; set => o = value; }
     public Vector3 direction { get => d; set => d = value.normalized; }
-    public Vector3 GetPoint(float distance) => o + d * distance;
 }

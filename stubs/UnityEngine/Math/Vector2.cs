@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's Vector2: 2D vector maths, approximate ==, conversions to and from Vector3.
+// Stand-in for Unity 4.6's Vector2: 2D vector maths, approximate ==, conversion from Vector3.
 using System;
 
 namespace UnityEngine;
@@ -20,7 +20,6 @@ public struct Vector2
     public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
     public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
     public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
     public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
 }

@@ -1,10 +1,8 @@
-// Stand-in for Unity 4.6's Vector4: four floats (shader vectors), conversions to and from Vector3.
+// Stand-in for Unity 4.6's Vector4: four floats (shader vectors).
 namespace UnityEngine;
 
 public struct Vector4
 {
     public float x, y, z, w;
     public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-    public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
-    public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
 }
