@@ -7,8 +7,12 @@ using UnityEngine;
 
 public static class Scenes
 {
+	// The pillars' material asset: the pillar prefab, the chase camera and the shader detail option share it.
+	static Material pillarMaterial;
+
 	public static void Register()
 	{
+		pillarMaterial = Host.Material();
 		Host.AddScene("Menu", BuildMenu);
 		Host.AddScene("Endless", BuildEndless);
 	}
@@ -17,7 +21,7 @@ public static class Scenes
 	static GameObject Obj(string name, Transform parent = null, string tag = null)
 	{
 		GameObject go = new GameObject(name);
-		if (parent) go.transform.parent = parent;
+		if (parent) go.transform.SetParent(parent, false);
 		if (tag != null) go.tag = tag;
 		return go;
 	}
@@ -41,17 +45,37 @@ public static class Scenes
 	// Child objects for the named fields of c, each holding the field's component (a Transform part gets a mesh).
 	static void Parts(Component c, params string[] fields)
 	{
-		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		foreach (string name in fields)
 		{
-			Type ft = null;
-			for (Type t = c.GetType(); ft == null && t != null; t = t.BaseType) ft = t.GetField(name, flags | BindingFlags.DeclaredOnly)?.FieldType;
+			Type ft = FieldType(c, name);
 			GameObject go = Obj(name, c.transform);
 			if (ft == typeof(Transform)) Mesh(go);
 			else if (ft != typeof(GameObject)) Add(go, ft);
-			if (ft == typeof(GUITexture)) go.transform.localScale = Vector3.zero;
-			Host.Set(c, name, ft == typeof(GameObject) ? go : ft == typeof(Transform) ? go.transform : (object)go.GetComponent(ft));
+			if (ft == typeof(GUITexture)) { go.transform.localScale = Vector3.zero; go.guiTexture.texture = Tex(); }
+			Hand(c, name, go);
 		}
+	}
+	// A child object for c's field holding a T (a renderer gets a blank material).
+	static T Part<T>(Component c, string field) where T : Component
+	{
+		GameObject go = Obj(field, c.transform);
+		T part = Add<T>(go);
+		if (part is Renderer r) r.sharedMaterial = Host.Material();
+		Hand(c, field, go);
+		return part;
+	}
+	static Type FieldType(Component c, string name)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		Type ft = null;
+		for (Type t = c.GetType(); ft == null && t != null; t = t.BaseType) ft = t.GetField(name, flags)?.FieldType;
+		return ft;
+	}
+	// c's field takes go as the field's type: the object, its Transform or its component.
+	static void Hand(Component c, string name, GameObject go)
+	{
+		Type ft = FieldType(c, name);
+		Host.Set(c, name, ft == typeof(GameObject) ? go : ft == typeof(Transform) ? go.transform : (object)go.GetComponent(ft));
 	}
 	static MeshRenderer Mesh(GameObject go)
 	{
@@ -123,6 +147,11 @@ public static class Scenes
 		tile.opendirection = GUITile.OpenDirection.north;
 		return tile;
 	}
+	// Option tiles take the d-pad's left and right as adjustments.
+	static void DPad(params GUITile[] tiles)
+	{
+		foreach (GUITile t in tiles) t.hacks.easyDPadAdjustments = t.hacks.horizontalDPadAdjustments = true;
+	}
 	static void Row(params GUITile[] tiles)
 	{
 		for (int i = 0; i + 1 < tiles.Length; i++) { tiles[i].eastGUI = tiles[i + 1]; tiles[i + 1].westGUI = tiles[i]; }
@@ -192,10 +221,16 @@ public static class Scenes
 		scale.noAutoShow = true;
 		Host.Set(music, "_scaleTile", scale);
 		GUITile[] keys = new GUITile[22];
-		for (int i = 0; i < 21; i++) { keys[i] = Tile<NoteButton>("Note" + (OptionMusic.Note)i, scale.transform, 0, 0, "note", (OptionMusic.Note)i); keys[i].opendirection = GUITile.OpenDirection.east; }
+		for (int i = 0; i < 21; i++)
+		{
+			keys[i] = Tile<NoteButton>("Note" + (OptionMusic.Note)i, scale.transform, 0, 0, "note", (OptionMusic.Note)i);
+			keys[i].opendirection = GUITile.OpenDirection.east;
+			keys[i].hacks.layoutOffset = new Vector2(120 * (i % 7), 60 * (i / 7));
+		}
 		keys[21] = Tile<NoteClearButton>("NoteClear", scale.transform, 0, 0);
 		GUITile_AudioMode mode = Tile<GUITile_AudioMode>("AudioMode", sound.transform, 0, 0);
 		Column(audio, sound); Column(sound, music, mode);
+		DPad(sound, music, mode);
 		Help(audio, "Acoustics", "Sound, music and ring notes");
 		return audio;
 	}
@@ -216,10 +251,13 @@ public static class Scenes
 		Add<GUIText>(ui.gameObject);
 		GUITile first = Tile<OptionFirstPerson>("FirstPerson", optics.transform, 0, 0);
 		first.hacks.overrideTexture = Texs(1);
-		Column(optics, resolution, full, Tile<OptionVSync>("VSync", optics.transform, 0, 0), Tile<OptionAntiAliasing>("AntiAliasing", optics.transform, 0, 0),
+		OptionShaderDetail.MaterialShaderQualityGroup pillars = new OptionShaderDetail.MaterialShaderQualityGroup { _targetMaterial = pillarMaterial, _lowQualityShader = Shader.Find("Pillar Low"), _highQualityShader = Shader.Find("Pillar") };
+		GUITile[] column = { optics, resolution, full, Tile<OptionVSync>("VSync", optics.transform, 0, 0), Tile<OptionAntiAliasing>("AntiAliasing", optics.transform, 0, 0),
 			Tile<OptionShadows>("Shadows", optics.transform, 0, 0), Tile<OptionSSAO>("SSAO", optics.transform, 0, 0), Tile<OptionSunShafts>("SunShafts", optics.transform, 0, 0),
-			Tile<OptionGlow>("Glow", optics.transform, 0, 0), Tile<OptionShaderDetail>("ShaderDetail", optics.transform, 0, 0), ui,
-			Tile<OptionColorBlind>("ColorBlind", optics.transform, 0, 0), Tile<OptionFOV>("FOV", optics.transform, 0, 0), first);
+			Tile<OptionGlow>("Glow", optics.transform, 0, 0), Tile<OptionShaderDetail>("ShaderDetail", optics.transform, 0, 0, "materialShaderQualityGroups", new[] { pillars }), ui,
+			Tile<OptionColorBlind>("ColorBlind", optics.transform, 0, 0), Tile<OptionFOV>("FOV", optics.transform, 0, 0), first };
+		Column(column);
+		DPad(Array.FindAll(column, t => t != optics));
 		Help(optics, "Optics", "Screen and effects");
 		return optics;
 	}
@@ -229,7 +267,7 @@ public static class Scenes
 	static GUITile OptionControls(Transform tiles, float x)
 	{
 		GUITexture icon = Pic("XBoxMappingIcon");
-		MultiTexture iconFrames = Add<MultiTexture>(icon.gameObject, "frames", Texs(20));
+		MultiTexture iconFrames = Add<MultiTexture>(icon.gameObject, "frames", Texs((int)XboxInputHandler.XInput_Index.none));
 		GUITile_Keyboard keyboard = null; GUITile_XBox xbox = null; GUITile_HID hid = null;
 		OptionControl control = Tile<OptionControl>("OptionControl", tiles, x, 20, "_XBoxMappingIcon", icon, "_XBoxMappingIconTexture", iconFrames);
 		keyboard = Tile<GUITile_Keyboard>("Keyboard", control.transform, 0, 0);
@@ -254,6 +292,23 @@ public static class Scenes
 		Host.Set(control, "_guitile_xbox", xbox);
 		Host.Set(control, "_guitile_hid", hid);
 		Help(control, "Controls", "");
+
+		// the flying controls' bound keys, shown around the plane while one is picked: a text and its backdrop for each
+		ControlLayoutDisplay layout = Add<ControlLayoutDisplay>(Obj("ControlLayoutDisplay", control.transform), "activeControlColour", Color.white, "inactiveControlColour", new Color(1, 1, 1, 0.5f));
+		Type entry = typeof(ControlLayoutDisplay).GetNestedType("TextMeshControlDisplay", BindingFlags.NonPublic);
+		Array entries = Array.CreateInstance(entry, (int)InputHandler.PlayerControlParameter.tuckRight);
+		for (int i = 0; i < entries.Length; i++)
+		{
+			InputHandler.PlayerControlParameter p = (InputHandler.PlayerControlParameter)(i + 1);
+			object e = Activator.CreateInstance(entry);
+			TextMesh text = Add<TextMesh>(Obj(p.ToString(), layout.transform));
+			Mesh(text.gameObject);
+			Host.Set(e, "playerControlParameter", p); Host.Set(e, "textmesh", text); Host.Set(e, "spriteRenderer", Add<SpriteRenderer>(p + "Backdrop", layout.transform));
+			Host.Set(e, "isStandardControl", p >= InputHandler.PlayerControlParameter.pitch && p <= InputHandler.PlayerControlParameter.brake);
+			Host.Set(e, "selectedScaleFactor", 1.5f);
+			entries.SetValue(e, i);
+		}
+		Host.Set(layout, "textmeshcontroldisplays", entries);
 		return control;
 	}
 
@@ -303,6 +358,7 @@ public static class Scenes
 		GameObject dark = Obj("DarkSpotBG", cam.transform);
 		Add<MeshRenderer>(dark).material = Host.Material();
 		Add<MenuMainCamera>(cam, "DarkSpotBG", dark);
+		Add<ControlSelectionListener>("ControlSelectionListener", null, "activated", true, "targetAnimator", Add<Animator>(Obj("ControllerPick")));
 	}
 
 	static void Help(GUITile tile, string text, string extended)
@@ -360,6 +416,7 @@ public static class Scenes
 		Parts(player, "Wing_Left", "Wing_Right", "Wing_Left_DragPoint", "Wing_Right_DragPoint", "Wing_Left_LiftPoint", "Wing_Right_LiftPoint",
 			"Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right", "SubShell", "FuelGauge", "ShockCone", "ThrusterJet", "BoosterCone",
 			"PaperStrike", "PaperSpark", "GravelBlaster", "ScrapeTrail", "Contrail_Left", "Contrail_Right", "TrajectoryRing", "PlayerRing", "RollPointer");
+		player.SubShell.renderer.sharedMaterial.mainTexture = Tex();
 		Add<CBSwapper>(player.SubShell.gameObject, "bSideShader", Shader.Find("bSide"));
 		foreach (string jet in new[] { "ThrusterJet", "BoosterCone" }) Add<AudioSource>(plane.transform.Find(jet).gameObject);
 		Add<ParticleSystem>(plane.transform.Find("GravelBlaster").gameObject);
@@ -370,24 +427,28 @@ public static class Scenes
 		Parts(Add<GUIShade>(shade), "bgTexture", "label", "indicatorRing", "indicatorText");
 		Add<ObjectPool>(plane, "poolObject", shade, "Length", 6);
 		Add<StuntTracker>(plane, "_flyingMessage", Add<FlyingMessage>(message, "_sprites", new[] { Host.Sprite(), Host.Sprite(), Host.Sprite() }));
+		LaserPointer laser = Add<LaserPointer>(plane);
+		Part<Light>(laser, "LaserDot"); Part<SpriteRenderer>(laser, "LaserGateDot"); Part<LineRenderer>(laser, "Laser"); Part<MeshRenderer>(laser, "LaserShell");
+		Parts(Add<InputDisplayHUD>("InputDisplayHUD"), "_guitexture_leftAileron", "_guitexture_rightAileron", "_guitexture_leftAileron_", "_guitexture_rightAileron_",
+			"_guitexture_leftAirbrake", "_guitexture_rightAirbrake", "_guitexture_leftWingTuck", "_guitexture_rightWingTuck");
 
 		// the chase camera
 		GameObject cam = Obj("ChaseCamera", null, "MainCamera");
 		Add<Camera>(cam); Add<AudioSource>(cam, "clip", Host.Clip("Wind", 10f)); Add<AudioReverbZone>(cam);
 		Effects(cam);
-		ChaseCamera chase = Add<ChaseCamera>(cam, "electronController", Add<Electron>(cam), "vignetFX", cam.GetComponent<Vignetting>(), "ChaseTarget", plane.transform);
+		ChaseCamera chase = Add<ChaseCamera>(cam, "electronController", Add<Electron>(cam), "vignetFX", cam.GetComponent<Vignetting>(), "ChaseTarget", plane.transform, "pillarMaterial", pillarMaterial);
 		Parts(chase, "skyParticles", "KeyLight", "BounceLight", "DarkSpotBG");
 		Mesh(chase.transform.Find("DarkSpotBG").gameObject);
 
 		// the level: a pool of pillars, each with its gate, rumble speaker, dust and ghost box
 		GameObject pillar = Prefab("Pillar", "Obstacle");
 		pillar.layer = LayerMask.NameToLayer("Obstacle");
-		Mesh(pillar); Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16)); Add<Rigidbody>(pillar, "isKinematic", true);
+		Mesh(pillar).sharedMaterial = pillarMaterial; Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16)); Add<Rigidbody>(pillar, "isKinematic", true);
 		GameObject gate = Obj("Gate", pillar.transform, "Gate");
 		gate.layer = LayerMask.NameToLayer("Gate");
 		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true); Add<AudioSource>(gate);
 		Parts(Add<Gate>(gate, "_color", Color.white), "_bullsEye", "_ring");
-		Pillar pillarScript = Add<Pillar>(pillar, "gateObject", gate);
+		Pillar pillarScript = Add<Pillar>(pillar, "gateObject", gate, "greebleMaterial", pillarMaterial);
 		Parts(pillarScript, "rumbleSpeaker");
 		Add<AudioSource>(pillarScript.rumbleSpeaker);
 		GameObject dust = Obj("Dust", pillar.transform); Add<ParticleSystem>(dust);
@@ -412,12 +473,23 @@ public static class Scenes
 		{
 			MusicalScore.ClipGroup[] groups = new MusicalScore.ClipGroup[3];
 			for (int g = 0; g < groups.Length; g++)
-				groups[g] = new MusicalScore.ClipGroup { variations = new[] { new MusicalScore.Variation { clip = Host.Clip("score" + i + "group" + g, g == 1 ? 4f : 32f), loop = g != 1, scale = new[] { OptionMusic.Note._5C, OptionMusic.Note._5E, OptionMusic.Note._5G } } } };
+			{
+				MusicalScore.Variation[] variations = new MusicalScore.Variation[g == 0 ? 2 : 1];
+				for (int v = 0; v < variations.Length; v++)
+					variations[v] = new MusicalScore.Variation { clip = Host.Clip("score" + i + "group" + g + (v == 1 ? "bside" : ""), g == 1 ? 4f : 32f), loop = g != 1, scale = new[] { OptionMusic.Note._5C, OptionMusic.Note._5E, OptionMusic.Note._5G } };
+				groups[g] = new MusicalScore.ClipGroup { variations = variations };
+			}
 			scores[i] = Add<MusicalScore>("Score" + i, null, "timeInfo", new MusicalScore.TimeInfo { drops = new MusicalScore.TimeInfo.Drop[0] }, "clipGroups", groups);
 		}
 		MusicChannel[] channels = new MusicChannel[3];
 		for (int i = 0; i < channels.Length; i++) { channels[i] = Add<MusicChannel>("MusicChannel" + i); Add<AudioSource>(channels[i].gameObject); }
 		Add<SuperConductor>("SuperConductor", null, "scores", scores, "channels", channels);
+		InteractiveMusic stems = Add<InteractiveMusic>("InteractiveMusic", null, "player", plane.transform);
+		foreach (string stem in new[] { "stage0", "stage1", "stage2", "stage3", "stage0b", "stage1b", "stage2b", "stage3b", "accent" })
+		{
+			AudioSource source = Part<AudioSource>(stems, stem);
+			source.clip = Host.Clip(stem, 8f); source.loop = true;
+		}
 
 		GameObject note = Prefab("RingNote");
 		Add<AudioSource>(note); Add<RingNote>(note);

@@ -189,12 +189,9 @@ public class ControlsTests : EngineTest
 	[Fact]
 	public void InputDisplayTogglesOnUnpauseWithBackQuoteAndFollowsInputs()
 	{
-		Rig();
-		GUITexture[] t = new GUITexture[8];
-		InputDisplayHUD hud = Make<InputDisplayHUD>();
-		string[] names = { "leftAileron", "rightAileron", "leftAileron_", "rightAileron_", "leftAirbrake", "rightAirbrake", "leftWingTuck", "rightWingTuck" };
-		for (int i = 0; i < 8; i++) Host.Set(hud, "_guitexture_" + names[i], t[i] = Pic());
-		hud.enabled = false; hud.enabled = true;
+		Scenes.Register();
+		Host.LoadLevel("Endless");
+		GUITexture[] t = Find<InputDisplayHUD>().GetComponentsInChildren<GUITexture>();
 		Host.Key(KeyCode.S, true); Host.Key(KeyCode.O, true);
 		Host.Frames(2);
 		Assert.False(t[0].enabled);

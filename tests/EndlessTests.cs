@@ -61,7 +61,13 @@ public class EndlessTests : EngineTest
 		Host.Frames(20);
 		Assert.Equal(1f, p.leftAileronPitch);
 		Assert.Equal(-1f, p.rightAileronPitch);
-		Assert.True(p.transform.InverseTransformDirection(p.rigidbody.angularVelocity).z > 0.1f);
+		Vector3 turn = p.transform.InverseTransformDirection(p.rigidbody.angularVelocity);
+		Assert.True(turn.z > 0.1f && Mathf.Abs(turn.x) < turn.z);
+		Host.Key(KeyCode.S, false); Host.Key(KeyCode.I, false);
+		float speed0 = p.rigidbody.velocity.magnitude;
+		Host.Key(KeyCode.A, true); Host.Key(KeyCode.L, true);
+		Host.Seconds(1);
+		Assert.True(p.rigidbody.velocity.magnitude < speed0 / 2);
 	}
 
 	[Fact]

@@ -77,14 +77,6 @@ public class MusicTests : EngineTest
 		return sc;
 	}
 
-	static AudioSource Source(string name, float seconds)
-	{
-		AudioSource a = new GameObject(name).AddComponent<AudioSource>();
-		a.clip = Host.Clip(name, seconds);
-		a.loop = true;
-		return a;
-	}
-
 	static string Name(AudioSource a) { return a.isPlaying ? a.clip.name : "-"; }
 
 	[Fact]
@@ -176,16 +168,16 @@ public class MusicTests : EngineTest
 		Assert.Equal(new[] { 0.6f, 0f }, new[] { ch[0].volume, ch[2].volume });
 	}
 
+	// the Endless scene's stems, with the proximity held where the test puts it
 	static AudioSource[] Stems(out ProximityManager pm, out Player p)
 	{
-		p = Plane();
-		pm = Make<ProximityManager>();
-		Make<EventManager>();
-		InteractiveMusic im = Make<InteractiveMusic>();
-		string[] names = { "stage0", "stage1", "stage2", "stage3", "stage0b", "stage1b", "stage2b", "stage3b", "accent" };
-		AudioSource[] s = names.Select(n => Source(n, 8f)).ToArray();
-		for (int i = 0; i < 9; i++) Host.Set(im, names[i], s[i]);
+		Scenes.Register();
+		Host.LoadLevel("Endless");
 		Host.Frame();
+		p = Player.player;
+		pm = ProximityManager.proximitymanager;
+		InteractiveMusic im = UnityEngine.Object.FindObjectOfType<InteractiveMusic>();
+		AudioSource[] s = { im.stage0, im.stage1, im.stage2, im.stage3, im.stage0b, im.stage1b, im.stage2b, im.stage3b, im.accent };
 		pm.gameObject.SetActive(false);
 		return s;
 	}
@@ -195,10 +187,10 @@ public class MusicTests : EngineTest
 	[Fact]
 	public void StemsFollowTheProximityStageAndSetBTakesOverBetween125And150Rings()
 	{
-		OptionMusic.musicLevel = 0.5f;
 		ProximityManager pm;
 		Player p;
 		AudioSource[] s = Stems(out pm, out p);
+		OptionMusic.musicLevel = 0.5f;
 		Host.Seconds(1f);
 		Assert.Equal(new[] { 0.5f, 0, 0, 0, 0, 0, 0, 0 }, Volumes(s).Take(8));
 		Assert.All(s, a => Assert.True(a.isPlaying));

@@ -24,6 +24,7 @@ public class ControlSelectionListener : MonoBehaviour {
 			_listenForControl = true;
 			
 			XboxInputHandler.xboxinputhandler.controllerEnabled = true;//Must do this to get Xbox values... for some reason.
+			yield return new WaitForEndOfFrame();//the pad is read once before listening
 			
 			while(!activated){
 				yield return null;
