@@ -75,7 +75,7 @@ public class ControlsTests : EngineTest
 	}
 
 	// the mouse over a tile, the button held for some seconds
-	static void Hold(GUITile t, float seconds)
+	internal static void Hold(GUITile t, float seconds)
 	{
 		Host.Mouse(t.guiTexture.GetScreenRect().center);
 		Host.Frames(2);

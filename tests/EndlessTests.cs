@@ -250,6 +250,7 @@ public class EndlessTests : EngineTest
 		Host.Frame();
 		Assert.Same(swapper.bSideShader, p.SubShell.renderer.material.shader);
 		Host.Seconds(2);
+		Assert.EndsWith("group0bside", GameObject.Find("MusicChannel0").audio.clip.name);
 		Assert.InRange(p.bSideSurvivalTime, 1.5f, 2.1f);
 		Assert.StartsWith("<size=48>00:</size><size=32>0", ScoreHUD.scoreHUD.bsideTimerScore.text);
 		Assert.True(PlayerPrefs.GetInt("bSideSurvivalTimeHiscore") > 1500);

@@ -170,20 +170,36 @@ public class OptionsTests : EngineTest
 		Assert.True(cam.GetComponent<FastBloom>().enabled && !cam.GetComponent<Bloom>().enabled);
 	}
 
-	[Fact]
-	public void ShaderDetailClickSwapsToLowQualityShaderAndItStays()
+	// the game's way in: a scene loaded, a parent opened by a click
+	static T Scene<T>(string level, string parent) where T : GUITile
 	{
-		Material mat = Host.Material();
-		Shader low = Shader.Find("low"), high = Shader.Find("high");
-		var groups = new[] { new OptionShaderDetail.MaterialShaderQualityGroup { _targetMaterial = mat, _lowQualityShader = low, _highQualityShader = high } };
-		Action<OptionShaderDetail> setup = s => Host.Set(s, "materialShaderQualityGroups", groups);
-		OptionShaderDetail t = Open(setup);
-		Assert.Same(high, mat.shader);
-		Press(t);
-		Assert.Same(low, mat.shader);
-		mat.shader = high;
-		Open(setup, true);
-		Assert.Same(low, mat.shader);
+		Scenes.Register();
+		Host.LoadLevel(level);
+		Host.Seconds(1.5f);
+		if (level == "Endless") { Host.Key(KeyCode.Escape, true); Host.Frames(6); Host.Key(KeyCode.Escape, false); Host.Seconds(1f); }
+		ControlsTests.Hold(GameObject.Find(parent).GetComponent<GUITile>(), 0.05f);
+		Host.Seconds(1f);
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	[Fact]
+	public void ShaderDetailClickSwapsThePillarsToLowQualityAndItStaysAndArrowsAdjustOptions()
+	{
+		OptionShaderDetail t = Scene<OptionShaderDetail>("Menu", "Optics");
+		Material pillars = ((OptionShaderDetail.MaterialShaderQualityGroup[])typeof(OptionShaderDetail).GetField("materialShaderQualityGroups", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t))[0]._targetMaterial;
+		Assert.Equal("Pillar", pillars.shader.name);
+		ControlsTests.Hold(t, 0.05f);
+		Assert.Equal("Pillar Low", pillars.shader.name);
+		Host.Mouse(GameObject.Find("FOV").guiTexture.GetScreenRect().center);
+		Host.Frames(2);
+		Host.Key(KeyCode.RightArrow, true);
+		Host.Frames(2);
+		Host.Key(KeyCode.RightArrow, false);
+		Assert.Equal(91, OptionFOV.maxFOV);
+		Application.Quit();
+		Host.Reset();
+		Scene<OptionShaderDetail>("Endless", "Optics");
+		Assert.Equal("Pillar Low", ((Material)typeof(ChaseCamera).GetField("pillarMaterial", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ChaseCamera.chasecamera)).shader.name);
 	}
 
 	[Fact]
@@ -230,26 +246,34 @@ public class OptionsTests : EngineTest
 	}
 
 	[Fact]
-	public void ColorBlindClickRaisesTheEventAndSwapperSwapsAfterRestartToo()
+	public void ColorBlindClickSwapsThePlanesTextureOffRestoresItAndOnStaysAfterRestart()
 	{
-		Texture cb = Host.Texture(1, 1), normal = Host.Texture(1, 1);
-		MeshRenderer r = null;
-		first = () =>
-		{
-			Make<EventManager>();
-			r = Make<MeshRenderer>();
-			r.material = Host.Material();
-			r.material.mainTexture = normal;
-			Host.Set(r.gameObject.AddComponent<CBSwapper>(), "colorBlindTexture", cb);
-		};
-		OptionColorBlind t = Open<OptionColorBlind>();
-		Assert.Same(normal, r.material.mainTexture);
-		Press(t);
+		OptionColorBlind t = Scene<OptionColorBlind>("Endless", "Optics");
+		Renderer shell = Player.player.SubShell.renderer;
+		Texture normal = shell.material.mainTexture, cb = shell.GetComponent<CBSwapper>().colorBlindTexture;
+		ControlsTests.Hold(t, 0.05f);
+		Assert.Same(cb, shell.material.mainTexture);
+		ControlsTests.Hold(t, 0.05f);
+		Assert.Same(normal, shell.material.mainTexture);
+		ControlsTests.Hold(t, 0.05f);
+		Application.Quit();
+		Host.Reset();
+		Scenes.Register();
+		Host.LoadLevel("Endless");
 		Host.Frame();
-		Assert.Same(cb, r.material.mainTexture);
-		OptionColorBlind._isColorBlind = false;
-		Open<OptionColorBlind>(null, true);
-		Assert.Same(cb, r.material.mainTexture);
+		Assert.Same(Player.player.SubShell.GetComponent<CBSwapper>().colorBlindTexture, Player.player.SubShell.renderer.material.mainTexture);
+	}
+
+	[Fact]
+	public void TwoRingNotesAreChosenFromTheirOwnKeysOnTheMenusScale()
+	{
+		Scene<OptionSound>("Menu", "Acoustics");
+		foreach (string tile in new[] { "Sound", "Music", "Scale", "Note_4A", "Note_6D" })
+		{
+			ControlsTests.Hold(GameObject.Find(tile).GetComponent<GUITile>(), 0.05f);
+			Host.Seconds(1f);
+		}
+		Assert.Equal(new[] { OptionMusic.Note._4A, OptionMusic.Note._6D }, OptionMusic.optionmusic.ringNoteList);
 	}
 
 	OptionMusic music;
