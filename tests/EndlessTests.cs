@@ -171,6 +171,7 @@ public class EndlessTests : EngineTest
 		StuntTracker.collision_headOn = true;
 		Host.Frames(2);
 		Assert.Equal(0, StuntTracker.stuntsPulled);
+		Assert.Equal(before, LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].score);
 		Assert.StartsWith("LENGTH", st._statistics[0].name);
 		Assert.False(ScoreCard.scorecard._visible);
 	}

@@ -246,7 +246,7 @@ public class StuntTracker : MonoBehaviour
 		
 		Player.player.stuntScore				+= pointsAdded;
 		
-		if (LocalData.localData)
+		if (LocalData.localData && pointsAdded != 0)
 		{
 			LocalData.localData.lData[(int)LocalData.DataID.stuntScore].score				= pointsAdded;
 			
