@@ -165,6 +165,10 @@ public class ControlsTests : EngineTest
 		Assert.Equal(-0.5f, p.rightAileronPitch);
 		Assert.Equal(0f, p.leftAirbrakeActuation);
 		Assert.InRange(p.leftWingTuck, 0.99f, 1f);
+		HIDInputHandler.hidinputhandler.deviceIndex = 4; HIDInputHandler.hidinputhandler.SetAxesButtonNames();
+		Host.Frame(); Host.Axis("j5x4", 0.25f);
+		Host.Seconds(1);
+		Assert.Equal(0.25f, p.rightAileronPitch);
 	}
 
 	[Fact]

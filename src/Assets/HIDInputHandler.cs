@@ -130,7 +130,7 @@ public class HIDInputHandler : MonoBehaviour {
 		if(axisIndex != -255){
 			joyAxis[axisIndex] = Input.GetAxis(joyNames[axisIndex]);
 		} else if (butIndex != -255){
-			joyButton[butIndex] = Input.GetKey(butNames[butIndex]) ? 1 : 0;
+			joyButton[butIndex] = butNames[butIndex] != null && Input.GetKey(butNames[butIndex]) ? 1 : 0;
 		}
 		
 	}
@@ -483,7 +483,7 @@ public class HIDInputHandler : MonoBehaviour {
 	public void SetAxesButtonNames(){
 		for(int i = 0; i < 20; i ++){
 			joyNames[i] = "j" + (deviceIndex+1) + "x" + i;
-			butNames[i] = "joystick " + (deviceIndex+1) + " button " + i;
+			butNames[i] = deviceIndex < 4 ? "joystick " + (deviceIndex+1) + " button " + i : null;
 		}
 	}
 	
