@@ -230,6 +230,15 @@ public class ControlsTests : EngineTest
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.deviceIndex"));
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.hidinputhandler.controllerEnabled"));
 		Assert.False(csl.activated);
+		Host.Key(KeyCode.Joystick2Button3, false);
+		csl = Make<ControlSelectionListener>();
+		Host.Set(csl, "targetAnimator", anim);
+		csl.activated = true;
+		Host.Seconds(0.6f);
+		Host.Key(KeyCode.Return, true); Host.Axis("j2x1", 1f);
+		Host.Frames(3);
+		Assert.Equal(1, anim.GetInteger("ControllerType"));
+		Assert.Equal(1f, HIDInputHandler.hidinputhandler.playercontrolstate.leftAileron);
 	}
 
 	[Fact]

@@ -72,6 +72,7 @@ public class ControlSelectionListener : MonoBehaviour {
 			if(!HIDSelected){
 				HIDInputHandler.hidinputhandler.controllerEnabled = HIDActive;
 				HIDInputHandler.hidinputhandler.deviceIndex = HIDDeviceIndex;
+				HIDInputHandler.hidinputhandler.SetAxesButtonNames();
 			}else{
 				PlayerPrefs.SetInt("HIDInputHandler.hidinputhandler.controllerEnabled", 1);
 				PlayerPrefs.SetInt("HIDInputHandler.deviceIndex", HIDInputHandler.hidinputhandler.deviceIndex);
