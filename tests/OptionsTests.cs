@@ -328,10 +328,10 @@ public class OptionsTests : EngineTest
 	public void SpeakerModeDragIsSavedAndSetAtTheNextLoad()
 	{
 		Audio();
-		Press(mode, 25f);
+		Press(mode, -50f);
 		Assert.Equal(AudioSpeakerMode.Stereo, AudioSettings.speakerMode);
 		Audio(true);
-		Assert.Equal(AudioSpeakerMode.Quad, AudioSettings.speakerMode);
+		Assert.Equal(AudioSpeakerMode.Prologic, AudioSettings.speakerMode);
 	}
 
 	[Fact]

@@ -65,7 +65,7 @@ public class GUITile_AudioMode : GUITile {
 	
 	void SetSpeakerMode()
 	{
-		AudioSettings.speakerMode = (audiomode == AudioMode.Mono) ? AudioSpeakerMode.Mono : (audiomode == AudioMode.Stereo) ? AudioSpeakerMode.Stereo : (audiomode == AudioMode.Quad) ? AudioSpeakerMode.Quad : (audiomode == AudioMode.Surround) ? AudioSpeakerMode.Surround : (audiomode == AudioMode.Mode5point1) ? AudioSpeakerMode.Mode5point1 : (audiomode == AudioMode.Mode7point1) ? AudioSpeakerMode.Mode7point1 : AudioSettings.speakerMode;
+		AudioSettings.speakerMode = (audiomode == AudioMode.Mono) ? AudioSpeakerMode.Mono : (audiomode == AudioMode.Stereo) ? AudioSpeakerMode.Stereo : (audiomode == AudioMode.Quad) ? AudioSpeakerMode.Quad : (audiomode == AudioMode.Surround) ? AudioSpeakerMode.Surround : (audiomode == AudioMode.Mode5point1) ? AudioSpeakerMode.Mode5point1 : (audiomode == AudioMode.Mode7point1) ? AudioSpeakerMode.Mode7point1 : (audiomode == AudioMode.Prologic) ? AudioSpeakerMode.Prologic : AudioSettings.speakerMode;
 	}
 	
 	AudioMode DeserialzeAudioSpeakerMode(AudioSpeakerMode aMode)
