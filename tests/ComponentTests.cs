@@ -58,6 +58,9 @@ public class ComponentTests : EngineTest
 		EncryptionExample example = Make<EncryptionExample>();
 		Host.Frame();
 		Assert.Equal("savedString", GhostPrefs.GetString("stringKey", null));
+		Host.Click(new Vector2(300, 720 - 240));
+		Host.Frame();
+		Assert.Empty(Host.errors);
 		Host.Mouse(new Vector2(200, 720 - 175));
 		Host.Type("paper plane");
 		Host.Frame();

@@ -14,6 +14,7 @@ public static class GhostPrefs {
 
 	public static string DecryptString(string value) {
 		byte[] data = Utils.ByteFromBase64String(value);
+		if (data.Length < 16) return string.Empty;
 		byte[] iv = new byte[16];
 		System.Array.Copy(data, iv, 16);
 		using (Aes aes = Aes.Create()) {
