@@ -165,6 +165,10 @@ public class ControlsTests : EngineTest
 		Assert.Equal(-0.5f, p.rightAileronPitch);
 		Assert.Equal(0f, p.leftAirbrakeActuation);
 		Assert.InRange(p.leftWingTuck, 0.99f, 1f);
+		HIDInputHandler.hidinputhandler.deviceIndex = 4; HIDInputHandler.hidinputhandler.SetAxesButtonNames();
+		Host.Frame(); Host.Axis("j5x4", 0.25f);
+		Host.Seconds(1);
+		Assert.Equal(0.25f, p.rightAileronPitch);
 	}
 
 	[Fact]
@@ -223,6 +227,15 @@ public class ControlsTests : EngineTest
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.deviceIndex"));
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.hidinputhandler.controllerEnabled"));
 		Assert.False(csl.activated);
+		Host.Key(KeyCode.Joystick2Button3, false);
+		csl = Make<ControlSelectionListener>();
+		Host.Set(csl, "targetAnimator", anim);
+		csl.activated = true;
+		Host.Seconds(0.6f);
+		Host.Key(KeyCode.Return, true); Host.Axis("j2x1", 1f);
+		Host.Frames(3);
+		Assert.Equal(1, anim.GetInteger("ControllerType"));
+		Assert.Equal(1f, HIDInputHandler.hidinputhandler.playercontrolstate.leftAileron);
 	}
 
 	[Fact]
