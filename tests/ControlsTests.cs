@@ -12,65 +12,15 @@ public class ControlsTests : EngineTest
 		return c;
 	}
 	static T Add<T>(params object[] f) where T : Component { return Add<T>(new GameObject(typeof(T).Name), f); }
-	static Texture[] Texs(int n) { Texture[] a = new Texture[n]; for (int i = 0; i < n; i++) a[i] = Host.Texture(8, 8); return a; }
-	static GUITexture Pic(Rect r = default(Rect))
-	{
-		GUITexture g = Add<GUITexture>();
-		g.transform.localScale = Vector3.zero;
-		g.pixelInset = r;
-		g.texture = Host.Texture(8, 8);
-		return g;
-	}
-	static T Tile<T>(Transform parent, float y, params object[] f) where T : GUITile
-	{
-		GUITexture g = Pic(new Rect(760, 20 + y, 120, 60));
-		g.transform.parent = parent;
-		T t = Add<T>(g.gameObject, f);
-		Host.Set(t, "textures", Texs(3));
-		t.hacks.overrideTexture = new Texture[0];
-		t.hacks.layoutOffset = new Vector2(0, y);
-		return t;
-	}
 
-	// the Menu's controls parent: GUIMain, cursor, help popup, OptionControl with its device tiles and mapping HUD
+	// the Menu, its controller pick answered with Return as a keyboard user does
 	static OptionControl Menu()
 	{
-		Host.AddScene("Menu", () =>
-		{
-			Add<EventManager>(); Rig(); Add<ControlRemapper>(); Plane();
-			GUIMain m = Add<GUIMain>("GUISounds", new AudioClip[7], "SoundLevels", new float[7], "quitmessage", Add<GUIText>(),
-				"vignette", Pic(), "blackScreen", Pic(), "progressRingTextures", Texs(8));
-			m.gameObject.AddComponent<AudioSource>();
-			Add<GUICursor>("rectTransform", Add<RectTransform>(), "cursorImage", Add<UnityEngine.UI.Image>());
-			Add<HelpPopup>(Pic().gameObject, "guitext", Add<GUIText>(), "languages", new[] { new HelpPopup.Language { popups = new HelpPopup.Popup[0] } });
-			OptionControl.BindCameraCoordinates[] bcc = new OptionControl.BindCameraCoordinates[26];
-			for (int i = 0; i < 26; i++) bcc[i] = new OptionControl.BindCameraCoordinates { playerControlParameter = (P)i, HighlightRenderers = new Renderer[0] };
-			GUITexture icon = Pic();
-			OptionControl oc = Tile<OptionControl>(new GameObject("GUITiles").transform, 0, "_XBoxMappingIcon", icon, "_XBoxMappingIconTexture", Add<MultiTexture>(icon.gameObject, "frames", Texs(25)), "_bindCameraCoordinates", bcc);
-			Transform t = oc.transform;
-			GUITexture frame = Pic();
-			frame.gameObject.AddComponent<MultiTexture>().frames = Texs(20);
-			MappingLabel label = Tile<MappingLabel>(t, 60, "_text", Add<GUIText>(), "leftGrip", Pic(), "rightGrip", Pic());
-			MappingGauge gauge = Tile<MappingGauge>(t, 120, "_text", Add<GUIText>(), "_frame", frame, "_indicator", Pic(), "_timeoutTexture", Pic());
-			label.noAutoShow = gauge.noAutoShow = true;
-			Host.Set(oc, "_controlhud", Add<ControlHUD>("_mappingLabelTile", label, "_mappingLabel", label, "_mappingGaugeTile", gauge, "_mappingGauge", gauge, "_mappingPreviewRenderTexture", Pic()));
-			Host.Set(oc, "_guitile_keyboard", Tile<GUITile_Keyboard>(t, 180));
-			Host.Set(oc, "_guitile_xbox", Tile<GUITile_XBox>(t, 240));
-			Host.Set(oc, "_guitile_hid", Tile<GUITile_HID>(t, 300));
-			Tile<GUITile_MappingTest>(t, 360);
-			System.Type ty = typeof(ControlLayoutDisplay).GetNestedType("TextMeshControlDisplay", System.Reflection.BindingFlags.NonPublic);
-			object d = System.Activator.CreateInstance(ty);
-			TextMesh tm = Add<TextMesh>();
-			tm.gameObject.AddComponent<MeshRenderer>();
-			ty.GetField("playerControlParameter").SetValue(d, P.leftAileron_);
-			ty.GetField("textmesh").SetValue(d, tm);
-			ty.GetField("spriteRenderer").SetValue(d, Add<SpriteRenderer>());
-			System.Array a = System.Array.CreateInstance(ty, 1);
-			a.SetValue(d, 0);
-			Add<ControlLayoutDisplay>("textmeshcontroldisplays", a);
-		});
+		Scenes.Register();
 		Host.LoadLevel("Menu");
-		Host.Seconds(1.5f);
+		Host.Seconds(0.5f);
+		Host.Key(KeyCode.Return, true); Host.Frame(); Host.Key(KeyCode.Return, false);
+		Host.Seconds(1f);
 		return OptionControl.optioncontrol;
 	}
 
@@ -214,27 +164,25 @@ public class ControlsTests : EngineTest
 	[Fact]
 	public void SelectionListenerPicksTheHidOfAPressedButtonAndSavesIt()
 	{
-		Rig();
-		Animator anim = Make<Animator>();
-		ControlSelectionListener csl = Make<ControlSelectionListener>();
-		Host.Set(csl, "targetAnimator", anim);
+		Scenes.Register();
+		Host.LoadLevel("Menu");
+		Animator anim = GameObject.Find("ControllerPick").GetComponent<Animator>();
 		anim.SetInteger("ControllerType", -1);
-		Host.Frames(2);
-		csl.activated = true;
 		Host.Key(KeyCode.Joystick2Button3, true);
 		Host.Seconds(1);
 		Assert.Equal(2, anim.GetInteger("ControllerType"));
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.deviceIndex"));
 		Assert.Equal(1, PlayerPrefs.GetInt("HIDInputHandler.hidinputhandler.controllerEnabled"));
-		Assert.False(csl.activated);
+		Assert.False(Find<ControlSelectionListener>().activated);
 		Host.Key(KeyCode.Joystick2Button3, false);
-		csl = Make<ControlSelectionListener>();
-		Host.Set(csl, "targetAnimator", anim);
-		csl.activated = true;
+		Application.Quit();
+		Host.Reset();
+		Scenes.Register();
+		Host.LoadLevel("Menu");
 		Host.Seconds(0.6f);
 		Host.Key(KeyCode.Return, true); Host.Axis("j2x1", 1f);
 		Host.Frames(3);
-		Assert.Equal(1, anim.GetInteger("ControllerType"));
+		Assert.Equal(1, GameObject.Find("ControllerPick").GetComponent<Animator>().GetInteger("ControllerType"));
 		Assert.Equal(1f, HIDInputHandler.hidinputhandler.playercontrolstate.leftAileron);
 	}
 
@@ -279,11 +227,12 @@ public class ControlsTests : EngineTest
 		PlayerPrefs.SetInt("xboxMapping.leftAileron.index", (int)XboxInputHandler.XInput_Index.a);
 		OptionControl oc = OpenMenu();
 		XboxInputHandler x = XboxInputHandler.xboxinputhandler;
+		bool on = x.controllerEnabled;
 		Assert.Equal(XboxInputHandler.XInput_Index.a, x.BindingMap[P.leftAileron]);
 		Hold(Find<GUITile_XBox>(), 3.2f);
 		Assert.Equal(XboxInputHandler.XInput_Index.leftThumbSouth, x.BindingMap[P.leftAileron]);
 		Assert.False(PlayerPrefs.HasKey("xboxMapping.leftAileron.index"));
-		Assert.False(x.controllerEnabled);
+		Assert.Equal(on, x.controllerEnabled);
 		Assert.Empty(Host.errors);
 	}
 
@@ -350,7 +299,7 @@ public class ControlsTests : EngineTest
 		Host.Frames(5);
 		Assert.False(ControlRemapper.controlremapper.isRemapping);
 		Assert.Equal("joyAxis3 +", Text(gauge).text);
-		Assert.Equal("joyAxis3 +", Find<TextMesh>().text);
+		Assert.Equal("joyAxis3 +", GameObject.Find("leftAileron_").GetComponent<TextMesh>().text);
 		Assert.Empty(Host.errors);
 		Application.Quit();
 		Host.Reset();
@@ -365,9 +314,10 @@ public class ControlsTests : EngineTest
 	public void TwoThumbDragsSetAirbrakesAndAileronsOnceTouchIsLoaded()
 	{
 		Menu();
-		Host.Touches(new Touch { fingerId = 3, position = new Vector2(300, 360), phase = TouchPhase.Began }, new Touch { fingerId = 4, position = new Vector2(900, 360), phase = TouchPhase.Began });
+		float right = Screen.width - 380;
+		Host.Touches(new Touch { fingerId = 3, position = new Vector2(300, 360), phase = TouchPhase.Began }, new Touch { fingerId = 4, position = new Vector2(right, 360), phase = TouchPhase.Began });
 		Host.Frame();
-		Host.Touches(new Touch { fingerId = 3, position = new Vector2(276, 312), phase = TouchPhase.Moved }, new Touch { fingerId = 4, position = new Vector2(948, 384), phase = TouchPhase.Moved });
+		Host.Touches(new Touch { fingerId = 3, position = new Vector2(276, 312), phase = TouchPhase.Moved }, new Touch { fingerId = 4, position = new Vector2(right + 48, 384), phase = TouchPhase.Moved });
 		Host.Frames(3);
 		Player p = Player.player;
 		Assert.Equal(0.5f, p.leftAirbrakeActuation, 3);
@@ -395,6 +345,8 @@ public class ControlsTests : EngineTest
 		Assert.Equal(0.5f, GamePad.LeftMotor(PlayerIndex.One));
 		Hold(tile, 0.1f);
 		Assert.Equal(InputHandler.Controller.xbox, InputHandler.inputhandler.controller);
+		MultiTexture icon = GameObject.Find("XBoxMappingIcon").GetComponent<MultiTexture>();
+		Assert.Same(icon.frames[(int)x.BindingMap[oc.currentBindingParameter]], icon.guiTexture.texture);
 		Hold(tile, 0.1f);
 		Assert.False(x.controllerEnabled);
 		Assert.Equal(0, PlayerPrefs.GetInt("XboxInputHandler.xboxinputhandler.controllerEnabled"));
