@@ -102,6 +102,8 @@ wait 1";
 		}
 		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>())
 			if (t.enabled && !string.IsNullOrEmpty(t.text) && t.color.a > 0.05f) now["text " + t.name] = t.text.Replace("\n", "\\n");
+		foreach (UnityEngine.UI.Text t in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+			if (t.enabled && !string.IsNullOrEmpty(t.text)) now["text " + t.name] = t.text.Replace("\n", "\\n");
 		foreach (var pair in now)
 		{
 			if ((!shown.TryGetValue(pair.Key, out string old) || old != pair.Value) && (flush || !shownAt.ContainsKey(pair.Key) || clock - shownAt[pair.Key] >= (pair.Key == "flight" ? 1f : 0.25f)))

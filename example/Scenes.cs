@@ -15,6 +15,9 @@ public static class Scenes
 		pillarMaterial = Host.Material();
 		Host.AddScene("Menu", BuildMenu);
 		Host.AddScene("Endless", BuildEndless);
+		Host.AddScene("Salvo", BuildSalvo);
+		Host.AddScene("Tutorial", BuildTutorial);
+		Host.AddScene("Escape", BuildEscape);
 	}
 
 	// ---- helpers: what a scene file holds ----
@@ -394,7 +397,8 @@ public static class Scenes
 		menu.label_play.text = "PLAY"; menu.label_tutorial.text = "TUTORIAL"; menu.label_about.text = "ABOUT"; menu.label_exit.text = "EXIT";
 	}
 
-	public static void BuildEndless()
+	// What each flying scene holds: the cockpit, the plane, the chase camera, its level part, the HUDs and the music.
+	static void Flight(Action<Player> level)
 	{
 		Managers();
 		GUITile[] top;
@@ -440,24 +444,7 @@ public static class Scenes
 		Parts(chase, "skyParticles", "KeyLight", "BounceLight", "DarkSpotBG");
 		Mesh(chase.transform.Find("DarkSpotBG").gameObject);
 
-		// the level: a pool of pillars, each with its gate, rumble speaker, dust and ghost box
-		GameObject pillar = Prefab("Pillar", "Obstacle");
-		pillar.layer = LayerMask.NameToLayer("Obstacle");
-		Mesh(pillar).sharedMaterial = pillarMaterial; Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16)); Add<Rigidbody>(pillar, "isKinematic", true);
-		GameObject gate = Obj("Gate", pillar.transform, "Gate");
-		gate.layer = LayerMask.NameToLayer("Gate");
-		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true); Add<AudioSource>(gate);
-		Parts(Add<Gate>(gate, "_color", Color.white), "_bullsEye", "_ring");
-		Pillar pillarScript = Add<Pillar>(pillar, "gateObject", gate, "greebleMaterial", pillarMaterial);
-		Parts(pillarScript, "rumbleSpeaker");
-		Add<AudioSource>(pillarScript.rumbleSpeaker);
-		GameObject dust = Obj("Dust", pillar.transform); Add<ParticleSystem>(dust);
-		Host.Set(pillarScript, "_particleSystem", dust);
-		GameObject ghost = Obj("GhostBox", pillar.transform); Mesh(ghost);
-		Host.Set(pillarScript, "_ghostBox", Add<GhostBox>(ghost));
-		GameObject level = Obj("EndlessLevelManager");
-		Add<ObjectPool>(level, "poolObject", pillar, "Length", 32);
-		Add<EndlessLevelManager>(level);
+		level(player);
 
 		GameObject warning = Prefab("ProximityWarning");
 		Mesh(warning); Add<AudioSource>(warning); Add<ProximityWarning>(warning, "clearWhite", new Color(1, 1, 1, 0));
@@ -504,5 +491,125 @@ public static class Scenes
 			profiles[i] = Add<ColourProfile>("ColourProfile" + i, null, "profile", new[] { look, look });
 		}
 		Add<ColourManager>("ColourManager", null, "colourProfiles", profiles);
+	}
+
+	public static void BuildEndless() { Flight(Pillars); }
+
+	// Endless's level: a pool of pillars, each with its gate, rumble speaker, dust and ghost box.
+	static void Pillars(Player player)
+	{
+		GameObject pillar = Prefab("Pillar", "Obstacle");
+		pillar.layer = LayerMask.NameToLayer("Obstacle");
+		Mesh(pillar).sharedMaterial = pillarMaterial; Add<BoxCollider>(pillar, "size", new Vector3(16, 16, 16)); Add<Rigidbody>(pillar, "isKinematic", true);
+		GameObject gate = Ring(pillar.transform, "Gate");
+		Pillar pillarScript = Add<Pillar>(pillar, "gateObject", gate, "greebleMaterial", pillarMaterial);
+		Parts(pillarScript, "rumbleSpeaker");
+		Add<AudioSource>(pillarScript.rumbleSpeaker);
+		GameObject dust = Obj("Dust", pillar.transform); Add<ParticleSystem>(dust);
+		Host.Set(pillarScript, "_particleSystem", dust);
+		GameObject ghost = Obj("GhostBox", pillar.transform); Mesh(ghost);
+		Host.Set(pillarScript, "_ghostBox", Add<GhostBox>(ghost));
+		GameObject level = Obj("EndlessLevelManager");
+		Add<ObjectPool>(level, "poolObject", pillar, "Length", 32);
+		Add<EndlessLevelManager>(level);
+	}
+
+	// A ring gate, named "Gate" as the plane looks for it: a trigger on the Gate layer with its bullseye and ring.
+	static GameObject Ring(Transform parent, string tag)
+	{
+		GameObject gate = Obj("Gate", parent, tag);
+		gate.layer = LayerMask.NameToLayer("Gate");
+		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true); Add<AudioSource>(gate);
+		Parts(Add<Gate>(gate, "_color", Color.white), "_bullsEye", "_ring");
+		return gate;
+	}
+
+	// Salvo: targets for the pillars, and a missile drone flying beside the plane.
+	public static void BuildSalvo() { Flight(Targets); }
+	static void Targets(Player player)
+	{
+		GameObject target = Prefab("SalvoTarget");
+		target.layer = LayerMask.NameToLayer("Enemy");
+		Mesh(target); Add<BoxCollider>(target); Add<Rigidbody>(target, "useGravity", false); Add<ParticleSystem>(target);
+		Add<AudioSource>(target, "clip", Host.Clip("Explosion", 3f));
+		Add<SalvoTarget>(target, "maxHealth", 10f);
+		GameObject level = Obj("SalvoManager");
+		Add<ObjectPool>(level, "poolObject", target, "Length", 16);
+		Add<SalvoManager>(level);
+
+		// the missile prefab is laid out inactive: a missile enabled as the pool is made would never fly
+		GameObject missile = Prefab("DroneMissile");
+		missile.SetActive(false);
+		Mesh(missile); Add<BoxCollider>(missile, "size", Vector3.one * 0.2f); Add<Rigidbody>(missile); Add<ParticleSystem>(missile); Add<AudioSource>(missile);
+		Parts(Add<DroneMissile>(missile, "maxFuel", 3f, "fuel", 3f, "emptyMass", 1f, "fuelMass", 2f, "_mainEngineThrust", 60f, "damagePerShot", 20f,
+			"thruster_aclip", Host.Clip("MissileThruster", 1f), "explode_aclip", Host.Clip("MissileExplosion", 2f)), "exhaust");
+		GameObject drone = Obj("MissileDrone");
+		drone.transform.position = player.transform.position + new Vector3(3, 0, -3);
+		Add<Rigidbody>(drone); Add<AudioSource>(drone);
+		MissileDrone pilot = Add<MissileDrone>(drone);
+		foreach (string side in new[] { "forward", "back", "up", "down", "left", "right" }) Part<MeshRenderer>(pilot, "thruster_" + side);
+		DroneWeapon weapon = Part<DroneWeapon>(pilot, "weapon");
+		Add<AudioSource>(weapon.gameObject);
+		Host.Set(weapon, "fireDelay", 0.5f); Host.Set(weapon, "damagePerShot", 20f);
+		Host.Set(weapon, "oPool", Add<ObjectPool>(weapon.gameObject, "poolObject", missile, "Length", 4));
+	}
+
+	// The tutorial: the autopilot and its HUD, the lesson sequence, the typewriter with the camera remote, practice gates.
+	public static void BuildTutorial() { Flight(Lessons); }
+	static void Lessons(Player player)
+	{
+		Add<AITutorialPlayer>("AITutorialPlayer");
+		TutorialHUD hud = Add<TutorialHUD>("TutorialHUD", null, "playerCtrl", player, "tutorialAI", Add<TutorialAI>(player.gameObject));
+		Parts(hud, "airspeed", "tutorialmessage", "lessonname", "autopilotmessage");
+		hud.prevButton = Pic("PrevButton", hud.transform, new Rect(40, 40, 120, 60));
+		hud.nextButton = Pic("NextButton", hud.transform, new Rect(1120, 40, 120, 60));
+		hud.leftFingerSpot = Pic("LeftFingerSpot", hud.transform, new Rect(-32, -32, 64, 64));
+		hud.rightFingerSpot = Pic("RightFingerSpot", hud.transform, new Rect(-32, -32, 64, 64));
+
+		GameObject[] steps = { Obj("Callout"), Obj("FlyingMessage"), Obj("RemoteAnimationTrigger"), Obj("GameStageChanger"), Obj("SequenceEnd") };
+		Add<Callout>(steps[0], "target", player.SubShell);
+		Add<SpriteRenderer>(steps[1]); Add<FlyingMessage>(steps[1], "_sprites", new[] { Host.Sprite() });
+		Add<RemoteAnimationTrigger>(steps[2], "_animator", Add<Animator>(Obj("LessonAnimator")), "_animationProperty", "Lesson", "_animationPropertyValue", 1, "_autoAdvance", 2f);
+		Add<GameStageChanger>(steps[3], "gamestage", EventManager.GameStage.running);
+		Add<AnimatedTutorialSequenceEnd>(steps[4]);
+		Add<TutorialSequence>("TutorialSequence", null, "steps", steps);
+
+		Host.Set(Find<InputHandler>(), "tutorialNavigation", true);
+		GameObject typer = Obj("TextChanger");
+		Add<AudioSource>(typer);
+		TextChanger.messageList[] messages = new TextChanger.messageList[3];
+		messages[0].message = "Each thumb flies one wing.";
+		messages[0].focusedControls = new[] { InputHandler.PlayerControlParameter.leftAileron, InputHandler.PlayerControlParameter.rightAileron };
+		messages[1].message = "Both airbrakes slow you down.";
+		messages[1].focusedControls = new[] { InputHandler.PlayerControlParameter.leftAirbrake, InputHandler.PlayerControlParameter.rightAirbrake };
+		messages[2].message = "Now fly through the rings.";
+		messages[2].focusedControls = new InputHandler.PlayerControlParameter[0];
+		Add<TextChanger>(typer, "_messageList", messages, "_textComponent", Add<UnityEngine.UI.Text>(typer), "_chaseCameraRemote", Add<ChaseCameraRemote>("ChaseCameraRemote"),
+			"_options", new TextChanger.Options { activated = true, typeOnEffect = true, autoAdvance = true, autoAdvancePause = 3, charactersPerSecond = 20, cursorBlinkRate = 2, typeSound = Host.Clip("Type", 0.1f) });
+
+		GameObject gate = Prefab("PracticeGate", "Gate");
+		Mesh(gate);
+		Ring(gate.transform, null);
+		Add<TutorialGateSpawner>("TutorialGateSpawner", null, "GateObject", gate, "player", player.transform);
+	}
+
+	// Escape: segments placed on the bars of a tempo clock in place of the pillars, and a printed tunnel.
+	public static void BuildEscape() { Flight(Tunnel); }
+	static void Tunnel(Player player)
+	{
+		GameObject segment = Prefab("Segment", "Obstacle");
+		Mesh(segment); Add<BoxCollider>(segment);
+		GameObject level = Obj("EscapeLevelManager");
+		Add<ObjectPool>(level, "poolObject", segment, "Length", 8);
+		Add<EscapeLevelManager>(level, "_player", player.transform);
+		GameObject clock = Obj("Tempo");
+		Add<AudioSource>(clock, "clip", Host.Clip("EscapeLoop", 16f), "loop", true, "playOnAwake", true);
+		Add<Tempo>(clock, "_timing", new Tempo.Timing { bpm = 120, signature = 4 });
+		GameObject node = Prefab("TunnelNode");
+		Add<TunnelNode>(node);
+		GameObject tile = Prefab("TunnelTile");
+		Mesh(tile);
+		Add<TunnelPrinter>("TunnelPrinter", null, "tunnelNode", node, "tileObject", tile, "rebuild", true,
+			"perlinNoiseParameters", new TunnelPrinter.PerlinNoiseParameters { octaves = 2, multiplier = 50, lacunarity = 2f, persistence = 0.5f });
 	}
 }
