@@ -119,13 +119,14 @@ public class EndlessTests : EngineTest
 	}
 
 	[Fact]
-	public void ProximityNearAPillarGivesProximityPlacesAWarningAndRumbles()
+	public void BesideATurnedPillarProximityPlacesAWarningRumblesANearMissScoresAndTheAfterburnerIgnites()
 	{
 		Player p = Endless(3);
-		p.engine.fuel = 0;
 		GameObject pillar = GameObject.FindGameObjectsWithTag("Obstacle")[0];
 		Transform t = pillar.transform;
-		p.transform.position = t.TransformPoint(new Vector3(8 + 4 / t.lossyScale.x, 0, 0));
+		// 4 units off its face: inside the world bounds of the turned box, clear of the box
+		System.Func<Vector3> beside = () => t.TransformPoint(new Vector3(8 + 4 / t.lossyScale.x, 0, 0));
+		p.transform.position = beside();
 		p.transform.rotation = Quaternion.LookRotation(-t.right);
 		p.rigidbody.velocity = -t.right * 30;
 		Host.Frames(2);
@@ -136,6 +137,12 @@ public class EndlessTests : EngineTest
 		Assert.Same(pillar, warning.linkedObstacle);
 		Assert.True(warning.audio.isPlaying);
 		Assert.True(ChaseCamera.chasecamera.rumble > 0);
+		p.rigidbody.velocity = t.right * 30;
+		Host.Frames(5);
+		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.NearMiss].displayScore);
+		p.rigidbody.useGravity = p.engine.burn = false;
+		for (int i = 0; i < 180 && !p.engine.burn; i++) { p.transform.position = beside(); p.rigidbody.velocity = Vector3.zero; Host.Frame(); }
+		Assert.True(p.engine.burn);
 	}
 
 	[Fact]
@@ -210,7 +217,7 @@ public class EndlessTests : EngineTest
 		p.engine.fuel = 0;
 		p.ringScore = 3;
 		Transform pillar = GameObject.FindGameObjectsWithTag("Obstacle")[0].transform;
-		p.rigidbody.useGravity = false; p.rigidbody.mass = 1e6f;
+		p.rigidbody.useGravity = p.engine.burn = false; p.rigidbody.mass = 1e6f;
 		p.transform.position = pillar.TransformPoint(new Vector3(8, 0, 0));
 		p.rigidbody.velocity = p.rigidbody.angularVelocity = Vector3.zero;
 		Host.Seconds(1.5f);

@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's physics: Physics (raycasts against collider bounds, contact messages), Rigidbody, Collider, BoxCollider, Collision, RaycastHit.
+// Stand-in for Unity 4.6's physics: Physics (raycasts against collider bounds, contact messages of the oriented boxes), Rigidbody, Collider, BoxCollider, Collision, RaycastHit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +45,13 @@ namespace UnityEngine
         internal virtual Vector3 BoxCenter { get { return Vector3.zero; } }
         internal virtual Vector3 BoxSize { get { return Vector3.one; } }
         internal void WorldBox(out Vector3 min, out Vector3 max) { Physics.Box(transform, BoxCenter, BoxSize, out min, out max); }
+        // the turned box: its centre and half-edge vectors in the world
+        internal Vector3 OrientedBox(Vector3[] half)
+        {
+            Vector3 c = transform.TransformPoint(BoxCenter);
+            for (int k = 0; k < 3; k++) half[k] = transform.TransformPoint(BoxCenter + Physics.Unit(k, BoxSize[k] * 0.5f)) - c;
+            return c;
+        }
         internal Rigidbody Body()
         {
             for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; }
@@ -140,7 +147,7 @@ namespace UnityEngine
             touching.Clear();
         }
 
-        static Vector3 Unit(int k, float s) { return k == 0 ? new Vector3(s, 0, 0) : k == 1 ? new Vector3(0, s, 0) : new Vector3(0, 0, s); }
+        internal static Vector3 Unit(int k, float s) { return k == 0 ? new Vector3(s, 0, 0) : k == 1 ? new Vector3(0, s, 0) : new Vector3(0, 0, s); }
 
         internal static void Box(Transform t, Vector3 center, Vector3 size, out Vector3 min, out Vector3 max)
         {
@@ -199,11 +206,12 @@ namespace UnityEngine
             List<Collider> cols = new List<Collider>();
             foreach (Collider c in Engine.Components<Collider>()) if (c.enabled) cols.Add(c);
             int n = cols.Count;
-            Vector3[] lo = new Vector3[n], hi = new Vector3[n];
+            Vector3[] lo = new Vector3[n], hi = new Vector3[n], mid = new Vector3[n];
+            Vector3[][] half = new Vector3[n][];
             Rigidbody[] body = new Rigidbody[n];
-            for (int i = 0; i < n; i++) { cols[i].WorldBox(out lo[i], out hi[i]); body[i] = cols[i].Body(); }
+            for (int i = 0; i < n; i++) { cols[i].WorldBox(out lo[i], out hi[i]); body[i] = cols[i].Body(); half[i] = new Vector3[3]; mid[i] = cols[i].OrientedBox(half[i]); }
             var now = new Dictionary<(Collider, Collider), bool>(new PairComparer());
-            var sends = new List<(int, int, bool, string)>();
+            var sends = new List<(int, int, bool, string, Vector3)>();
             for (int i = 0; i < n; i++)
                 for (int j = i + 1; j < n; j++)
                 {
@@ -214,11 +222,12 @@ namespace UnityEngine
                     if (!trig && (a == null || a.isKinematic) && (b == null || b.isKinematic)) continue;
                     bool apart = false;
                     for (int k = 0; k < 3; k++) apart |= lo[i][k] > hi[j][k] || lo[j][k] > hi[i][k];
-                    if (apart) continue;
+                    Vector3 normal;
+                    if (apart || !Overlap(mid[i], half[i], mid[j], half[j], out normal)) continue;
                     var key = (cols[i], cols[j]);
                     now[key] = trig;
                     bool was = touching.ContainsKey(key) || touching.ContainsKey((cols[j], cols[i]));
-                    sends.Add((i, j, trig, was ? "Stay" : "Enter"));
+                    sends.Add((i, j, trig, was ? "Stay" : "Enter", normal));
                 }
             var exits = new List<KeyValuePair<(Collider, Collider), bool>>();
             foreach (var p in touching)
@@ -226,8 +235,9 @@ namespace UnityEngine
             touching = now;
             foreach (var s in sends)
             {
-                Send(cols[s.Item1], cols[s.Item2], s.Item3, s.Item4, Contact(lo[s.Item1], hi[s.Item1], lo[s.Item2], hi[s.Item2]));
-                Send(cols[s.Item2], cols[s.Item1], s.Item3, s.Item4, Contact(lo[s.Item2], hi[s.Item2], lo[s.Item1], hi[s.Item1]));
+                Vector3 at = Contact(cols[s.Item1], mid[s.Item1], half[s.Item1], cols[s.Item2], mid[s.Item2], half[s.Item2], s.Item5);
+                Send(cols[s.Item1], cols[s.Item2], s.Item3, s.Item4, new[] { new ContactPoint { point = at, normal = s.Item5 } });
+                Send(cols[s.Item2], cols[s.Item1], s.Item3, s.Item4, new[] { new ContactPoint { point = at, normal = -s.Item5 } });
             }
             foreach (var e in exits)
             {
@@ -238,14 +248,46 @@ namespace UnityEngine
 
         static bool Alive(Collider c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
 
-        static ContactPoint[] Contact(Vector3 minS, Vector3 maxS, Vector3 minO, Vector3 maxO)
+        // Separating axes of two turned boxes: their 3 + 3 face normals and the 9 cross products of their edges.
+        // Touching when no axis separates them; the normal is the axis of least overlap, pointing from b to a.
+        static bool Overlap(Vector3 ca, Vector3[] ea, Vector3 cb, Vector3[] eb, out Vector3 normal)
         {
-            Vector3 lo = new Vector3(Math.Max(minS.x, minO.x), Math.Max(minS.y, minO.y), Math.Max(minS.z, minO.z));
-            Vector3 hi = new Vector3(Math.Min(maxS.x, maxO.x), Math.Min(maxS.y, maxO.y), Math.Min(maxS.z, maxO.z));
-            int axis = 0;
-            for (int k = 1; k < 3; k++) if (hi[k] - lo[k] < hi[axis] - lo[axis]) axis = k;
-            float side = minS[axis] + maxS[axis] >= minO[axis] + maxO[axis] ? 1f : -1f;
-            return new[] { new ContactPoint { point = (lo + hi) * 0.5f, normal = Unit(axis, side) } };
+            normal = Vector3.zero;
+            float least = float.MaxValue;
+            Vector3 d = ca - cb;
+            for (int i = 0; i < 15; i++)
+            {
+                Vector3 l = i < 3 ? Vector3.Cross(ea[(i + 1) % 3], ea[(i + 2) % 3]) : i < 6 ? Vector3.Cross(eb[(i + 1) % 3], eb[(i + 2) % 3]) : Vector3.Cross(ea[(i - 6) / 3], eb[i % 3]);
+                float m = l.magnitude;
+                if (m < 1e-6f) continue;
+                l = l * (1f / m);
+                float dl = Vector3.Dot(d, l), over = Reach(ea, l) + Reach(eb, l) - Math.Abs(dl);
+                if (over < 0f) return false;
+                if (over < least) { least = over; normal = dl < 0f ? -l : l; }
+            }
+            return true;
+        }
+        static float Reach(Vector3[] e, Vector3 l) { return Math.Abs(Vector3.Dot(e[0], l)) + Math.Abs(Vector3.Dot(e[1], l)) + Math.Abs(Vector3.Dot(e[2], l)); }
+
+        // The contact point: the corner, edge or face middle that one box drives deepest into the other (a's, else b's, else between them).
+        static Vector3 Contact(Collider a, Vector3 ca, Vector3[] ea, Collider b, Vector3 cb, Vector3[] eb, Vector3 n)
+        {
+            Vector3 pa = Deepest(ca, ea, -n), pb = Deepest(cb, eb, n);
+            return Inside(b, pa) ? pa : Inside(a, pb) ? pb : (pa + pb) * 0.5f;
+        }
+        static Vector3 Deepest(Vector3 c, Vector3[] e, Vector3 dir)
+        {
+            for (int k = 0; k < 3; k++)
+            {
+                float s = Vector3.Dot(e[k], dir);
+                if (Math.Abs(s) > 1e-3f * e[k].magnitude) c += s > 0f ? e[k] : -e[k];
+            }
+            return c;
+        }
+        static bool Inside(Collider c, Vector3 p)
+        {
+            Vector3 l = c.transform.InverseTransformPoint(p) - c.BoxCenter, h = c.BoxSize * 0.5f;
+            return Math.Abs(l.x) <= Math.Abs(h.x) + 1e-4f && Math.Abs(l.y) <= Math.Abs(h.y) + 1e-4f && Math.Abs(l.z) <= Math.Abs(h.z) + 1e-4f;
         }
 
         static void Send(Collider self, Collider other, bool trig, string kind, ContactPoint[] contacts)
