@@ -201,8 +201,8 @@ public class ComponentTests : EngineTest
 		wall.size = new Vector3(10, 100, 1);
 		TrajectoryPlotter plot = Make<TrajectoryPlotter>();
 		plot.target = body.transform;
+		Make<Camera>();
 		Host.Frame();
-		plot.SendMessage("OnRenderObject");
 		Assert.Equal(28, Field(plot, "_trajectoryLength"));
 		Assert.Equal(10f - 9.81f / 2, plot.PlotTrajectoryAtTime(Vector3.zero, body.velocity, 1f).y, 3);
 		Flag flag = new Flag(5);

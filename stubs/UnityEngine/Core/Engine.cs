@@ -305,6 +305,7 @@ namespace UnityEngine
             Resume(ReadyInUpdate);
             AudioSource.AdvanceAll(Time.unscaledDeltaTime);
             Each("LateUpdate");
+            foreach (Camera c in Components<Camera>()) if (c.enabled) Each("OnRenderObject"); // after each camera renders the scene
             Each("OnGUI");
             Resume(co => co.waitFor is WaitForEndOfFrame);
             RunDestroys();
