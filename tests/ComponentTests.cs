@@ -113,13 +113,13 @@ public class ComponentTests : EngineTest
 	public void ParticleGridSnapsAroundThePointAheadOfThePlayer()
 	{
 		ParticleSystem particles = Make<ParticleSystem>();
-		particles.Emit(30);
+		particles.emissionRate = 60; particles.startLifetime = 0.5f;
 		particle3DGrid grid = Make<particle3DGrid>();
 		grid.particles = particles;
 		grid.player = new GameObject("player").transform;
 		grid.player.position = new Vector3(12, 1, 0);
-		Host.Frame();
-		ParticleSystem.Particle[] p = new ParticleSystem.Particle[30];
+		Host.Seconds(1);
+		ParticleSystem.Particle[] p = new ParticleSystem.Particle[100];
 		Assert.Equal(30, particles.GetParticles(p));
 		Assert.Equal(new Vector3(4, -8, -4), p[0].position);
 		Assert.Equal(new Vector3(8, -8, 0), p[26].position);

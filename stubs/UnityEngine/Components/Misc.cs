@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's ParticleSystem and Animator (plain state), the uGUI Graphic/Image/Text, and a copy-on-write property bag they share with Material.
+// Stand-in for Unity 4.6's ParticleSystem (emission over time, particles ageing) and Animator (plain state), the uGUI Graphic/Image/Text, and a copy-on-write property bag they share with Material.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,10 +26,12 @@ namespace UnityEngine
         {
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
+            internal float life;
         }
 
         Particle[] parts = new Particle[0];
         bool playing = true;
+        float due;
         public float emissionRate { get; set; } = 10f;
         public bool enableEmission { get; set; } = true;
         public float startSpeed { get; set; } = 5f;
@@ -46,7 +48,7 @@ namespace UnityEngine
         {
             Particle[] a = new Particle[parts.Length + Math.Max(0, Math.Min(count, maxParticles - parts.Length))];
             Array.Copy(parts, a, parts.Length);
-            for (int i = parts.Length; i < a.Length; i++) a[i] = new Particle { position = transform.position, velocity = transform.forward * startSpeed };
+            for (int i = parts.Length; i < a.Length; i++) a[i] = new Particle { position = transform.position, velocity = transform.forward * startSpeed, life = startLifetime };
             parts = a;
         }
 
@@ -62,6 +64,22 @@ namespace UnityEngine
             Particle[] a = new Particle[Math.Max(0, Math.Min(Math.Min(size, particles.Length), maxParticles))];
             Array.Copy(particles, a, a.Length);
             parts = a;
+        }
+
+        // Each frame after Update: the particles move and age, die at their lifetime, and a playing system emits at its rate.
+        internal static void SimulateAll(float dt)
+        {
+            foreach (ParticleSystem ps in Engine.Components<ParticleSystem>())
+            {
+                List<Particle> alive = new List<Particle>();
+                foreach (Particle p in ps.parts)
+                    if (p.life > dt) alive.Add(new Particle { position = p.position + p.velocity * dt, velocity = p.velocity, life = p.life - dt });
+                ps.parts = alive.ToArray();
+                ps.due = ps.playing && ps.enableEmission ? ps.due + ps.emissionRate * dt : 0f;
+                int n = (int)ps.due;
+                ps.due -= n;
+                ps.Emit(n);
+            }
         }
     }
 

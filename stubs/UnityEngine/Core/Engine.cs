@@ -304,6 +304,7 @@ namespace UnityEngine
             RunInvokes();
             Resume(ReadyInUpdate);
             AudioSource.AdvanceAll(Time.unscaledDeltaTime);
+            ParticleSystem.SimulateAll(Time.deltaTime);
             Each("LateUpdate");
             foreach (Camera c in Components<Camera>()) if (c.enabled) Each("OnRenderObject"); // after each camera renders the scene
             Each("OnGUI");
