@@ -24,6 +24,7 @@ public static class Scenes
 	static T Add<T>(GameObject go, params object[] fields) where T : Component
 	{
 		T c = go.AddComponent<T>();
+		if (c is AudioSource a) a.playOnAwake = false; // the game starts the scenes' sources itself
 		Fill(c);
 		for (int i = 0; i < fields.Length; i += 2) Host.Set(c, (string)fields[i], fields[i + 1]);
 		return c;

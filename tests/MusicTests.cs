@@ -232,7 +232,7 @@ public class MusicTests : EngineTest
 	}
 
 	[Fact]
-	public void TempoCountsBeatsFromItsClipAndTheEscapeLevelSpawnsOnEachBarsFirstBeat()
+	public void TempoCountsBeatsFromItsClipPlayingOnAwakeAndTheEscapeLevelSpawnsOnEachBarsFirstBeat()
 	{
 		GameObject segment = new GameObject("segment");
 		segment.SetActive(false);
@@ -244,7 +244,6 @@ public class MusicTests : EngineTest
 		Tempo tempo = Make<Tempo>();
 		AudioSource clock = tempo.gameObject.AddComponent<AudioSource>();
 		clock.clip = Host.Clip("loop", 60f);
-		clock.Play();
 		tempo._timing = new Tempo.Timing { bpm = 120, signature = 4 };
 		int beats = 0;
 		Tempo.OnBeat count = () => beats++;

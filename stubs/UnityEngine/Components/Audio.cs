@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's audio: AudioClip, AudioSource (play state and time advancing with frames), AudioReverbZone, AudioSettings, AudioListener.
+// Stand-in for Unity 4.6's audio: AudioClip, AudioSource (play state, playOnAwake and time advancing with frames), AudioReverbZone, AudioSettings, AudioListener.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,7 +27,11 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float dopplerLevel { get; set; } = 1f;
         public float minDistance { get; set; } = 1f;
+        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get { return playing && !paused && enabled && gameObject.activeInHierarchy; } }
+        internal bool woken;
+        // when it wakes (its scene loads, it is instantiated or activated) it plays its clip if playOnAwake is set
+        internal void Wake() { woken = true; if (playOnAwake && enabled) Play(); }
 
         public void Play()
         {

@@ -92,6 +92,7 @@ namespace UnityEngine
         }
         internal static void ProcessPending()
         {
+            foreach (AudioSource s in Components<AudioSource>()) if (!s.woken) s.Wake();
             while (pending.Count > 0)
             {
                 MonoBehaviour[] batch = pending.ToArray();
@@ -105,6 +106,7 @@ namespace UnityEngine
         {
             foreach (Component c in go.components.ToArray())
             {
+                if (nowActive && c is AudioSource s) s.Wake();
                 if (!(c is MonoBehaviour mb) || !mb.loaded || mb.isDestroyed) continue;
                 if (nowActive) { if (!mb.awoken) Awaken(mb); else if (mb.enabled) Call(mb, "OnEnable", null, true); }
                 else
@@ -257,6 +259,7 @@ namespace UnityEngine
             root.transform.localRotation = rotation ?? source.transform.rotation;
             foreach (var pair in map)
                 if (pair.Key is Component c) Clone.CopyFields(c, (Component)pair.Value, map);
+            foreach (var pair in map) if (pair.Value is AudioSource s && s.gameObject.activeInHierarchy) s.Wake();
             var created = new List<MonoBehaviour>();
             foreach (var pair in map) if (pair.Value is MonoBehaviour mb) { pending.Remove(mb); mb.loaded = true; created.Add(mb); }
             foreach (MonoBehaviour mb in created)
