@@ -93,6 +93,7 @@ wait 1";
 		List<string> tiles = new List<string>();
 		foreach (GUITile tile in UnityEngine.Object.FindObjectsOfType<GUITile>()) if (tile.visible && tile.visibility == 1f) tiles.Add(tile.name);
 		now["tiles"] = string.Join(" ", tiles);
+		now["screen"] = Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : " windowed") + ", UI scale " + GUIMain.UIScale.ToString("0.00", CultureInfo.InvariantCulture);
 		now["paused"] = EventManager.paused.ToString();
 		if (PlayButton.playbutton) now["play mode"] = PlayButton.playbutton.transition.ToString();
 		if (Player.player && Player.player.rigidbody)

@@ -58,16 +58,16 @@ public class ComponentTests : EngineTest
 		EncryptionExample example = Make<EncryptionExample>();
 		Host.Frame();
 		Assert.Equal("savedString", GhostPrefs.GetString("stringKey", null));
-		Host.Mouse(new Vector2(200, 720 - 175));
+		Host.Mouse(new Vector2(200, 1080 - 175));
 		Host.Type("paper plane");
 		Host.Frame();
-		Host.Click(new Vector2(150, 720 - 240));
+		Host.Click(new Vector2(150, 1080 - 240));
 		Host.Frame();
 		string cipher = (string)Field(example, "encryptedString");
 		Assert.NotEqual("paper plane", cipher);
 		Assert.Equal("paper plane", GhostPrefs.DecryptString(cipher));
 		Host.Frame();
-		Host.Click(new Vector2(300, 720 - 240));
+		Host.Click(new Vector2(300, 1080 - 240));
 		Host.Frame();
 		Assert.Equal("paper plane", Field(example, "guiDecryptedString"));
 
@@ -281,7 +281,7 @@ public class ComponentTests : EngineTest
 		Host.Frame();
 		tile.visible = true;
 		Host.Seconds(3);
-		Assert.Equal(new Vector2(640, 360), GUI_VanishingPoint.gui_vanishingpoint.GUICorner);
+		Assert.Equal(new Vector2(960, 540), GUI_VanishingPoint.gui_vanishingpoint.GUICorner);
 		Assert.True(cam.transform.forward.x > 0.15f && cam.transform.forward.y < -0.08f);
 	}
 

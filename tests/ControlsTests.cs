@@ -355,9 +355,9 @@ public class ControlsTests : EngineTest
 	public void TwoThumbDragsSetAirbrakesAndAileronsOnceTouchIsLoaded()
 	{
 		Menu();
-		Host.Touches(new Touch { fingerId = 3, position = new Vector2(300, 360), phase = TouchPhase.Began }, new Touch { fingerId = 4, position = new Vector2(900, 360), phase = TouchPhase.Began });
+		Host.Touches(new Touch { fingerId = 3, position = new Vector2(300, 360), phase = TouchPhase.Began }, new Touch { fingerId = 4, position = new Vector2(1350, 360), phase = TouchPhase.Began });
 		Host.Frame();
-		Host.Touches(new Touch { fingerId = 3, position = new Vector2(276, 312), phase = TouchPhase.Moved }, new Touch { fingerId = 4, position = new Vector2(948, 384), phase = TouchPhase.Moved });
+		Host.Touches(new Touch { fingerId = 3, position = new Vector2(276, 312), phase = TouchPhase.Moved }, new Touch { fingerId = 4, position = new Vector2(1398, 384), phase = TouchPhase.Moved });
 		Host.Frames(3);
 		Player p = Player.player;
 		Assert.Equal(0.5f, p.leftAirbrakeActuation, 3);

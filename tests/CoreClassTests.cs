@@ -25,7 +25,7 @@ public class CoreClassTests : EngineTest
 		Host.Frames(2);
 		Assert.Equal(1, resumes);
 		Assert.Equal(0.5f / 60f, Time.deltaTime, 5);
-		Make<ResolutionController>().TryChangeResolution(5);
+		Make<ResolutionController>().TryChangeResolution(2);
 		Host.Frames(2);
 		Assert.Equal(2, layouts);
 		EventManager.onPause -= onPause; EventManager.onUnPause -= onResume; EventManager.onLayoutChange -= onLayout;

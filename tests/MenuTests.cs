@@ -136,14 +136,14 @@ public class MenuTests : EngineTest
 	[Fact]
 	public void OldMainMenuPlaysTutorialsAboutAndExitsByMouse()
 	{
-		foreach (var (x, y, level, errors) in new[] { (500f, 190f, "OldMenu", 1), (640f, 300f, "Endless", 0), (640f, 80f, "OldMenu", 0) })
+		foreach (var (x, y, level, errors) in new[] { (750f, 285f, "OldMenu", 1), (960f, 450f, "Endless", 0), (960f, 120f, "OldMenu", 0) })
 		{
 			Host.Reset();
 			Load("OldMenu");
 			Host.Seconds(1.5f);
-			Host.Click(new Vector2(900, 190));
+			Host.Click(new Vector2(1350, 285));
 			Host.Seconds(0.5f);
-			Host.Click(new Vector2(640, 360));
+			Host.Click(new Vector2(960, 540));
 			Host.Seconds(0.5f);
 			Host.Click(new Vector2(x, y));
 			Host.Seconds(1.5f);

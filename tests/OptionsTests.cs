@@ -64,28 +64,50 @@ public class OptionsTests : EngineTest
 	static void Hide() { GUITile.CloseOldTopLevelParent(); }
 
 	[Fact]
-	public void ResolutionStepsAndClickAppliesWithFpsShownWhileOpen()
+	public void ResolutionStepsAndClickAppliesWithFpsShownWhileOpenAndTheScreenStaysAfterRestart()
 	{
 		GUIText fps = null;
-		OptionResolution t = Open<OptionResolution>(r =>
+		Action<OptionResolution> setup = r =>
 		{
 			GUITexture frame = Make<GUITexture>();
 			Host.Set(frame.gameObject.AddComponent<MultiTexture>(), "frames", new[] { Host.Texture(1, 1), Host.Texture(1, 1) });
 			Host.Set(r, "_GUIframe", frame);
 			Host.Set(r, "_fpsCounter", fps = Make<GUIText>());
 			Host.Set(r, "resolutioncontroller", Make<ResolutionController>());
-		});
+		};
+		OptionResolution t = Open(setup);
 		Assert.True(Host.errors.Count == 0, string.Join("\n", Host.errors));
 		Assert.True(fps.enabled);
 		Assert.EndsWith(" fps", fps.text);
 		Press(t, -25f);
-		Assert.Equal("1366 x 768", t.guiText.text);
-		Assert.Equal(1280, Screen.width);
+		Assert.Equal("800 x 600", t.guiText.text);
+		Assert.Equal(1920, Screen.width);
 		Press(t);
-		Assert.Equal(new[] { 1366, 768 }, new[] { Screen.width, Screen.height });
+		Assert.Equal(new[] { 800, 600 }, new[] { Screen.width, Screen.height });
 		Hide();
 		Host.Frames(30);
 		Assert.False(fps.enabled);
+		t = Open(setup, true);
+		Assert.Equal(new[] { 800, 600 }, new[] { Screen.width, Screen.height });
+		Assert.Equal("800 x 600", t.guiText.text);
+	}
+
+	[Fact]
+	public void AtTheFirstStartOpeningAndClosingOpticsLeavesTheScreenAndTheUIScaleComesBackAfterRestart()
+	{
+		Scenes.Register(); Host.LoadLevel("Menu");
+		Host.Seconds(1.5f);
+		Host.Click(new Vector2(520, 50));
+		Host.Seconds(1f);
+		Press(GameObject.Find("UIScale").GetComponent<OptionUIScale>(), Enumerable.Repeat(25f, 20).ToArray());
+		Host.Click(new Vector2(520, 50));
+		Host.Seconds(1f);
+		Assert.Null(GUIMain.guimain.currentOpenedParent);
+		Assert.Equal(new[] { 1920, 1080 }, new[] { Screen.width, Screen.height });
+		Application.Quit(); Host.Reset();
+		Scenes.Register(); Host.LoadLevel("Menu");
+		Host.Seconds(1.5f);
+		Assert.Equal(1.2f, GUIMain.UIScale, 3);
 	}
 
 	[Fact]
@@ -357,7 +379,7 @@ public class OptionsTests : EngineTest
 		Press(full, 25f, 25f);
 		Press(res, up.Take(5).ToArray());
 		Assert.Equal(new[] { 120, 4, 0 }, new[] { OptionFOV.maxFOV, QualitySettings.GetQualityLevel(), (int)full._pendingScreenmode });
-		Assert.Equal("1366 x 768", res.guiText.text);
+		Assert.Equal("800 x 600", res.guiText.text);
 	}
 
 	[Fact]

@@ -51,7 +51,7 @@ public class TutorialTests : EngineTest
 		Host.Set(hud, "playerCtrl", p);
 		Host.Set(hud, "tutorialAI", ai);
 		Host.Frames(3);
-		Host.Click(new Vector2(1152, 72));
+		Host.Click(new Vector2(1728, 108));
 		Host.Frames(6);
 		Assert.Equal(TutorialAI.TutorialAILesson.Fly, ai.tutorialAIlesson);
 		Assert.Equal("How fly forwards at a steady speed", hud.lessonname.text);

@@ -16,11 +16,11 @@ namespace UnityEngine
         public static void Reset(int seed = 0)
         {
             Engine.Clear();
+            PlayerPrefs.Reload();
             Time.Reset(); Input.Reset(); Screen.Reset(); QualitySettings.Reset();
             Physics.ResetState(); RenderSettings.ResetState(); AudioSettings.ResetState(); AudioListener.ResetState(); GUI.ResetState();
             GamePad.ResetState();
             Random.Seed(seed);
-            PlayerPrefs.Reload();
             Application.loadedLevelName = ""; Application.loadedLevel = -1; Application.isLoadingLevel = false;
             quitRequested = false;
             errors.Clear();

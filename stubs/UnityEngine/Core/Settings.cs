@@ -47,16 +47,23 @@ namespace UnityEngine
         public static bool showCursor { get; set; }
         public static Resolution[] resolutions { get; internal set; }
         public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
+        // the player keeps the screen it last ran with under these keys of the PlayerPrefs
+        const string keyWidth = "Screenmanager Resolution Width", keyHeight = "Screenmanager Resolution Height", keyFullScreen = "Screenmanager Is Fullscreen mode";
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+            PlayerPrefs.SetInt(keyWidth, width); PlayerPrefs.SetInt(keyHeight, height); PlayerPrefs.SetInt(keyFullScreen, fullscreen ? 1 : 0);
         }
+        // a start: as the player last ran, at the first start full screen at the display's native (largest) resolution
         internal static void Reset()
         {
-            width = 1280; height = 720; fullScreen = false; dpi = 96f; showCursor = true;
+            dpi = 96f; showCursor = true;
             int[,] sizes = { { 800, 600 }, { 1024, 768 }, { 1280, 720 }, { 1366, 768 }, { 1600, 900 }, { 1920, 1080 } };
             resolutions = new Resolution[sizes.GetLength(0)];
             for (int i = 0; i < resolutions.Length; i++) resolutions[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = 60 };
+            width = PlayerPrefs.GetInt(keyWidth, resolutions[resolutions.Length - 1].width);
+            height = PlayerPrefs.GetInt(keyHeight, resolutions[resolutions.Length - 1].height);
+            fullScreen = PlayerPrefs.GetInt(keyFullScreen, 1) == 1;
         }
     }
 
