@@ -58,19 +58,19 @@ public class ComponentTests : EngineTest
 		EncryptionExample example = Make<EncryptionExample>();
 		Host.Frame();
 		Assert.Equal("savedString", GhostPrefs.GetString("stringKey", null));
-		Host.Click(new Vector2(300, 720 - 240));
+		Host.Click(new Vector2(300, 1080 - 240));
 		Host.Frame();
 		Assert.Empty(Host.errors);
-		Host.Mouse(new Vector2(200, 720 - 175));
+		Host.Mouse(new Vector2(200, 1080 - 175));
 		Host.Type("paper plane");
 		Host.Frame();
-		Host.Click(new Vector2(150, 720 - 240));
+		Host.Click(new Vector2(150, 1080 - 240));
 		Host.Frame();
 		string cipher = (string)Field(example, "encryptedString");
 		Assert.NotEqual("paper plane", cipher);
 		Assert.Equal("paper plane", GhostPrefs.DecryptString(cipher));
 		Host.Frame();
-		Host.Click(new Vector2(300, 720 - 240));
+		Host.Click(new Vector2(300, 1080 - 240));
 		Host.Frame();
 		Assert.Equal("paper plane", Field(example, "guiDecryptedString"));
 
@@ -116,13 +116,13 @@ public class ComponentTests : EngineTest
 	public void ParticleGridSnapsAroundThePointAheadOfThePlayer()
 	{
 		ParticleSystem particles = Make<ParticleSystem>();
-		particles.Emit(30);
+		particles.emissionRate = 60; particles.startLifetime = 0.5f;
 		particle3DGrid grid = Make<particle3DGrid>();
 		grid.particles = particles;
 		grid.player = new GameObject("player").transform;
 		grid.player.position = new Vector3(12, 1, 0);
-		Host.Frame();
-		ParticleSystem.Particle[] p = new ParticleSystem.Particle[30];
+		Host.Seconds(1);
+		ParticleSystem.Particle[] p = new ParticleSystem.Particle[100];
 		Assert.Equal(30, particles.GetParticles(p));
 		Assert.Equal(new Vector3(4, -8, -4), p[0].position);
 		Assert.Equal(new Vector3(8, -8, 0), p[26].position);
@@ -204,8 +204,8 @@ public class ComponentTests : EngineTest
 		wall.size = new Vector3(10, 100, 1);
 		TrajectoryPlotter plot = Make<TrajectoryPlotter>();
 		plot.target = body.transform;
+		Make<Camera>();
 		Host.Frame();
-		plot.SendMessage("OnRenderObject");
 		Assert.Equal(28, Field(plot, "_trajectoryLength"));
 		Assert.Equal(10f - 9.81f / 2, plot.PlotTrajectoryAtTime(Vector3.zero, body.velocity, 1f).y, 3);
 		Flag flag = new Flag(5);
@@ -284,7 +284,7 @@ public class ComponentTests : EngineTest
 		Host.Frame();
 		tile.visible = true;
 		Host.Seconds(3);
-		Assert.Equal(new Vector2(640, 360), GUI_VanishingPoint.gui_vanishingpoint.GUICorner);
+		Assert.Equal(new Vector2(960, 540), GUI_VanishingPoint.gui_vanishingpoint.GUICorner);
 		Assert.True(cam.transform.forward.x > 0.15f && cam.transform.forward.y < -0.08f);
 	}
 
