@@ -1,4 +1,4 @@
-// The game's scenes "Menu" and "Endless", built in code as Unity would load them from their scene files:
+// The game's scenes ("Menu", "Endless", "Salvo", "Tutorial", "Escape" and the older menu), built in code as Unity would load them from their scene files:
 // the game's own components, serialized fields set through Host.Set, blank placeholder art.
 using System;
 using System.Collections;

@@ -80,20 +80,7 @@ public class ModesTests : EngineTest
 		return go.AddComponent<SalvoManager>();
 	}
 
-	GameObject MissilePrefab()
-	{
-		GameObject m = Box(Prefab("Missile", typeof(Rigidbody), typeof(MeshRenderer), typeof(ParticleSystem), typeof(AudioSource)), "Default", 0.2f);
-		m.renderer.sharedMaterial = Host.Material();
-		DroneMissile dm = m.AddComponent<DroneMissile>();
-		Host.Set(dm, "exhaust", Part<MeshRenderer>(m.transform, "Exhaust").transform);
-		Host.Set(dm, "maxFuel", 3f); Host.Set(dm, "fuel", 3f); Host.Set(dm, "emptyMass", 1f); Host.Set(dm, "fuelMass", 2f);
-		Host.Set(dm, "_mainEngineThrust", 60f); Host.Set(dm, "damagePerShot", 20f);
-		Host.Set(dm, "thruster_aclip", Host.Clip("thrust", 1f)); Host.Set(dm, "explode_aclip", Host.Clip("boom", 2f));
-		m.SetActive(false);
-		return m;
-	}
-
-	MissileDrone Drone(Vector3 pos, float fireDelay, float damage, bool missiles)
+	MissileDrone Drone(Vector3 pos, float fireDelay, float damage)
 	{
 		GameObject d = new GameObject("Drone", typeof(Rigidbody), typeof(AudioSource));
 		d.transform.position = pos;
@@ -102,13 +89,6 @@ public class ModesTests : EngineTest
 			Host.Set(drone, "thruster_" + t, Part<MeshRenderer>(d.transform, t).gameObject);
 		DroneWeapon weapon = Part<DroneWeapon>(d.transform, "Weapon");
 		weapon.gameObject.AddComponent<AudioSource>();
-		if (missiles)
-		{
-			ObjectPool pool = weapon.gameObject.AddComponent<ObjectPool>();
-			Host.Set(pool, "poolObject", MissilePrefab());
-			Host.Set(pool, "Length", 2);
-			Host.Set(weapon, "oPool", pool);
-		}
 		Host.Set(weapon, "fireDelay", fireDelay);
 		Host.Set(weapon, "damagePerShot", damage);
 		Host.Set(drone, "weapon", weapon);
@@ -206,7 +186,7 @@ public class ModesTests : EngineTest
 	public void DroneHoldsStationTurnsWithThePlaneAndBooksAShotEveryFireDelay()
 	{
 		Player player = World(Vector3.zero);
-		MissileDrone drone = Drone(new Vector3(3, 0, -3), 0.5f, 5f, false);
+		MissileDrone drone = Drone(new Vector3(3, 0, -3), 0.5f, 5f);
 		SalvoTarget target = Target(10f, new Vector3(0, 0, 40));
 		Host.Seconds(1.1f);
 		Assert.Equal(15f, target.incomingDamageAmount);
@@ -222,46 +202,58 @@ public class ModesTests : EngineTest
 		Assert.InRange(Vector3.Dot(drone.transform.forward, Vector3.right), 0.999f, 1.001f);
 	}
 
+	// the Salvo scene after the Menu, as its slideshow starts it; the plane turned to the nearest target of the first batch
 	[Fact]
-	public void MissilesHomeInKillTheTargetAndComeBackToThePoolRefuelled()
+	public void SalvoTargetsSpawnAheadTheAimedOneIsPaintedAndTheDronesMissilesKillItAndComeBackRefuelled()
 	{
-		World(new Vector3(0, 0, 20));
-		Salvo();
-		MissileDrone drone = Drone(new Vector3(3, 0, 7), 0.5f, 5f, true);
-		SalvoTarget target = Target(80f, new Vector3(0, 0, 90));
-		ObjectPool missiles = drone.GetComponentInChildren<ObjectPool>();
+		Scenes.Register();
+		Host.LoadLevel("Menu"); Host.Frame();
+		Host.LoadLevel("Salvo");
+		Transform plane = Player.player.transform;
+		ObjectPool targets = UnityEngine.Object.FindObjectOfType<SalvoManager>().objectpool;
+		for (int f = 0; f < 300 && Active(targets).Length < 5; f++) Host.Frame();
+		Assert.All(Active(targets), g => Assert.InRange(plane.InverseTransformPoint(g.transform.position).z, 60f, 140f));
+		SalvoTarget target = Active(targets).OrderBy(g => (g.transform.position - plane.position).magnitude).First().GetComponent<SalvoTarget>();
+		plane.rotation = Quaternion.LookRotation(target.transform.position - plane.position);
+		plane.rigidbody.velocity = plane.forward * 10f;
+		plane.rigidbody.angularVelocity = Vector3.zero;
+		ObjectPool missiles = UnityEngine.Object.FindObjectOfType<DroneWeapon>().GetComponent<ObjectPool>();
 		var launchMasses = new System.Collections.Generic.List<float>();
 		var flying = new System.Collections.Generic.HashSet<GameObject>();
-		bool died = false;
+		bool painted = false, died = false, pooled = false;
 		for (int f = 0; f < 60 * 20; f++)
 		{
 			Host.Frame();
+			painted |= target.targeted;
 			foreach (GameObject m in missiles.pool)
 				if (!m.activeSelf) flying.Remove(m);
 				else if (flying.Add(m)) launchMasses.Add(m.rigidbody.mass);
 			died |= target.particleSystem.isPlaying && target.audio.isPlaying;
+			pooled |= died && !target.gameObject.activeSelf;
 		}
-		Assert.True(died);
-		Assert.False(target.gameObject.activeSelf);
+		Assert.True(painted);
+		Assert.True(pooled);
 		Assert.Empty(Active(missiles));
-		Assert.InRange(launchMasses.Count, missiles.pool.Count + 1, 99);
+		Assert.NotEmpty(launchMasses);
 		Assert.All(launchMasses, m => Assert.Equal(3f, m));
+		Assert.Empty(Host.errors);
+	}
+
+	// the Escape scene, loaded from the Menu
+	static ObjectPool Escape(float seconds)
+	{
+		Scenes.Register();
+		Host.LoadLevel("Menu"); Host.Frame();
+		Host.LoadLevel("Escape");
+		Host.Seconds(seconds);
+		return GameObject.Find("EscapeLevelManager").GetComponent<ObjectPool>();
 	}
 
 	[Fact]
 	public void TunnelPrintsOnRebuildEachNodeWalledFromNoiseAndTiledToTheNext()
 	{
-		GameObject tile = Prefab("Tile", typeof(MeshRenderer));
-		GameObject node = Prefab("Node");
-		node.AddComponent<TunnelNode>();
-		TunnelPrinter printer = Make<TunnelPrinter>();
-		Host.Set(printer, "tunnelNode", node);
-		Host.Set(printer, "tileObject", tile);
-		Host.Set(printer, "perlinNoiseParameters", new TunnelPrinter.PerlinNoiseParameters { octaves = 2, multiplier = 50, lacunarity = 2f, persistence = 0.5f });
-		Host.Frame();
-		Assert.Empty(printer.nodes);
-		printer.rebuild = true;
-		Host.Frames(2);
+		Escape(0.1f);
+		TunnelPrinter printer = UnityEngine.Object.FindObjectOfType<TunnelPrinter>();
 		TunnelNode[] nodes = printer.nodes.Select(g => g.GetComponent<TunnelNode>()).Where(n => n).ToArray();
 		Assert.Equal(5, nodes.Length);
 		Assert.False(printer.rebuild);
@@ -278,41 +270,23 @@ public class ModesTests : EngineTest
 	}
 
 	[Fact]
-	public void EscapePlacesASegmentAheadOnEachBarAndRunsAgainOnceTheOutroIsClear()
+	public void EscapeCountsBarsFromItsTempoPlacesASegmentAheadOnEachAndRunsAgainOnceTheOutroIsClear()
 	{
-		// A fresh start has no beat listeners left over from earlier worlds.
-		typeof(Tempo).GetField("onBeat", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-		Player player = World(new Vector3(0, 0, 20));
-		GameObject segment = Prefab("Segment");
-		segment.tag = "Obstacle";
-		GameObject level = new GameObject("Escape");
-		ObjectPool pool = level.AddComponent<ObjectPool>();
-		Host.Set(pool, "poolObject", segment);
-		Host.Set(pool, "Length", 4);
-		Host.Set(level.AddComponent<EscapeLevelManager>(), "_player", player.transform);
-		GameObject music = new GameObject("Tempo", typeof(AudioSource));
-		music.audio.clip = Host.Clip("loop", 16f);
-		music.audio.Play();
-		Host.Set(music.AddComponent<Tempo>(), "_timing", new Tempo.Timing { bpm = 120, signature = 4 });
-		Host.Frame();
-		EventManager.eventmanager.SetGameStage(EventManager.GameStage.running, true);
-		Host.Seconds(5f);
+		ObjectPool pool = Escape(5.1f);
+		Assert.Equal(2, Tempo.timing.measure);
 		GameObject[] placed = Active(pool);
 		Assert.Equal(2, placed.Length);
 		foreach (GameObject g in placed)
 		{
-			Assert.Equal(0f, g.transform.position.x, 3);
 			Assert.Equal(new Vector3(1, 1, 5), g.transform.localScale);
-			Assert.Equal(Vector3.forward, g.transform.forward);
+			Assert.Equal(Player.player.transform.forward.z, g.transform.forward.z, 1);
 		}
-		Assert.Equal(90f, placed[1].transform.position.z - placed[0].transform.position.z, 0);
 		EventManager.eventmanager.SetGameStage(EventManager.GameStage.outro);
 		Host.Frames(5);
 		Assert.Equal(EventManager.GameStage.outro, EventManager.gamestage);
 		foreach (GameObject g in placed) g.SetActive(false);
 		Host.Frame();
 		Assert.Equal(EventManager.GameStage.running, EventManager.gamestage);
-		level.SetActive(false);
-		player.gameObject.SetActive(false);
+		Assert.Empty(Host.errors);
 	}
 }

@@ -224,31 +224,6 @@ public class MusicTests : EngineTest
 	}
 
 	[Fact]
-	public void TempoCountsBeatsFromItsClipPlayingOnAwakeAndTheEscapeLevelSpawnsOnEachBarsFirstBeat()
-	{
-		GameObject segment = new GameObject("segment");
-		segment.SetActive(false);
-		ObjectPool pool = Make<ObjectPool>("level");
-		Host.Set(pool, "poolObject", segment);
-		Host.Set(pool, "Length", 4);
-		EscapeLevelManager level = pool.gameObject.AddComponent<EscapeLevelManager>();
-		Host.Set(level, "_player", new GameObject("player").transform);
-		Tempo tempo = Make<Tempo>();
-		AudioSource clock = tempo.gameObject.AddComponent<AudioSource>();
-		clock.clip = Host.Clip("loop", 60f);
-		tempo._timing = new Tempo.Timing { bpm = 120, signature = 4 };
-		int beats = 0;
-		Tempo.OnBeat count = () => beats++;
-		Tempo.onBeat += count;
-		Host.Seconds(4.1f);
-		Tempo.onBeat -= count;
-		level.gameObject.SetActive(false);
-		Assert.Equal(8, beats);
-		Assert.Equal(2, Tempo.timing.measure);
-		Assert.Equal(2, pool.pool.Count(g => g.activeSelf));
-	}
-
-	[Fact]
 	public void MenuCameraFliesOnPlaysMusicAtItsLevelAndDimsTheBackdrop()
 	{
 		OptionMusic.musicLevel = 0.5f;

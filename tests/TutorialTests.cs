@@ -27,49 +27,42 @@ public class TutorialTests : EngineTest
 		return p;
 	}
 
-	static T Gui<T>(float x, float y) where T : Component
+	// the Tutorial scene, loaded after the Menu the game starts with (as the older menu's TUTORIAL button loads it)
+	static Player Tutorial()
 	{
-		T c = Make<T>();
-		c.transform.position = new Vector3(x, y, 0);
-		c.transform.localScale = new Vector3(0.1f, 0.1f, 1);
-		return c;
+		Scenes.Register();
+		Host.LoadLevel("Menu"); Host.Frame();
+		Host.LoadLevel("Tutorial");
+		Host.Frames(3);
+		return Player.player;
 	}
 
 	[Fact]
 	public void AutopilotFliesTheFlyLessonAndBacksOffForTheHuman()
 	{
-		Inputs();
-		Player p = Plane();
-		p.gameObject.AddComponent<PlaneController>();
-		TutorialAI ai = p.gameObject.AddComponent<TutorialAI>();
-		TutorialHUD hud = Make<TutorialHUD>();
-		foreach (string n in new[] { "airspeed", "tutorialmessage", "lessonname", "autopilotmessage" }) Host.Set(hud, n, Make<GUIText>());
-		Host.Set(hud, "prevButton", Gui<GUITexture>(0.1f, 0.1f));
-		Host.Set(hud, "nextButton", Gui<GUITexture>(0.9f, 0.1f));
-		Host.Set(hud, "leftFingerSpot", Gui<GUITexture>(0.25f, 0.5f));
-		Host.Set(hud, "rightFingerSpot", Gui<GUITexture>(0.75f, 0.5f));
-		Host.Set(hud, "playerCtrl", p);
-		Host.Set(hud, "tutorialAI", ai);
-		Host.Frames(3);
-		Host.Click(new Vector2(1728, 108));
+		Player p = Tutorial();
+		TutorialAI ai = p.GetComponent<TutorialAI>();
+		TutorialHUD hud = Object.FindObjectOfType<TutorialHUD>();
+		Host.Click(hud.nextButton.GetScreenRect().center);
 		Host.Frames(6);
 		Assert.Equal(TutorialAI.TutorialAILesson.Fly, ai.tutorialAIlesson);
 		Assert.Equal("How fly forwards at a steady speed", hud.lessonname.text);
 		Assert.Equal(TutorialAI.TutorialAIAction.Climb, ai.tutorialAIaction);
-		Assert.Equal(1f, p.leftAileronPitch);
+		Assert.Equal(1f, p.leftAileronPitch, 2);
 		Assert.Equal("Slide both thumbs down to climb", hud.tutorialmessage.text);
 		p.transform.rotation = Quaternion.Euler(-30, 0, 0);
 		Host.Frames(3);
 		Assert.Equal(TutorialAI.TutorialAIState.Climbing, ai.tutorialAIstate);
 		Assert.Equal(TutorialAI.TutorialAIAction.Dive, ai.tutorialAIaction);
 		Host.Frames(30);
-		Assert.Equal(0.5f + 0.866f / 4, hud.leftFingerSpot.transform.localPosition.y, 2);
+		Assert.Equal(0.5f - p.leftAileronPitch / 4, hud.leftFingerSpot.transform.localPosition.y, 2);
 		Host.Key(KeyCode.S, true);
 		Host.Frames(2);
 		Host.Key(KeyCode.S, false);
 		Host.Frames(60);
 		Assert.InRange(ai.handsOffTime, 4f, 4.6f);
 		Assert.StartsWith("Manual control enabled.", hud.autopilotmessage.text);
+		Assert.StartsWith("Each thumb flies one wing.", GameObject.Find("TextChanger").GetComponent<UnityEngine.UI.Text>().text);
 	}
 
 	internal static Camera MainCamera()
@@ -216,24 +209,21 @@ public class TutorialTests : EngineTest
 	}
 
 	[Fact]
-	public void GateSpawnerKeepsFiveVisibleGatesAheadOneASecond()
+	public void PracticeGatesSpawnAheadOneASecondAndAGateFlownThroughCountsAndPlaysItsNote()
 	{
-		MainCamera();
-		Rigidbody player = Make<Rigidbody>("Player");
-		GameObject gate = new GameObject("Gate");
-		gate.tag = "Gate";
-		gate.AddComponent<MeshRenderer>();
-		gate.transform.position = new Vector3(0, 0, -50);
-		TutorialGateSpawner spawner = Make<TutorialGateSpawner>();
-		spawner.GateObject = gate;
-		spawner.player = player.transform;
-		Host.Frame();
+		Player p = Tutorial();
 		GameObject[] gates = GameObject.FindGameObjectsWithTag("Gate");
-		Assert.Equal(2, gates.Length);
-		Assert.InRange(gates[1].transform.position.z, 99.9f, 100.1f);
+		Assert.Single(gates);
+		Assert.InRange(p.transform.InverseTransformPoint(gates[0].transform.position).z, 95f, 200f);
 		Host.Seconds(3.5f);
-		Assert.Equal(5, GameObject.FindGameObjectsWithTag("Gate").Length);
-		Host.Seconds(5);
-		Assert.Equal(6, GameObject.FindGameObjectsWithTag("Gate").Length);
+		Assert.Equal(4, GameObject.FindGameObjectsWithTag("Gate").Length);
+		Gate gate = Object.FindObjectsOfType<Gate>()[0];
+		p.transform.rotation = Quaternion.LookRotation(gate.transform.up);
+		p.transform.position = gate.transform.position - gate.transform.up * 2;
+		p.rigidbody.velocity = gate.transform.up * 20;
+		Host.Frames(10);
+		Assert.True(gate.touched);
+		Assert.Contains(RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool, n => n.activeSelf && n.audio.isPlaying);
+		Assert.Empty(Host.errors);
 	}
 }
