@@ -444,6 +444,8 @@ public static class Scenes
 		ChaseCamera chase = Add<ChaseCamera>(cam, "electronController", Add<Electron>(cam), "vignetFX", cam.GetComponent<Vignetting>(), "ChaseTarget", plane.transform, "pillarMaterial", pillarMaterial);
 		Parts(chase, "skyParticles", "KeyLight", "BounceLight", "DarkSpotBG");
 		Mesh(chase.transform.Find("DarkSpotBG").gameObject);
+		GameObject grid = Obj("ParticleGrid");
+		Add<particle3DGrid>(grid, "particles", Add<ParticleSystem>(grid), "player", plane.transform);
 
 		level(player);
 
@@ -555,11 +557,12 @@ public static class Scenes
 		Host.Set(weapon, "oPool", Add<ObjectPool>(weapon.gameObject, "poolObject", missile, "Length", 4));
 	}
 
-	// The tutorial: the autopilot and its HUD, the lesson sequence, the typewriter with the camera remote, practice gates.
+	// The tutorial: the autopilot and its HUD, the trajectory plot, the lesson sequence, the typewriter with the camera remote, practice gates.
 	public static void BuildTutorial() { Flight(Lessons); }
 	static void Lessons(Player player)
 	{
 		Add<AITutorialPlayer>("AITutorialPlayer");
+		Add<TrajectoryPlotter>(player.gameObject, "target", player.transform);
 		TutorialHUD hud = Add<TutorialHUD>("TutorialHUD", null, "playerCtrl", player, "tutorialAI", Add<TutorialAI>(player.gameObject));
 		Parts(hud, "airspeed", "tutorialmessage", "lessonname", "autopilotmessage");
 		hud.prevButton = Pic("PrevButton", hud.transform, new Rect(40, 40, 120, 60));

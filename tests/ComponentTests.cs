@@ -47,7 +47,7 @@ public class ComponentTests : EngineTest
 		Assert.Equal(0.25f, EventManager.scriptedEventTimeScale);
 	}
 
-	static object Field(object o, string name)
+	internal static object Field(object o, string name)
 	{
 		return o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
 	}
@@ -113,19 +113,19 @@ public class ComponentTests : EngineTest
 	}
 
 	[Fact]
-	public void ParticleGridSnapsAroundThePointAheadOfThePlayer()
+	public void EndlessLaysTheGridParticlesAroundThePointAheadOfThePlane()
 	{
-		ParticleSystem particles = Make<ParticleSystem>();
-		particles.emissionRate = 60; particles.startLifetime = 0.5f;
-		particle3DGrid grid = Make<particle3DGrid>();
-		grid.particles = particles;
-		grid.player = new GameObject("player").transform;
-		grid.player.position = new Vector3(12, 1, 0);
-		Host.Seconds(1);
+		Scenes.Register();
+		Host.LoadLevel("Menu"); Host.Frame();
+		Host.LoadLevel("Endless");
+		Host.Seconds(3);
 		ParticleSystem.Particle[] p = new ParticleSystem.Particle[100];
-		Assert.Equal(30, particles.GetParticles(p));
-		Assert.Equal(new Vector3(4, -8, -4), p[0].position);
-		Assert.Equal(new Vector3(8, -8, 0), p[26].position);
+		Assert.True(GameObject.Find("ParticleGrid").particleSystem.GetParticles(p) > 26);
+		Transform plane = Player.player.transform;
+		Vector3 ahead = plane.position + plane.forward * 4f;
+		Vector3 centre = new Vector3(Mathf.Round(ahead.x / 4), Mathf.Round(ahead.y / 4), Mathf.Round(ahead.z / 4)) * 4;
+		Assert.Equal(centre + new Vector3(-8, -8, -8), p[0].position);
+		Assert.Equal(centre + new Vector3(-4, -8, -4), p[26].position);
 	}
 
 	[Fact]

@@ -209,7 +209,7 @@ public class TutorialTests : EngineTest
 	}
 
 	[Fact]
-	public void PracticeGatesSpawnAheadOneASecondAndAGateFlownThroughCountsAndPlaysItsNote()
+	public void PracticeGatesSpawnAheadOneASecondTheTrajectoryIsPlottedAndAGateFlownThroughCountsAndPlaysItsNote()
 	{
 		Player p = Tutorial();
 		GameObject[] gates = GameObject.FindGameObjectsWithTag("Gate");
@@ -223,6 +223,7 @@ public class TutorialTests : EngineTest
 		p.rigidbody.velocity = gate.transform.up * 20;
 		Host.Frames(10);
 		Assert.True(gate.touched);
+		Assert.True((int)ComponentTests.Field(p.GetComponent<TrajectoryPlotter>(), "_trajectoryLength") > 0);
 		Assert.Contains(RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool, n => n.activeSelf && n.audio.isPlaying);
 		Assert.Empty(Host.errors);
 	}
