@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<MonoBehaviour> pending = new List<MonoBehaviour>();
+        internal static List<AudioSource> waking = new List<AudioSource>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal class Invocation { public MonoBehaviour target; public string method; public float at, repeat; }
         internal static List<Invocation> invokes = new List<Invocation>();
@@ -21,7 +22,7 @@ namespace UnityEngine
         {
             // the old world ends as on quit: its behaviours get OnDisable and OnDestroy
             foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
-            objects.Clear(); pending.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
+            objects.Clear(); pending.Clear(); waking.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             levelToLoad = null; fixedAccumulator = 0f;
         }
 
@@ -92,7 +93,9 @@ namespace UnityEngine
         }
         internal static void ProcessPending()
         {
-            foreach (AudioSource s in Components<AudioSource>()) if (!s.woken) s.Wake();
+            // new sources wake once; one in an inactive object wakes when it is activated
+            foreach (AudioSource s in waking) if (!s.woken && !s.isDestroyed && s.gameObject.activeInHierarchy) s.Wake();
+            waking.Clear();
             while (pending.Count > 0)
             {
                 MonoBehaviour[] batch = pending.ToArray();

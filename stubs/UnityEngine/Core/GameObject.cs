@@ -53,6 +53,7 @@ namespace UnityEngine
             c._gameObject = this;
             components.Add(c);
             if (c is MonoBehaviour mb) Engine.pending.Add(mb);
+            if (c is AudioSource a) Engine.waking.Add(a);
             return c;
         }
 
