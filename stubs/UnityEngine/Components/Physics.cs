@@ -209,7 +209,13 @@ namespace UnityEngine
             Vector3[] lo = new Vector3[n], hi = new Vector3[n], mid = new Vector3[n];
             Vector3[][] half = new Vector3[n][];
             Rigidbody[] body = new Rigidbody[n];
-            for (int i = 0; i < n; i++) { cols[i].WorldBox(out lo[i], out hi[i]); body[i] = cols[i].Body(); half[i] = new Vector3[3]; mid[i] = cols[i].OrientedBox(half[i]); }
+            for (int i = 0; i < n; i++)
+            {
+                body[i] = cols[i].Body(); half[i] = new Vector3[3]; mid[i] = cols[i].OrientedBox(half[i]);
+                // the world bounds of the turned box: its centre plus or minus its half-edges' reach along each axis
+                Vector3 reach = new Vector3(Reach(half[i], Vector3.right), Reach(half[i], Vector3.up), Reach(half[i], Vector3.forward));
+                lo[i] = mid[i] - reach; hi[i] = mid[i] + reach;
+            }
             var now = new Dictionary<(Collider, Collider), bool>(new PairComparer());
             var sends = new List<(int, int, bool, string, Vector3)>();
             for (int i = 0; i < n; i++)
