@@ -115,9 +115,7 @@ public class ComponentTests : EngineTest
 	[Fact]
 	public void EndlessLaysTheGridParticlesAroundThePointAheadOfThePlane()
 	{
-		Scenes.Register();
-		Host.LoadLevel("Menu"); Host.Frame();
-		Host.LoadLevel("Endless");
+		Play("Endless");
 		Host.Seconds(3);
 		ParticleSystem.Particle[] p = new ParticleSystem.Particle[100];
 		Assert.True(GameObject.Find("ParticleGrid").particleSystem.GetParticles(p) > 26);

@@ -4,12 +4,9 @@ using Xunit;
 
 public class EndlessTests : EngineTest
 {
-	// the player's way in: the Menu (which starts the run), then the Endless scene
 	static Player Endless(float seconds = 0)
 	{
-		Scenes.Register();
-		Host.LoadLevel("Menu"); Host.Frame();
-		Host.LoadLevel("Endless"); Host.Frame();
+		Play("Endless"); Host.Frame();
 		Host.Seconds(seconds);
 		return Player.player;
 	}

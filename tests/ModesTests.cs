@@ -206,9 +206,7 @@ public class ModesTests : EngineTest
 	[Fact]
 	public void SalvoTargetsSpawnAheadTheAimedOneIsPaintedAndTheDronesMissilesKillItAndComeBackRefuelled()
 	{
-		Scenes.Register();
-		Host.LoadLevel("Menu"); Host.Frame();
-		Host.LoadLevel("Salvo");
+		Play("Salvo");
 		Transform plane = Player.player.transform;
 		ObjectPool targets = UnityEngine.Object.FindObjectOfType<SalvoManager>().objectpool;
 		for (int f = 0; f < 300 && Active(targets).Length < 5; f++) Host.Frame();
@@ -242,9 +240,7 @@ public class ModesTests : EngineTest
 	// the Escape scene, loaded from the Menu
 	static ObjectPool Escape(float seconds)
 	{
-		Scenes.Register();
-		Host.LoadLevel("Menu"); Host.Frame();
-		Host.LoadLevel("Escape");
+		Play("Escape");
 		Host.Seconds(seconds);
 		return GameObject.Find("EscapeLevelManager").GetComponent<ObjectPool>();
 	}

@@ -21,6 +21,14 @@ public abstract class EngineTest : IDisposable
 		if (File.Exists(prefsFile)) File.Delete(prefsFile);
 	}
 
+	// The player's way into a level: the game starts at the Menu (which starts the run), then loads the level.
+	protected static void Play(string level)
+	{
+		Scenes.Register();
+		Host.LoadLevel("Menu"); Host.Frame();
+		Host.LoadLevel(level);
+	}
+
 	protected static T Make<T>(string name = null) where T : Component
 	{
 		return new GameObject(name ?? typeof(T).Name).AddComponent<T>();

@@ -27,12 +27,10 @@ public class TutorialTests : EngineTest
 		return p;
 	}
 
-	// the Tutorial scene, loaded after the Menu the game starts with (as the older menu's TUTORIAL button loads it)
+	// the Tutorial scene, as the older menu's TUTORIAL button loads it
 	static Player Tutorial()
 	{
-		Scenes.Register();
-		Host.LoadLevel("Menu"); Host.Frame();
-		Host.LoadLevel("Tutorial");
+		Play("Tutorial");
 		Host.Frames(3);
 		return Player.player;
 	}
