@@ -566,7 +566,8 @@ public static class Scenes
 		TutorialHUD hud = Add<TutorialHUD>("TutorialHUD", null, "playerCtrl", player, "tutorialAI", Add<TutorialAI>(player.gameObject));
 		Parts(hud, "airspeed", "tutorialmessage", "lessonname", "autopilotmessage");
 		hud.prevButton = Pic("PrevButton", hud.transform, new Rect(40, 40, 120, 60));
-		hud.nextButton = Pic("NextButton", hud.transform, new Rect(1120, 40, 120, 60));
+		hud.nextButton = Pic("NextButton", hud.transform, new Rect(-160, -30, 120, 60));
+		hud.nextButton.transform.position = new Vector3(1, 0.5f, 0); // right edge, clear of the cockpit's Pause tile
 		hud.leftFingerSpot = Pic("LeftFingerSpot", hud.transform, new Rect(-32, -32, 64, 64));
 		hud.rightFingerSpot = Pic("RightFingerSpot", hud.transform, new Rect(-32, -32, 64, 64));
 

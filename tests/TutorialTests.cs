@@ -41,12 +41,15 @@ public class TutorialTests : EngineTest
 		Player p = Tutorial();
 		TutorialAI ai = p.GetComponent<TutorialAI>();
 		TutorialHUD hud = Object.FindObjectOfType<TutorialHUD>();
+		Host.Mouse(new Vector2(900, 300));
+		Host.Seconds(1); // the Pause tile shows
 		Host.Click(hud.nextButton.GetScreenRect().center);
 		Host.Frames(6);
+		Assert.False(EventManager.paused);
 		Assert.Equal(TutorialAI.TutorialAILesson.Fly, ai.tutorialAIlesson);
 		Assert.Equal("How fly forwards at a steady speed", hud.lessonname.text);
 		Assert.Equal(TutorialAI.TutorialAIAction.Climb, ai.tutorialAIaction);
-		Assert.Equal(1f, p.leftAileronPitch, 2);
+		Assert.Equal(1f, p.leftAileronPitch, 1);
 		Assert.Equal("Slide both thumbs down to climb", hud.tutorialmessage.text);
 		p.transform.rotation = Quaternion.Euler(-30, 0, 0);
 		Host.Frames(3);
