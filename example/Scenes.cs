@@ -266,6 +266,8 @@ public static class Scenes
 		return optics;
 	}
 
+	// a GUITexture showing what a camera renders into its render texture
+	static GUITexture Preview(string name) { GUITexture g = Pic(name); g.texture = new RenderTexture(512, 256, 24); return g; }
 	static GUITexture FramePic() { GUITexture f = Pic("GaugeFrame"); Add<MultiTexture>(f.gameObject, "frames", Texs(20)); return f; }
 	// OptionControl: the device tiles (keyboard, Xbox, HID) and the mapping HUD.
 	static GUITile OptionControls(Transform tiles, float x)
@@ -290,24 +292,29 @@ public static class Scenes
 		OptionControl.BindCameraCoordinates[] views = new OptionControl.BindCameraCoordinates[(int)InputHandler.PlayerControlParameter._END];
 		for (int i = 0; i < views.Length; i++) views[i] = new OptionControl.BindCameraCoordinates { playerControlParameter = (InputHandler.PlayerControlParameter)i, goalOffset = new Vector3(0, 1, -2), HighlightRenderers = new Renderer[0] };
 		Host.Set(control, "_bindCameraCoordinates", views);
-		ControlHUD hud = Add<ControlHUD>("ControlHUD", null, "_mappingLabelTile", label, "_mappingLabel", label, "_mappingGaugeTile", gauge, "_mappingGauge", gauge, "_mappingPreviewRenderTexture", Pic("MappingPreview"));
+		ControlHUD hud = Add<ControlHUD>("ControlHUD", null, "_mappingLabelTile", label, "_mappingLabel", label, "_mappingGaugeTile", gauge, "_mappingGauge", gauge, "_mappingPreviewRenderTexture", Preview("MappingPreview"));
 		Host.Set(control, "_controlhud", hud);
 		Host.Set(control, "_guitile_keyboard", keyboard);
 		Host.Set(control, "_guitile_xbox", xbox);
 		Host.Set(control, "_guitile_hid", hid);
 		Help(control, "Controls", "");
 
-		// the flying controls' bound keys, shown around the plane while one is picked: a text and its backdrop for each
+		// the flying controls' bindings, shown around the plane while one is picked: a text and its backdrop for each, and with the pad its button's icon
 		ControlLayoutDisplay layout = Add<ControlLayoutDisplay>(Obj("ControlLayoutDisplay", control.transform), "activeControlColour", Color.white, "inactiveControlColour", new Color(1, 1, 1, 0.5f));
 		Type entry = typeof(ControlLayoutDisplay).GetNestedType("TextMeshControlDisplay", BindingFlags.NonPublic);
-		Array entries = Array.CreateInstance(entry, (int)InputHandler.PlayerControlParameter.tuckRight);
+		int n = (int)InputHandler.PlayerControlParameter.tuckRight;
+		Array entries = Array.CreateInstance(entry, 2 * n);
+		Sprite[] padIcons = new Sprite[(int)XboxInputHandler.XInput_Index.none];
+		for (int i = 0; i < padIcons.Length; i++) padIcons[i] = Host.Sprite();
 		for (int i = 0; i < entries.Length; i++)
 		{
-			InputHandler.PlayerControlParameter p = (InputHandler.PlayerControlParameter)(i + 1);
+			InputHandler.PlayerControlParameter p = (InputHandler.PlayerControlParameter)(i % n + 1);
 			object e = Activator.CreateInstance(entry);
-			TextMesh text = Add<TextMesh>(Obj(p.ToString(), layout.transform));
-			Mesh(text.gameObject);
-			Host.Set(e, "playerControlParameter", p); Host.Set(e, "textmesh", text); Host.Set(e, "spriteRenderer", Add<SpriteRenderer>(p + "Backdrop", layout.transform));
+			TextMesh text = i < n ? Add<TextMesh>(Obj(p.ToString(), layout.transform)) : layout.transform.Find(p.ToString()).GetComponent<TextMesh>();
+			if (i < n) Mesh(text.gameObject);
+			SpriteRenderer sprite = Add<SpriteRenderer>(p + (i < n ? "Backdrop" : "PadIcon"), layout.transform);
+			if (i >= n) { Add<MultiSprite>(sprite.gameObject, "sprites", padIcons); Host.Set(e, "isXboxControl", true); }
+			Host.Set(e, "playerControlParameter", p); Host.Set(e, "textmesh", text); Host.Set(e, "spriteRenderer", sprite);
 			Host.Set(e, "isStandardControl", p >= InputHandler.PlayerControlParameter.pitch && p <= InputHandler.PlayerControlParameter.brake);
 			Host.Set(e, "selectedScaleFactor", 1.5f);
 			entries.SetValue(e, i);
@@ -330,11 +337,12 @@ public static class Scenes
 		OptionPlay optionPlay = Tile<OptionPlay>("OptionPlay", tiles, 180, 20);
 		Host.Set(optionPlay, "hacks", new GUITile.Hacks { overrideTexture = Texs(1) });
 		GUITile_SlideShow.Tab.Slide endless = new GUITile_SlideShow.Tab.Slide { name = "ENDLESS", transition = GUIMain.Transition.startEndless, StaggeredLerpObjects = new GUITile_SlideShow.Tab.Slide.StaggeredLerpObject[0], _layouttext = new GUITile_SlideShow.Tab.Slide.LayoutText[0] };
-		GUITile_SlideShow.Tab.Slide salvo = endless; salvo.name = "SALVO"; salvo.transition = GUIMain.Transition.startSalvo;
+		endless.cameraFollowTarget = Effigy_Camera.FollowTargetIndex.Turntable_Camera;
+		GUITile_SlideShow.Tab.Slide salvo = endless; salvo.name = "SALVO"; salvo.transition = GUIMain.Transition.startSalvo; salvo.cameraFollowTarget = Effigy_Camera.FollowTargetIndex.Left_Aileron;
 		GUIText layerText = Text("MultiplaneText"); layerText.gameObject.SetActive(false);
 		GUITile_SlideShow slides = Tile<GUITile_SlideShow>("SlideShow", optionPlay.transform, 0, 0,
 			"tabs", new[] { new GUITile_SlideShow.Tab { name = "MODES", slides = new[] { endless, salvo } } },
-			"_gamePreview", Pic("GamePreview"), "_previewBackground", Pic("PreviewBackground"), "_textLayerPrefab", layerText.gameObject,
+			"_gamePreview", Preview("GamePreview"), "_previewBackground", Pic("PreviewBackground"), "_textLayerPrefab", layerText.gameObject,
 			"_textLayerCount", 4, "_staggeredFaderCount", 3);
 		slides.hacks.easyDPadAdjustments = slides.hacks.horizontalDPadAdjustments = true;
 		Row(play, optionPlay, top[1], top[2], control);
@@ -363,6 +371,14 @@ public static class Scenes
 		Add<MeshRenderer>(dark).material = Host.Material();
 		Add<MenuMainCamera>(cam, "DarkSpotBG", dark);
 		Add<ControlSelectionListener>("ControlSelectionListener", null, "activated", true, "targetAnimator", Add<Animator>(Obj("ControllerPick")));
+		Add<GUI_VanishingPoint>("GUI_VanishingPoint");
+
+		// the effigy's camera, rendering the slides' preview and the mapping preview: its follow targets in FollowTargetIndex order
+		Transform orbit = Obj("Turntable_Camera", Add<CameraTurntable>("Turntable").transform).transform;
+		orbit.localPosition = new Vector3(0, 1, -4);
+		orbit.LookAt(effigy.transform);
+		Add<Effigy_Camera>(Add<Camera>("Effigy_Camera").gameObject, "_followTargets", new[] { new Effigy_Camera.FollowTarget(), new Effigy_Camera.FollowTarget { transform = orbit },
+			new Effigy_Camera.FollowTarget { transform = effigy.Aileron_Left, fov = 30 } });
 	}
 
 	static void Help(GUITile tile, string text, string extended)

@@ -347,6 +347,13 @@ public class ControlsTests : EngineTest
 		Assert.Equal(InputHandler.Controller.xbox, InputHandler.inputhandler.controller);
 		MultiTexture icon = GameObject.Find("XBoxMappingIcon").GetComponent<MultiTexture>();
 		Assert.Same(icon.frames[(int)x.BindingMap[oc.currentBindingParameter]], icon.guiTexture.texture);
+		SpriteRenderer padIcon = GameObject.Find(oc.currentBindingParameter + "PadIcon").GetComponent<SpriteRenderer>();
+		Assert.True(padIcon.enabled);
+		Assert.False(GameObject.Find(oc.currentBindingParameter.ToString()).renderer.enabled);
+		Assert.Same(((Sprite[])typeof(MultiSprite).GetField("sprites", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(padIcon.GetComponent<MultiSprite>()))[(int)x.BindingMap[oc.currentBindingParameter]], padIcon.sprite);
+		Camera effigy = Effigy_Camera.effigy_camera.camera; // the mapping preview follows the picked control's view
+		Assert.Same(GameObject.Find("MappingPreview").guiTexture.texture, effigy.targetTexture);
+		Assert.Equal(0f, (oc.tempGoalPos - effigy.transform.position).magnitude, 2);
 		Hold(tile, 0.1f);
 		Assert.False(x.controllerEnabled);
 		Assert.Equal(0, PlayerPrefs.GetInt("XboxInputHandler.xboxinputhandler.controllerEnabled"));

@@ -56,11 +56,17 @@ public class MenuTests : EngineTest
 		Host.Seconds(1.5f);
 		Host.Click(new Vector2(240, 50));
 		Host.Seconds(4f);
+		Assert.InRange(Camera.main.transform.eulerAngles.y, 10f, 60f); // the vanishing point turns the view into the space the open tiles leave
 		Press(KeyCode.UpArrow);
 		Assert.IsType<GUITile_SlideShow>(GUIMain.guimain.focus);
+		Camera effigy = Effigy_Camera.effigy_camera.camera;
+		Assert.Same(GameObject.Find("GamePreview").guiTexture.texture, effigy.targetTexture);
+		Assert.Equal(0f, (GameObject.Find("Turntable_Camera").transform.position - effigy.transform.position).magnitude, 2);
 		Press(KeyCode.RightArrow);
 		Host.Seconds(1f);
 		Assert.Equal(GUIMain.Transition.startSalvo, PlayButton.playbutton.transition);
+		Assert.Equal(Player.player.Aileron_Left.position, effigy.transform.position);
+		Assert.Equal(30f, effigy.fieldOfView, 2);
 		Press(KeyCode.Escape);
 		Host.Seconds(0.5f);
 		Assert.Equal(GUIMain.Transition.startEndless, PlayButton.playbutton.transition);
