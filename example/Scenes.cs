@@ -56,7 +56,7 @@ public static class Scenes
 			if (ft == typeof(Transform)) Mesh(go);
 			else if (ft != typeof(GameObject)) Add(go, ft);
 			if (ft == typeof(GUITexture)) { go.transform.localScale = Vector3.zero; go.guiTexture.texture = Tex(); }
-			Hand(c, name, go);
+			Hand(c, name, go, ft);
 		}
 	}
 	// A child object for c's field holding a T (a renderer gets a blank material).
@@ -65,7 +65,7 @@ public static class Scenes
 		GameObject go = Obj(field, c.transform);
 		T part = Add<T>(go);
 		if (part is Renderer r) r.sharedMaterial = Host.Material();
-		Hand(c, field, go);
+		Hand(c, field, go, FieldType(c, field));
 		return part;
 	}
 	static Type FieldType(Component c, string name)
@@ -75,10 +75,9 @@ public static class Scenes
 		for (Type t = c.GetType(); ft == null && t != null; t = t.BaseType) ft = t.GetField(name, flags)?.FieldType;
 		return ft;
 	}
-	// c's field takes go as the field's type: the object, its Transform or its component.
-	static void Hand(Component c, string name, GameObject go)
+	// c's field of type ft takes go as that type: the object, its Transform or its component.
+	static void Hand(Component c, string name, GameObject go, Type ft)
 	{
-		Type ft = FieldType(c, name);
 		Host.Set(c, name, ft == typeof(GameObject) ? go : ft == typeof(Transform) ? go.transform : (object)go.GetComponent(ft));
 	}
 	static MeshRenderer Mesh(GameObject go)
@@ -306,21 +305,28 @@ public static class Scenes
 		Array entries = Array.CreateInstance(entry, 2 * n);
 		Sprite[] padIcons = new Sprite[(int)XboxInputHandler.XInput_Index.none];
 		for (int i = 0; i < padIcons.Length; i++) padIcons[i] = Host.Sprite();
-		for (int i = 0; i < entries.Length; i++)
+		for (int i = 0; i < n; i++)
 		{
-			InputHandler.PlayerControlParameter p = (InputHandler.PlayerControlParameter)(i % n + 1);
-			object e = Activator.CreateInstance(entry);
-			TextMesh text = i < n ? Add<TextMesh>(Obj(p.ToString(), layout.transform)) : layout.transform.Find(p.ToString()).GetComponent<TextMesh>();
-			if (i < n) Mesh(text.gameObject);
-			SpriteRenderer sprite = Add<SpriteRenderer>(p + (i < n ? "Backdrop" : "PadIcon"), layout.transform);
-			if (i >= n) { Add<MultiSprite>(sprite.gameObject, "sprites", padIcons); Host.Set(e, "isXboxControl", true); }
-			Host.Set(e, "playerControlParameter", p); Host.Set(e, "textmesh", text); Host.Set(e, "spriteRenderer", sprite);
-			Host.Set(e, "isStandardControl", p >= InputHandler.PlayerControlParameter.pitch && p <= InputHandler.PlayerControlParameter.brake);
-			Host.Set(e, "selectedScaleFactor", 1.5f);
-			entries.SetValue(e, i);
+			InputHandler.PlayerControlParameter p = (InputHandler.PlayerControlParameter)(i + 1);
+			TextMesh text = Add<TextMesh>(Obj(p.ToString(), layout.transform));
+			Mesh(text.gameObject);
+			SpriteRenderer padIcon = Add<SpriteRenderer>(p + "PadIcon", layout.transform);
+			Add<MultiSprite>(padIcon.gameObject, "sprites", padIcons);
+			entries.SetValue(Entry(entry, p, text, Add<SpriteRenderer>(p + "Backdrop", layout.transform), false), i);
+			entries.SetValue(Entry(entry, p, text, padIcon, true), n + i);
 		}
 		Host.Set(layout, "textmeshcontroldisplays", entries);
 		return control;
+	}
+
+	// one entry of the layout display: a control's text with a sprite, the pad's icon if isXboxControl
+	static object Entry(Type entry, InputHandler.PlayerControlParameter p, TextMesh text, SpriteRenderer sprite, bool isXboxControl)
+	{
+		object e = Activator.CreateInstance(entry);
+		Host.Set(e, "playerControlParameter", p); Host.Set(e, "textmesh", text); Host.Set(e, "spriteRenderer", sprite); Host.Set(e, "isXboxControl", isXboxControl);
+		Host.Set(e, "isStandardControl", p >= InputHandler.PlayerControlParameter.pitch && p <= InputHandler.PlayerControlParameter.brake);
+		Host.Set(e, "selectedScaleFactor", 1.5f);
+		return e;
 	}
 
 	public static void BuildMenu()
