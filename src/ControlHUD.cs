@@ -45,6 +45,7 @@ public class ControlHUD : MonoBehaviour {
 	
 	private void OnDisable() {
 		EventManager.onLayoutChange -= OnLayoutChange;
+		_updateGadgets = false;
 	}
 	
 	private void Start() {
@@ -121,6 +122,7 @@ public class ControlHUD : MonoBehaviour {
 	private IEnumerator RecreateRenderTexture() {
 		yield return null;
 		GUITexture mappingPreviewRenderTexture = _mappingPreviewRenderTexture;
+		Destroy(mappingPreviewRenderTexture.texture);
 		RenderTexture mappingPreviewRenderTextureTexture = new RenderTexture(Screen.width, Screen.height, 24);
 		Effigy_Camera.effigy_camera.GetComponent<Camera>().targetTexture = mappingPreviewRenderTextureTexture;
 		mappingPreviewRenderTexture.texture = mappingPreviewRenderTextureTexture;

@@ -59,9 +59,9 @@ public class GUI_VanishingPoint : MonoBehaviour
     
     void OnLayoutChange()
     {
-        StopCoroutine( GetUILayout_Thread() );
+        StopCoroutine( "GetUILayout_Thread" );
         _gettingUILayout = false;
-        StartCoroutine( GetUILayout_Thread() );
+        StartCoroutine( "GetUILayout_Thread" );
 
         CalculateVanishingPoint();
     }

@@ -78,6 +78,8 @@ public class TouchInputHandler : MonoBehaviour {
 	}
 	public void ControllerActivation(){
 		if(controllerEnabled){
+			leftTouch = rightTouch = -1;
+			playercontrolstate = new InputHandler.PlayerControlState();
 			StartCoroutine(TouchInput());
 		}
 	}

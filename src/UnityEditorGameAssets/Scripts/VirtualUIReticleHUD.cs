@@ -13,7 +13,8 @@ public class VirtualUIReticleHUD : MonoBehaviour {
 		guiTexture.enabled=reticleActive;
 		firstHighlightedGUI=highlightedGUI;
 		highlightedGUI=null;
-		
+	}
+	void OnEnable(){
 		EventManager.onPause+=OnPause;
 		EventManager.onUnPause+=OnUnPause;
 		
@@ -78,6 +79,12 @@ public class VirtualUIReticleHUD : MonoBehaviour {
 								continue;
 							}
 						}
+					}
+					else{
+						north_=InputHandler.inputhandler.playercontrolstate.north;
+						east_=InputHandler.inputhandler.playercontrolstate.east;
+						south_=InputHandler.inputhandler.playercontrolstate.south;
+						west_=InputHandler.inputhandler.playercontrolstate.west;
 					}
 					mousePosition_=Input.mousePosition;
 				}

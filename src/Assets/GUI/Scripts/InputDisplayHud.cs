@@ -30,6 +30,7 @@ public class InputDisplayHUD : MonoBehaviour
 		EventManager.onUnPause -= OnUnPause;
 		
 		SetVisible(false);
+		_updateThread = false;
 	}
 
 	void SetVisible(bool visible)

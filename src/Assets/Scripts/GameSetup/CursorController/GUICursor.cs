@@ -23,14 +23,14 @@ public class GUICursor : MonoBehaviour
 		GUICursor.guicursor = this;
 	}
 
-	private void Start()
+	private void OnEnable()
 	{
-		base.StartCoroutine(CursorUpdate());
+		base.StartCoroutine("CursorUpdate");
 	}
 
     private void OnDisable()
     {
-        base.StopCoroutine(CursorUpdate());
+        base.StopCoroutine("CursorUpdate");
         this._CursorUpdate = false;
     }
 
