@@ -130,7 +130,7 @@ public class GUIMainMenu : MonoBehaviour
         while (_fadeQuitNotifier)
         {
             yield return null;
-            quitNotifierOpacity = Mathf.MoveTowards(quitNotifierOpacity, creditsScroller.visible ? 0 : 1, Time.unscaledTime * 0.1f);
+            quitNotifierOpacity = Mathf.MoveTowards(quitNotifierOpacity, creditsScroller.visible ? 0 : 1, Time.unscaledDeltaTime * 0.1f);
             quitNotifier.color = Color.Lerp(Color.clear, fullWhite, quitNotifierOpacity);
         }
     }
@@ -157,7 +157,7 @@ public class GUIMainMenu : MonoBehaviour
     {
         var hiscoreText = string.Format("{0} points\n{1} rings", Player.stuntHiScore, Player.ringHiScore);
         if (Player.bSideSurvivalTimeHiscore > 0)
-            hiscoreText += string.Format("\n{0:##}:{1:##.###}", Mathf.Floor(Player.bSideSurvivalTimeHiscore * 0.001f / 60f), (Player.bSideSurvivalTimeHiscore * 0.001f % 60f));
+            hiscoreText += string.Format("\n{0:0}:{1:00.###}", Mathf.Floor(Player.bSideSurvivalTimeHiscore * 0.001f / 60f), (Player.bSideSurvivalTimeHiscore * 0.001f % 60f));
         hiscoretext.text = hiscoreText;
     }
 }

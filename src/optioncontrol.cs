@@ -132,7 +132,7 @@ public class OptionControl : GUITile {
 
         while(_isTogglingAdvancedControls && toggleControlTimer>0f) {
             yield return null;
-			if(focusedGUITile != this || focusedGUITile.dragged) _isTogglingAdvancedControls = false;
+			if(focusedGUITile != GUIMain.guimain.focus || focusedGUITile.dragged) _isTogglingAdvancedControls = false;
             toggleControlTimer -= Time.unscaledDeltaTime;
             hacks.ignoreClickOpenClose = (toggleControlTimer < 2.5f) ? true : hacks.ignoreClickOpenClose;
             focusedGUITile.tilestate = (Mathf.Sin(toggleControlTimer*Mathf.PI*(Mathf.Lerp(18f,9f,toggleControlTimer/3f))) > 0)

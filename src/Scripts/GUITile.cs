@@ -435,7 +435,7 @@ public class GUITile : MonoBehaviour {
 
 				SetTileAppearance();
 				
-				if (visible && visibility_ < 1f && visibility == 1f) {
+				if (visible && visibility_ < 1f && visibility == 1f && !(transform.parent && transform.parent.GetComponent<GUITile>())) {
 					OnShown();
 				}
 				visibility_ = visibility;

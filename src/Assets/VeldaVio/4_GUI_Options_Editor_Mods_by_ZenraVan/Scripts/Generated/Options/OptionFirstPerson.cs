@@ -56,7 +56,7 @@ public class OptionFirstPerson : GUITile
 		while (_isTogglingFirstPerson  && toggleFirstPerson > 0) {
 			yield return null;
 
-			if (focusedGUITile != this || focusedGUITile.dragged)
+			if (focusedGUITile != GUIMain.guimain.focus || focusedGUITile.dragged)
 				_isTogglingFirstPerson = false;
 
 			toggleFirstPerson -= Time.unscaledDeltaTime;
