@@ -158,4 +158,16 @@ public class MenuTests : EngineTest
 		}
 		Assert.True(Host.quitRequested);
 	}
+
+	[Fact]
+	public void OldMainMenuAboutScrollsTheCreditsOnceAFrameAndClosesAtTheirEnd()
+	{
+		Load("OldMenu");
+		Host.Seconds(1.5f);
+		Host.Click(new Vector2(1350, 285));
+		Host.Seconds(70f);
+		Assert.True(GameObject.Find("label_play").guiText.color.a < 0.05f); // credits of 1500 + 324 pixels at 25 a second still rolling
+		Host.Seconds(6f);
+		Assert.True(GameObject.Find("label_play").guiText.color.a > 0.9f);
+	}
 }

@@ -63,7 +63,7 @@ public class MainMenuGUI : MonoBehaviour {
 			Rect scrollContent = new Rect(0, 0, Screen.width * 0.8f, 1500);
 			Vector2 scrollVector = Vector2.zero;
 			
-			scrollOffset += Time.deltaTime * 25f;
+			if (Event.current.type == EventType.Repaint) scrollOffset += Time.deltaTime * 25f;
 			scrollVector = new Vector2(0, scrollOffset);
 			GUI.skin.verticalScrollbar = GUIStyle.none;
 			GUI.skin.horizontalScrollbar = GUIStyle.none;

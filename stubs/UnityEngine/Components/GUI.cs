@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's GUI layer and IMGUI: GUIElement, GUITexture, GUIText (screen rects, hit tests), RectOffset, GUISkin, GUIStyle, GUI.
+// Stand-in for Unity 4.6's GUI layer and IMGUI: GUIElement, GUITexture, GUIText (screen rects, hit tests), RectOffset, GUISkin, GUIStyle, GUI, Event.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,6 +7,14 @@ using System.Text.RegularExpressions;
 namespace UnityEngine
 {
     public enum TextAnchor { UpperCenter = 1 }
+
+    // the events OnGUI is called for: a click's press, the repaint of each frame, and the layout pass before each
+    public enum EventType { MouseDown = 0, Repaint = 7, Layout = 8 }
+    public sealed class Event
+    {
+        public static Event current { get; set; }
+        public EventType type { get; set; }
+    }
 
     public class RectOffset
     {
@@ -87,7 +95,7 @@ namespace UnityEngine
         static bool MouseIn(Rect r) { Vector3 m = Input.mousePosition; return r.Contains(new Vector2(m.x, Screen.height - m.y)); }
 
         public static void Label(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return Input.GetMouseButtonDown(0) && MouseIn(position); }
+        public static bool Button(Rect position, string text) { return Event.current != null && Event.current.type == EventType.MouseDown && MouseIn(position); }
         public static string TextField(Rect position, string text) { return Input.typedText != null && MouseIn(position) ? Input.typedText : text; }
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) { return scrollPosition; }

@@ -313,7 +313,12 @@ namespace UnityEngine
             ParticleSystem.SimulateAll(Time.deltaTime);
             Each("LateUpdate");
             foreach (Camera c in Components<Camera>()) if (c.enabled) Each("OnRenderObject"); // after each camera renders the scene
-            Each("OnGUI");
+            foreach (EventType e in Input.GetMouseButtonDown(0) ? new[] { EventType.MouseDown, EventType.Repaint } : new[] { EventType.Repaint })
+            {
+                Event.current = new Event { type = EventType.Layout }; Each("OnGUI"); // OnGUI runs once for each event, each after a layout pass
+                Event.current = new Event { type = e }; Each("OnGUI");
+            }
+            Event.current = null;
             Resume(co => co.waitFor is WaitForEndOfFrame);
             RunDestroys();
             if (levelToLoad != null) LoadNow();
