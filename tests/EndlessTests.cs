@@ -258,6 +258,9 @@ public class EndlessTests : EngineTest
 		Assert.EndsWith("group0bside", GameObject.Find("MusicChannel0").audio.clip.name);
 		Assert.InRange(p.bSideSurvivalTime, 1.5f, 2.1f);
 		Assert.StartsWith("<size=48>00:</size><size=32>0", ScoreHUD.scoreHUD.bsideTimerScore.text);
+		p.bSideSurvivalTime = 61f; // into the next minute with fewer seconds than the best so far: the best shown is this run's time
+		Host.Frame();
+		Assert.EndsWith("/<size=40>01:</size><size=24>01.0</size>", ScoreHUD.scoreHUD.bsideTimerScore.text);
 		Assert.True(PlayerPrefs.GetInt("bSideSurvivalTimeHiscore") > 1500);
 		EventManager.eventmanager.SetGameStage(EventManager.GameStage.outro);
 		Host.Seconds(2);

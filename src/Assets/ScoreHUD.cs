@@ -338,8 +338,9 @@ public class ScoreHUD : MonoBehaviour
                 int scoreMinutes = (int)(survivalTime / 60);
                 float scoreSeconds = (survivalTime % 60);
 
-                hiScoreMinutes = (scoreMinutes > hiScoreMinutes) ? scoreMinutes : hiScoreMinutes;
-                hiScoreSeconds = ((scoreMinutes >= hiScoreMinutes) && scoreSeconds > hiScoreSeconds) ? scoreSeconds : hiScoreSeconds;
+                bool newHiScore = survivalTime > hiScoreMinutes * 60 + hiScoreSeconds;
+                hiScoreMinutes = newHiScore ? scoreMinutes : hiScoreMinutes;
+                hiScoreSeconds = newHiScore ? scoreSeconds : hiScoreSeconds;
 
                 _bsideTimerString = string.Format("<size={0:0}>{1:0#}:</size><size={2:0}>{3:00.0}</size>/<size={4:0}>{5:0#}:</size><size={6:0}>{7:00.0}</size>", 48*GUIMain.UIScale, scoreMinutes, 32 * GUIMain.UIScale, scoreSeconds, 40 * GUIMain.UIScale, hiScoreMinutes, 24 * GUIMain.UIScale, hiScoreSeconds);
 
