@@ -331,6 +331,20 @@ public class ControlsTests : EngineTest
 	}
 
 	[Fact]
+	public void LayoutDisplayShowsEveryBindingWhenAControlsTextHasNoBackdrop()
+	{
+		OptionControl oc = Menu();
+		System.Array entries = (System.Array)typeof(ControlLayoutDisplay).GetField("textmeshcontroldisplays", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Find<ControlLayoutDisplay>());
+		object first = entries.GetValue(0);
+		Host.Set(first, "spriteRenderer", null);
+		entries.SetValue(first, 0);
+		Hold(oc, 0.1f);
+		Host.Seconds(1);
+		Assert.Equal(KeyInputHandler.keyinputhandler.BindingMap[P.rightAileron].ToString(), GameObject.Find("rightAileron").GetComponent<TextMesh>().text);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void XboxTileClickTogglesThePadAndDragTogglesRumbleThatReachesThePad()
 	{
 		Host.Pad(0, PadState());

@@ -95,7 +95,8 @@ public class ControlLayoutDisplay : MonoBehaviour {
 				if(tmcd.textmesh.renderer.enabled){
 					tmcd.textmesh.characterSize = tmcd.textMeshCharacterSize*(OptionControl.optioncontrol.currentBindingParameter == tmcd.playerControlParameter ? tmcd.selectedScaleFactor : 1.0f);
 					Color color = OptionControl.optioncontrol.currentBindingParameter == tmcd.playerControlParameter ? activeControlColour : inactiveControlColour;
-					tmcd.spriteRenderer.color = tmcd.textmesh.color = color;
+					tmcd.textmesh.color = color;
+					if(tmcd.spriteRenderer) tmcd.spriteRenderer.color = color;
 					
 					tmcd.textmesh.text = (int)InputHandler.inputhandler.controller == 0 ? 
 						KeyInputHandler.keyinputhandler.BindingMap[tmcd.playerControlParameter].ToString().ToString() : 
@@ -110,7 +111,7 @@ public class ControlLayoutDisplay : MonoBehaviour {
 			if(tmcd.spriteRenderer){
 				tmcd.spriteRenderer.renderer.enabled = InputHandler.inputhandler.useStandardControls == tmcd.isStandardControl && (tmcd.textmesh == null || InputHandler.inputhandler.controller == InputHandler.Controller.xbox == tmcd.isXboxControl);
 				if(tmcd.spriteRenderer.renderer.enabled){
-					if(InputHandler.inputhandler.useStandardControls != tmcd.isStandardControl){
+					if(tmcd.isXboxControl){
 						tmcd.spriteRenderer.transform.localScale = Vector3.one*tmcd.spriteScale*(OptionControl.optioncontrol.currentBindingParameter == tmcd.playerControlParameter ? tmcd.selectedScaleFactor : 1.0f);
 					}else{
 						tmcd.spriteRenderer.color = OptionControl.optioncontrol.currentBindingParameter == tmcd.playerControlParameter ? activeControlColour : inactiveControlColour;
