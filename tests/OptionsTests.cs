@@ -298,6 +298,21 @@ public class OptionsTests : EngineTest
 		Assert.Equal(new[] { OptionMusic.Note._4A, OptionMusic.Note._6D }, OptionMusic.optionmusic.ringNoteList);
 	}
 
+	[Fact]
+	public void MusicOnInAFlightRingsTheScoresScaleAndOffAgainTheChosenNotes()
+	{
+		Scene<OptionSound>("Endless", "Acoustics");
+		foreach (string tile in new[] { "Sound", "Music", "Scale", "Note_5C", "Note_4A", "Music" })
+		{
+			ControlsTests.Hold(GameObject.Find(tile).GetComponent<GUITile>(), 0.05f);
+			Host.Seconds(1f);
+		}
+		Assert.Equal(new[] { OptionMusic.Note._5C, OptionMusic.Note._5E, OptionMusic.Note._5G }, OptionMusic.optionmusic.ringNoteList);
+		ControlsTests.Hold(GameObject.Find("Music").GetComponent<GUITile>(), 0.05f);
+		Host.Seconds(1f);
+		Assert.Equal(new[] { OptionMusic.Note._4A, OptionMusic.Note._5C }, OptionMusic.optionmusic.ringNoteList);
+	}
+
 	OptionMusic music;
 	NoteButton note;
 	NoteClearButton clear;

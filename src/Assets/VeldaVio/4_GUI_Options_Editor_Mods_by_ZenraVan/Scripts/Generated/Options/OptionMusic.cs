@@ -42,6 +42,7 @@ public class OptionMusic : GUITile {
 	
 	public void SaveRingNotes ()
 	{
+		if (music) return;
 		for (int i = 0; i < System.Enum.GetValues(typeof(Note)).Length; i++) {
 			string temp = "options.music.note" + ((Note)i).ToString ();
 			PlayerPrefs.SetInt(temp, 0);
@@ -120,6 +121,7 @@ public class OptionMusic : GUITile {
 		    SuperConductor._superConductor.scores[SuperConductor._superConductor.currentScoreIndex].clipGroups[0].variations.Length > 0 &&
 		    SuperConductor._superConductor.scores[SuperConductor._superConductor.currentScoreIndex].clipGroups[0].variations[0].scale.Length > 0) {
 			
+			ClearNotes ();
 			for (int i = 0; i < SuperConductor._superConductor.scores[SuperConductor._superConductor.currentScoreIndex].clipGroups[0].variations[0].scale.Length; i++)
 			{
 				activeRingNotes[(int)SuperConductor._superConductor.
@@ -250,7 +252,9 @@ public class OptionMusic : GUITile {
 	{
 		if(!hacks.ignoreNextClick)
 		{
+			SaveRingNotes (); // keep the chosen notes: music on swaps in the score's scale
 			music = !music;
+			if (!music) LoadRingNotes (); // music off: the chosen notes again, the tile open or not
 			refreshTile();
 			SavePrefs();
 		}
