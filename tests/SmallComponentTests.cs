@@ -62,6 +62,8 @@ public class SmallComponentTests : EngineTest
 		string csv = Utils.DictionaryToString(dict);
 		Assert.Equal("a:1,key:value", csv);
 		Assert.Equal(dict, Utils.StringToDictionary(csv));
+		var json = new Dictionary<string, string> { { "name", "Robin \"Tempest\" Hale" }, { "path", "C:\\strato\tend" } };
+		Assert.Equal(json, System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(Utils.DictionaryToJSON(json)));
 		byte[] bytes = Utils.ByteFromUTF8String("stratO ✈");
 		Assert.Equal("stratO ✈", Utils.ByteToUTF8String(Utils.ByteFromBase64String(Utils.ByteToBase64String(bytes))));
 	}

@@ -101,13 +101,21 @@ namespace Scarlet.GhostPrefs {
 				} else {
 					sb.Append(",");
 				}
-				sb.Append(key);
+				sb.Append(JSONString(key));
 				sb.Append(":");
-				sb.Append(dictionary[key].ToString());
+				sb.Append(JSONString(dictionary[key].ToString()));
 			}
 
 			sb.Append("}");
 			return sb.ToString();
+		}
+
+		// A string as a JSON string literal: quoted, with quotes, backslashes and control characters escaped.
+		static string JSONString(string input) {
+			StringBuilder sb = new StringBuilder("\"");
+			foreach (char c in input)
+				sb.Append(c == '"' || c == '\\' ? "\\" + c : c < ' ' ? "\\u" + ((int)c).ToString("x4") : c.ToString());
+			return sb.Append('"').ToString();
 		}
 	}
 }
