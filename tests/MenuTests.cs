@@ -83,6 +83,33 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void SlideTextSizeTagsScaleAndALayoutChangeReleasesTheOldPreview()
+	{
+		GUIText info = null;
+		Scenes.Register();
+		Host.AddScene("Menu", () =>
+		{
+			Scenes.BuildMenu();
+			info = new GameObject("SlideInfo").AddComponent<GUIText>();
+			info.text = "<size=48>3</size> <size=36>2</size> <size=24>1";
+			GUITile_SlideShow.Tab[] tabs = (GUITile_SlideShow.Tab[])typeof(GUITile_SlideShow).GetField("tabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<GUITile_SlideShow>());
+			tabs[0].slides[0]._layouttext = new[] { new GUITile_SlideShow.Tab.Slide.LayoutText { guitext = info, staggeredFaderIndex = 1 } };
+		});
+		Host.LoadLevel("Menu");
+		Host.Seconds(1.5f);
+		Texture preview = GameObject.Find("GamePreview").guiTexture.texture;
+		Screen.SetResolution(1280, 720, false);
+		Host.Frames(3);
+		Assert.True(preview == null); // the render texture that a layout change replaces is released
+		foreach (KeyCode key in new[] { KeyCode.Return, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return }) Press(key);
+		Host.Seconds(2f);
+		Assert.Same(GameObject.Find("GamePreview").guiTexture.texture, Effigy_Camera.effigy_camera.camera.targetTexture);
+		float s = GUIMain.UIScale;
+		Assert.Equal(string.Format("<size={0}>3</size> <size={1}>2</size> <size={2}>1", (int)(48 * s), (int)(36 * s), (int)(24 * s)), info.text);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void HoldingEscapeQuitsAndLettingGoEarlyCancels()
 	{
 		Load("Menu");

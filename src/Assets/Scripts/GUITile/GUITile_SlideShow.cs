@@ -214,7 +214,11 @@ public class GUITile_SlideShow : GUITile
 	//EventManager Event Hook
 	void OnLayoutChange ()
 	{
+		RenderTexture oldTexture = (RenderTexture)_gamePreview.texture;
 		_gamePreview.texture = new RenderTexture(480, (int)(320), 24);
+		if (Effigy_Camera.effigy_camera && Effigy_Camera.effigy_camera.camera.targetTexture == oldTexture)
+			Effigy_Camera.effigy_camera.camera.targetTexture = (RenderTexture)_gamePreview.texture;
+		Destroy(oldTexture);
 	}
 
 	//Parse font size tags
@@ -236,7 +240,7 @@ public class GUITile_SlideShow : GUITile
 		{
 			failsafe--;
 
-			int sizeStartIndex = guiTest.IndexOf(searchTag, fontIndex);
+			int sizeStartIndex = guiTest.IndexOf(searchTag);
 
 			if (sizeStartIndex != -1)
 			{
@@ -272,16 +276,19 @@ public class GUITile_SlideShow : GUITile
 						else
 						{
 							Debug.LogError("over 32 numeric size tags found!");
+							outputString += guiTest; break;
 						}
 					}
 					else
 					{
 						Debug.LogError("\"<size=\" tag contains non-numeric value!");
+						outputString += guiTest; break;
 					}
 				}
 				else
 				{
 					Debug.LogError("Missing a closing bracket on a \"<size=\" tag!");
+					outputString += guiTest; break;
 				}
 			}
 			else
@@ -456,7 +463,8 @@ public class GUITile_SlideShow : GUITile
 		
 		//new content pending, assign it to our current tab information
 		if (_pendingSlide != -1)
-			currentTab.currentSlideIndex = Mathf.Clamp(_pendingSlide, 0, currentTab.slides.Length - 1);
+			currentTab.currentSlideIndex = tabs[(int)currentTabIndex].currentSlideIndex = Mathf.Clamp(_pendingSlide, 0, currentTab.slides.Length - 1);
+		_pendingSlide = -1;
 		
 		//assign local information about the current slide
 		currentSlide = currentTab.slides[currentTab.currentSlideIndex];
