@@ -97,6 +97,21 @@ public class MusicTests : EngineTest
 		Assert.Equal(new[] { 1, 0, 1, 68 }, new[] { t._measure, t._bar, t._beat, t._timeSixteenth });
 	}
 
+	// the conductor kept across a load (DontDestroyOnLoad) starts while the level is still loading
+	[Fact]
+	public void ConductorStartedWhileALevelLoadsStartsTheScoreOnceItHasLoaded()
+	{
+		Notes();
+		Plane();
+		AudioSource[] ch;
+		Conductor(out ch);
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>()) UnityEngine.Object.DontDestroyOnLoad(go);
+		Host.AddScene("Next", () => { });
+		Application.LoadLevel("Next");
+		Host.Frames(2);
+		Assert.Equal(new[] { "firstA", "-", "firstDub" }, ch.Select(Name));
+	}
+
 	[Fact]
 	public void PastFiveHundredRingsTheNextScoreRisesInAndTakesOverOnABarLine()
 	{
@@ -221,6 +236,10 @@ public class MusicTests : EngineTest
 		EventManager.paused = false;
 		Host.Frames(2);
 		Assert.All(s, a => Assert.True(a.isPlaying));
+		Host.Seconds(7.2f);
+		InteractiveMusic.playAccent = true;
+		Host.Seconds(0.4f);
+		Assert.Equal(1f, s[8].volume); // the clip's last sixteenth
 	}
 
 	[Fact]

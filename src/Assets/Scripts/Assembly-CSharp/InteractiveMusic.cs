@@ -46,7 +46,7 @@ public class InteractiveMusic : MonoBehaviour {
 							accentQueued = true;
 							playAccent = false;
 						}
-						if (accentQueued && accent.audio.time + accentLength < accent.audio.clip.length && accent.audio.time >= nextAccent){
+						if (accentQueued && accent.audio.time < nextAccent + accentLength && accent.audio.time >= nextAccent){
 							accentQueued = false;
 							accentPlaying = true;
 							accent.audio.volume = Time.timeScale * OptionMusic.musicLevel;

@@ -107,7 +107,7 @@ public class SuperConductor : MonoBehaviour
 		bool bSideQueued = false, riseAndHitPlayed = false;
 		while (Application.isLoadingLevel)
 		{
-			yield break;
+			yield return null;
 		}
 		channels[0].volume = OptionMusic.music ? OptionMusic.musicLevel : 0.0f;
 		channels[0].StartPlaying(scores[currentScoreIndex].clipGroups[0].variations[0], scores[currentScoreIndex].timeInfo, false);
