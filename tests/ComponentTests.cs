@@ -3,9 +3,9 @@ using Xunit;
 
 public class ComponentTests : EngineTest
 {
-	static T Util<T>(Transform parent, Transform target) where T : MapUtil
+	static T Util<T>(Transform parent, Transform target, GameObject on = null) where T : MapUtil
 	{
-		T m = Make<T>();
+		T m = on ? on.AddComponent<T>() : Make<T>();
 		m.transform.parent = parent;
 		m.enabled = false;
 		Host.Set(m, "config", new MapUtil.Config { triggerTarget = target });
@@ -23,21 +23,33 @@ public class ComponentTests : EngineTest
 		remote.enabled = true;
 		MU_ObjectFreezer freezer = Util<MU_ObjectFreezer>(remote.transform, body.transform);
 		Host.Set(freezer, "_unfreezeBehaviour", MU_ObjectFreezer.UnfreezeBehaviour.RestoreVelocity);
+		Rigidbody held = Make<Rigidbody>();
+		MU_ObjectFreezer beside = Util<MU_ObjectFreezer>(null, held.transform, remote.gameObject); // shares the trigger's object
 		MU_TimeScaler slow = Util<MU_TimeScaler>(null, body.transform);
 		Host.Set(slow, "timeScale", 0.5f);
 		Host.Set(remote, "_triggerActivateLink", slow);
 		Host.Frame();
 		remote.ActivateTargets();
-		Assert.True(freezer.enabled && slow.enabled && body.isKinematic);
+		Assert.True(freezer.enabled && beside.enabled && slow.enabled && body.isKinematic && held.isKinematic);
 		Assert.Equal(Vector3.zero, body.velocity);
 		Host.Seconds(1);
 		Assert.Equal(0.5f, EventManager.scriptedEventTimeScale, 2);
 		Assert.Equal(0.5f, Time.timeScale, 2);
 		remote.DeactivateTargets();
-		Assert.False(body.isKinematic);
+		Assert.False(body.isKinematic || held.isKinematic || beside.enabled);
+		Assert.True(remote.enabled);
 		Assert.Equal(10f, body.velocity.z);
 		Host.Seconds(1);
 		Assert.Equal(1f, Time.timeScale);
+		remote.ActivateTargets();
+		Host.Seconds(0.25f);
+		slow.gameObject.SetActive(false);
+		slow.gameObject.SetActive(true);
+		Host.Seconds(1);
+		Assert.Equal(0.5f, EventManager.scriptedEventTimeScale, 2);
+		remote.DeactivateTargets();
+		Host.Seconds(1);
+		Assert.Equal(1f, EventManager.scriptedEventTimeScale);
 		TimeScaler scaler = Make<TimeScaler>();
 		Host.Set(scaler, "timeScale", 0.25f);
 		Host.Set(scaler, "transitionSpeed", 3f);

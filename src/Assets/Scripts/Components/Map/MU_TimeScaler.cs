@@ -26,6 +26,7 @@ public class MU_TimeScaler : MapUtil
 	public override void OnDisable ()
 	{
 		_targetTimeScale = 1.0f;
+		_adjustTime = _adjustTime && gameObject.activeInHierarchy;	// deactivation stops AdjustTime
 		base.OnDisable();
 	}
 	

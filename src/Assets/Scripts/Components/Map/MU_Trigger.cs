@@ -22,7 +22,7 @@ public class MU_Trigger : MapUtil
 		{
 			if (c != this)
 			{
-				MapUtil m = c.GetComponent<MapUtil>();
+				MapUtil m = (MapUtil)c;
 				if (m && m.enabled != status)
 				{
 					m.enabled = status;
