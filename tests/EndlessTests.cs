@@ -149,13 +149,13 @@ public class EndlessTests : EngineTest
 	}
 
 	[Fact]
-	public void PoolsHandBackTheFurthestActiveObjectAndItsDistance()
+	public void PoolsHandBackTheFurthestObjectInUseAndItsDistance()
 	{
 		Endless();
 		foreach (Component c in new Component[] { EndlessLevelManager.endlesslevelmanager.objectpool, ProximityManager.proximitymanager.GetComponent<ObjectVisPool>() })
 		{
 			System.Collections.Generic.List<GameObject> pool = c is ObjectPool ? ((ObjectPool)c).pool : ((ObjectVisPool)c).pool;
-			for (int i = 0; i < pool.Count; i++) { pool[i].SetActive(i < 3); pool[i].transform.position = new Vector3(i == 1 ? 50 : i, 0, 0); }
+			for (int i = 0; i < pool.Count; i++) { if (c is ObjectPool) pool[i].SetActive(i < 3); else pool[i].renderer.enabled = i < 3; pool[i].transform.position = new Vector3(i == 1 ? 50 : i, 0, 0); }
 			float distance; int count;
 			GameObject far = c is ObjectPool ? ((ObjectPool)c).GetFurthestFromPoint(Vector3.zero, out distance, out count) : ((ObjectVisPool)c).GetFurthestFromPoint(Vector3.zero, out distance, out count);
 			Assert.Same(pool[1], far);

@@ -32,7 +32,7 @@ public class ObjectVisPool : MonoBehaviour
 
 		for(int i = 0; i < Length; i ++ )
 		{
-			if (pool[i].activeInHierarchy)
+			if (visPool[i].enabled)
 			{
 				count++;
 				distance = (point - pool[i].transform.position).magnitude;
@@ -49,21 +49,21 @@ public class ObjectVisPool : MonoBehaviour
 	}
  
 	// To get our pooled objects
-	public GameObject GetPooledObject(Vector3 position = new Vector3(), Quaternion rotation = new Quaternion())
+	public GameObject GetPooledObject(Vector3 position = new Vector3(), Quaternion? rotation = null)
 	{
 		for(int i = 0; i < Length; i ++ )
 		{
 			if(!visPool[i].enabled) // Pillamos el 1ยบ que está desactivado
 			{		
 				pool[i].transform.position = position;  //se lo pasamos en nuestros parámetros
-				pool[i].transform.rotation = rotation;	
+				pool[i].transform.rotation = rotation ?? Quaternion.identity;	
 				return pool[i]; 					   // retorno a utilizarlo
 			}
 		}
 		
 		if(grow) // Si no entra en el for y grow = 1, entonces este retorno
 		{
-			GameObject obj = Instantiate(poolObject, position, rotation) as GameObject;
+			GameObject obj = Instantiate(poolObject, position, rotation ?? Quaternion.identity) as GameObject;
 			pool.Add(obj);
 			visPool.Add(obj.renderer);
 			obj.name = poolObject.name;
