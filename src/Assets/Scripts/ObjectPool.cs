@@ -51,14 +51,14 @@ public class ObjectPool : MonoBehaviour
 	}
  
 	// To get our pooled objects
-	public GameObject GetPooledObject(Vector3 position = new Vector3(), Quaternion rotation = new Quaternion())
+	public GameObject GetPooledObject(Vector3 position = new Vector3(), Quaternion? rotation = null)
 	{
 		for(int i = 0; i < Length; i ++ )
 		{
 			if(!pool[i].activeInHierarchy) // Pillamos el 1ยบ que está desactivado
 			{		
 				pool[i].transform.position = position;  //se lo pasamos en nuestros parámetros
-				pool[i].transform.rotation = rotation;	
+				pool[i].transform.rotation = rotation ?? Quaternion.identity;	
 				pool[i].SetActive(true);               //Activo 
 				return pool[i]; 					   // retorno a utilizarlo
 			}
@@ -66,7 +66,7 @@ public class ObjectPool : MonoBehaviour
 		
 		if(grow) // Si no entra en el for y grow = 1, entonces este retorno
 		{
-			GameObject obj = Instantiate(poolObject, position, rotation) as GameObject;
+			GameObject obj = Instantiate(poolObject, position, rotation ?? Quaternion.identity) as GameObject;
 			pool.Add(obj);
 			if (parentUnderThis)
 			{

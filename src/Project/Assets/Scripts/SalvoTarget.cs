@@ -39,7 +39,7 @@ public class SalvoTarget : MonoBehaviour
         if (_deathThread)
             return;
         
-        StopCoroutine(MainThread());
+        StopCoroutine("MainThread");
         _mainThread = false;
 
         StartCoroutine(DeathThread());
@@ -80,7 +80,7 @@ public class SalvoTarget : MonoBehaviour
     void OnEnable()
     {   
         OnEnemyStart();
-        StartCoroutine(MainThread());
+        StartCoroutine("MainThread");
     }
 
 	public bool targeted

@@ -21,7 +21,7 @@ public class MU_ObjectFreezer : MapUtil
 		base.OnDrawGizmos();
 		Gizmos.DrawIcon(transform.position, "MU_ObjectFreezer.psd", false);
 		Vector3 v;
-		if (_unfreezeBehaviour == UnfreezeBehaviour.EjectAbsolute)
+		if (_unfreezeBehaviour == UnfreezeBehaviour.EjectAbsolute || !config.triggerTarget)
 		{
 			v = ejectVelocity;
 			Gizmos.matrix = Matrix4x4.TRS(transform.position, Quaternion.identity, Vector3.one);
@@ -29,12 +29,12 @@ public class MU_ObjectFreezer : MapUtil
 		else
 		{
 			v = config.triggerTarget.transform.right * ejectVelocity.x + config.triggerTarget.transform.up * ejectVelocity.y + config.triggerTarget.transform.forward * ejectVelocity.z;
-			Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
+			Gizmos.matrix = Matrix4x4.TRS(transform.position, Quaternion.identity, Vector3.one);
 		}
 		if (ejectVelocity != Vector3.zero)
 		{
 			Gizmos.color = Color.white;
-			Gizmos.DrawRay(Vector3.zero, ejectVelocity);
+			Gizmos.DrawRay(Vector3.zero, v);
 			Gizmos.color = Color.blue;
 			Gizmos.DrawSphere(v, 0.1f);
 		}
