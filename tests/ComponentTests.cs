@@ -174,6 +174,7 @@ public class ComponentTests : EngineTest
 		BoxCollider box = r.gameObject.AddComponent<BoxCollider>();
 		Transform top = new GameObject("top").transform;
 		Material[] mats = { Host.Material(), Host.Material(), Host.Material(), Host.Material() };
+		for (int i = 0; i < mats.Length; i++) mats[i].name = "Pillar" + i;
 		r.sharedMaterial = mats[0];
 		Host.Set(pillar, "_pillarTop", top);
 		Host.Set(pillar, "_boxCollider", box);
@@ -182,7 +183,7 @@ public class ComponentTests : EngineTest
 		Host.Set(pillar, "_modelSize", new Vector3(2, 2, 10));
 		pillar.material = PillarController.MaterialType.Glass;
 		Host.Frame();
-		Assert.Same(mats[1], r.sharedMaterial);
+		Assert.StartsWith("Pillar1", r.sharedMaterial.name);
 		pillar.scale = new Vector3(1, 1, 2);
 		pillar.pivot = new Vector3(0, 0, 1);
 		Assert.Equal(new Vector4(1, 1, 2, 1), r.sharedMaterial.GetVector("_VertexScale"));
@@ -190,6 +191,11 @@ public class ComponentTests : EngineTest
 		Assert.Equal(new Vector3(2, 2, 20), box.size);
 		Assert.Equal(new Vector3(0, 0, 7), box.center);
 		Assert.Equal(new Vector3(0, 0, 17), top.localPosition);
+		pillar.material = PillarController.MaterialType.Shell;
+		Host.Frame();
+		Assert.StartsWith("Pillar2", r.sharedMaterial.name);
+		Assert.Equal(new Vector4(1, 1, 2, 1), r.sharedMaterial.GetVector("_VertexScale"));
+		Assert.Equal(new Vector4(0, 0, 1, 1), r.sharedMaterial.GetVector("_PivotPoint"));
 	}
 
 	[Fact]

@@ -186,6 +186,18 @@ public class EndlessTests : EngineTest
 		Assert.False(ScoreCard.scorecard._visible);
 	}
 
+	[Fact]
+	public void ASpearPillarsSlamForceIsTheSpeedOfItsTop()
+	{
+		Endless();
+		Pillar pillar = null;
+		while (pillar == null && Time.time < 30) { Host.Frame(); pillar = Object.FindObjectsOfType<Pillar>().FirstOrDefault(q => q.transform.localScale == q.maxScale); }
+		Host.Seconds(0.2f);
+		pillar.behaviour = Pillar.Behaviour.spear;
+		for (int i = 0; i < 30; i++) { pillar.transform.position += pillar.transform.forward * 0.2f; Host.Frame(); }
+		Assert.InRange(pillar.slamForce, 11f, 13f);
+	}
+
 	static string MenuHiScore()
 	{
 		return ((GUIText)typeof(GUIMainMenu).GetField("hiscoretext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GUIMainMenu._guiMainMenu)).text;

@@ -224,7 +224,7 @@ public class Pillar : MonoBehaviour {
 			else
 			{
 				_particleSystem.particleSystem.emissionRate = Mathf.Lerp( _particleSystem.particleSystem.emissionRate, 0f, Time.deltaTime );
-				if (renderer.material == spawnGlowMaterial)
+				if (renderer.sharedMaterial != greebleMaterial)
 					renderer.material.SetColor( "_Emission", Color.Lerp( Color.black, Color.white, wobble ) );
 			}
 
@@ -243,7 +243,7 @@ public class Pillar : MonoBehaviour {
 			else if (heightMult > 0.3f && rumbleSpeaker.audio.isPlaying)
 			{
 				ChaseCamera.chasecamera.rumbleQueue += Time.timeScale * .125f * Mathf.InverseLerp( 128, 24, (rumbleSpeaker.transform.position - ChaseCamera.chasecamera.CameraPosition).magnitude ) * rumbleSpeaker.audio.volume * Mathf.InverseLerp(.5f, 0f, Mathf.Abs(rumbleSpeaker.audio.time - .3f));
-				ChaseCamera.chasecamera.vibrationQueue += Time.timeScale * .25f * Mathf.InverseLerp( 128, 48, (rumbleSpeaker.transform.position - ChaseCamera.chasecamera.CameraPosition).magnitude ) * rumbleSpeaker.audio.volume * Mathf.InverseLerp(.5f, 0f, Mathf.Abs(rumbleSpeaker.audio.time - .8f));
+				ChaseCamera.chasecamera.vibrationQueue += Time.timeScale * .125f * Mathf.InverseLerp( 128, 24, (rumbleSpeaker.transform.position - ChaseCamera.chasecamera.CameraPosition).magnitude ) * rumbleSpeaker.audio.volume * Mathf.InverseLerp(.5f, 0f, Mathf.Abs(rumbleSpeaker.audio.time - .3f));
 			}
 		}
 
@@ -389,6 +389,7 @@ public class Pillar : MonoBehaviour {
 
 		var pillarTop = transform.position + transform.forward * 8 * transform.localScale.z;
 		var pillarTop_ = pillarTop;
+		var pillarTopTime_ = Time.time;
 		var pillarTopDeltaPos = Vector3.zero;
 
 		bool collapse = false;
@@ -397,8 +398,9 @@ public class Pillar : MonoBehaviour {
 		{
 			pillarTop = transform.position + transform.forward * 8 * transform.localScale.z;
 			pillarTopDeltaPos = pillarTop - pillarTop_;
-			slamForce = behaviour == Behaviour.normal ? 0f : Time.deltaTime == 0 ? slamForce : pillarTopDeltaPos.magnitude * Vector3.Dot( pillarTopDeltaPos.normalized, transform.forward) / Time.deltaTime;
+			slamForce = behaviour == Behaviour.normal ? 0f : Time.time == pillarTopTime_ ? slamForce : pillarTopDeltaPos.magnitude * Vector3.Dot( pillarTopDeltaPos.normalized, transform.forward) / (Time.time - pillarTopTime_);
 			pillarTop_ = pillarTop;
+			pillarTopTime_ = Time.time;
 
 			yield return raising || EventManager.gamestage == EventManager.GameStage.outro ? null : new WaitForSeconds( 0.2f );
 

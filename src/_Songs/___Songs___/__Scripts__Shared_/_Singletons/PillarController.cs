@@ -37,6 +37,8 @@ public class PillarController : MonoBehaviour
 		{
 			_currentMaterial = material;
 			renderer.material = _materials[(int)material];
+			renderer.material.SetVector( "_VertexScale", new Vector4( _scale.x, _scale.y, _scale.z, 1 ) );
+			renderer.material.SetVector( "_PivotPoint", new Vector4( _pivot.x, _pivot.y, _pivot.z, 1 ) );
 		}
 	}
 
