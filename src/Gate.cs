@@ -37,9 +37,9 @@ public class Gate : MonoBehaviour {
     void OnEnable() {
         touched = false;
         fadeAlpha = 0.2f;
-        transform.LookAt(transform.position, (Player.player.transform.position - transform.position).normalized);
+        transform.rotation = Quaternion.FromToRotation(transform.up, Player.player.transform.position - transform.position) * transform.rotation;
         if (_bullsEyeSpinDirection) {
-            transform.Rotate(transform.forward, 180);
+            transform.Rotate(Vector3.forward, 180);
         }
         StartCoroutine(RingThread());
     }

@@ -119,6 +119,9 @@ public class EndlessTests : EngineTest
 		Assert.Equal(5 + 25 + 10 + 1, p.ringScore);
 		Assert.True(p.engine.fuel >= 1.25f);
 		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].displayScore);
+		p.transform.position = gate.transform.position + new Vector3(20, 30, 0);
+		gate.gameObject.SetActive(false); gate.gameObject.SetActive(true);
+		Assert.Equal(1f, Mathf.Abs(Vector3.Dot(gate.transform.up, (p.transform.position - gate.transform.position).normalized)), 3);
 	}
 
 	[Fact]
