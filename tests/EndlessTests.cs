@@ -190,6 +190,21 @@ public class EndlessTests : EngineTest
 	}
 
 	[Fact]
+	public void StuntsAreChainedAgainWhenThePlaneIsBackAfterAFrameWithoutIt()
+	{
+		Player p = Endless(3);
+		p.engine.fuel = 0;
+		Player.player = null;
+		Host.Frames(2);
+		Player.player = p;
+		for (int i = 0; i < 150; i++) { p.rigidbody.angularVelocity = p.transform.forward * 6; Host.Frame(); }
+		Assert.True(StuntTracker.stuntsPulled >= 1);
+		StuntTracker.collision_headOn = true;
+		Host.Frames(2);
+		Assert.Equal(0, StuntTracker.stuntsPulled);
+	}
+
+	[Fact]
 	public void ASpearPillarsSlamForceIsTheSpeedOfItsTop()
 	{
 		Endless();
@@ -303,5 +318,12 @@ public class EndlessTests : EngineTest
 		Host.Frame();
 		OptionFirstPerson.isFirstPerson = false;
 		Assert.Equal(p.transform.position, cam.transform.position);
+		ChaseCamera chase = ChaseCamera.chasecamera;
+		chase.tempGoalPos = new Vector3(0, 1, -5); chase.tempAimPos = new Vector3(0, 0, 10);
+		chase.chaseLock = false;
+		Host.Seconds(1);
+		chase.chaseLock = true;
+		Host.Frame();
+		Assert.True(Vector3.Dot(cam.transform.forward, p.transform.forward) > 0.9f);
 	}
 }

@@ -184,7 +184,7 @@ public class ChaseCamera : MonoBehaviour
             camera.fieldOfView = Mathf.MoveTowards(camera.fieldOfView, tempFOV, Time.unscaledDeltaTime * 1f);
 
             ChaseOffset = ChaseTarget.position - transform.position;
-            ChaseLookOffset = ChaseTarget.position - Player.player.transform.TransformPoint(tempAimPos);
+            ChaseLookOffset = Player.player.transform.TransformPoint(tempAimPos) - ChaseTarget.position;
         }
 
         Vector3 idealCamOffset = (ChaseTarget.forward - ChaseTarget.up * 0.125f) * Mathf.Lerp(0.25f, 3f, Mathf.Pow(Mathf.InverseLerp(140f, 30f, camera.fieldOfView), 0.75f));

@@ -676,7 +676,7 @@ public class StuntTracker : MonoBehaviour
 		
 		while (_trackStunts)
 		{
-			Player.player.gudSkrub				= 0;
+			if (Player.player) Player.player.gudSkrub	= 0;
 			
 			stuntsPulled						= 0;
 			dangerPay							= 0;
