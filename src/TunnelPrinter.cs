@@ -70,7 +70,7 @@ public class TunnelPrinter : MonoBehaviour {
 			float yaw;
 			yaw = _simplex.coherentNoise(printHead.transform.position.x + FloatingOrigin.offset.x, printHead.transform.position.y + FloatingOrigin.offset.y, printHead.transform.position.z + FloatingOrigin.offset.z, perlinNoiseParameters.octaves, perlinNoiseParameters.multiplier, 200f, perlinNoiseParameters.lacunarity, perlinNoiseParameters.persistence);
 			float direction;// segment length
-			direction = Mathf.Abs(_simplex.coherentNoise(printHead.transform.position.x - FloatingOrigin.offset.x + 2000f, printHead.transform.position.y + FloatingOrigin.offset.y, printHead.transform.position.z + FloatingOrigin.offset.z, perlinNoiseParameters.octaves, perlinNoiseParameters.multiplier, 5f, perlinNoiseParameters.lacunarity, perlinNoiseParameters.persistence));
+			direction = Mathf.Abs(_simplex.coherentNoise(printHead.transform.position.x + FloatingOrigin.offset.x + 2000f, printHead.transform.position.y + FloatingOrigin.offset.y, printHead.transform.position.z + FloatingOrigin.offset.z, perlinNoiseParameters.octaves, perlinNoiseParameters.multiplier, 5f, perlinNoiseParameters.lacunarity, perlinNoiseParameters.persistence));
 			
 			if (direction < straightness) {
 				if (Vector3.Dot(printHead.transform.forward, Vector3.forward) > 0f) {

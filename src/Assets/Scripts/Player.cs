@@ -579,7 +579,7 @@ public class Player : MonoBehaviour {
 			
 			if(groundEffectForce.magnitude>0f){ rigidbody.AddForce(groundEffectForce,ForceMode.Acceleration); }
 			if(keelDeflectionThrustForce.magnitude>0f){rigidbody.AddForce(keelDeflectionThrustForce,ForceMode.Acceleration);}
-			if(keelDeflectionThrustForce.magnitude>0f){rigidbody.AddForceAtPosition(KeelDeflectionForce,KeelDeflectionPos,ForceMode.Acceleration);}
+			if(KeelDeflectionForce.magnitude>0f){rigidbody.AddForceAtPosition(KeelDeflectionForce,KeelDeflectionPos,ForceMode.Acceleration);}
 			if(leftAileronDeflectionForce.magnitude>0f){rigidbody.AddForceAtPosition(leftAileronDeflectionForce,AileronLeftDeflectionPos,ForceMode.Acceleration);}
 			if(rightAileronDeflectionForce.magnitude>0f){rigidbody.AddForceAtPosition(rightAileronDeflectionForce,AileronRightDeflectionPos,ForceMode.Acceleration);}
 			if(leftAirbrakeDeflectionForce.magnitude>0f){rigidbody.AddForceAtPosition(leftAirbrakeDeflectionForce,Airbrake_Left.position-transform.right,ForceMode.Acceleration);}
