@@ -119,6 +119,9 @@ public class EndlessTests : EngineTest
 		Assert.Equal(5 + 25 + 10 + 1, p.ringScore);
 		Assert.True(p.engine.fuel >= 1.25f);
 		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].displayScore);
+		p.transform.position = gate.transform.position + new Vector3(20, 30, 0);
+		gate.gameObject.SetActive(false); gate.gameObject.SetActive(true);
+		Assert.Equal(1f, Mathf.Abs(Vector3.Dot(gate.transform.up, (p.transform.position - gate.transform.position).normalized)), 3);
 	}
 
 	[Fact]
@@ -184,6 +187,33 @@ public class EndlessTests : EngineTest
 		Assert.Equal(before, LocalData.localData.lData[(int)LocalData.DataID.stuntHiScore].score);
 		Assert.StartsWith("LENGTH", st._statistics[0].name);
 		Assert.False(ScoreCard.scorecard._visible);
+	}
+
+	[Fact]
+	public void StuntsAreChainedAgainWhenThePlaneIsBackAfterAFrameWithoutIt()
+	{
+		Player p = Endless(3);
+		p.engine.fuel = 0;
+		Player.player = null;
+		Host.Frames(2);
+		Player.player = p;
+		for (int i = 0; i < 150; i++) { p.rigidbody.angularVelocity = p.transform.forward * 6; Host.Frame(); }
+		Assert.True(StuntTracker.stuntsPulled >= 1);
+		StuntTracker.collision_headOn = true;
+		Host.Frames(2);
+		Assert.Equal(0, StuntTracker.stuntsPulled);
+	}
+
+	[Fact]
+	public void ASpearPillarsSlamForceIsTheSpeedOfItsTop()
+	{
+		Endless();
+		Pillar pillar = null;
+		while (pillar == null && Time.time < 30) { Host.Frame(); pillar = Object.FindObjectsOfType<Pillar>().FirstOrDefault(q => q.transform.localScale == q.maxScale); }
+		Host.Seconds(0.2f);
+		pillar.behaviour = Pillar.Behaviour.spear;
+		for (int i = 0; i < 30; i++) { pillar.transform.position += pillar.transform.forward * 0.2f; Host.Frame(); }
+		Assert.InRange(pillar.slamForce, 11f, 13f);
 	}
 
 	static string MenuHiScore()
@@ -291,5 +321,12 @@ public class EndlessTests : EngineTest
 		Host.Frame();
 		OptionFirstPerson.isFirstPerson = false;
 		Assert.Equal(p.transform.position, cam.transform.position);
+		ChaseCamera chase = ChaseCamera.chasecamera;
+		chase.tempGoalPos = new Vector3(0, 1, -5); chase.tempAimPos = new Vector3(0, 0, 10);
+		chase.chaseLock = false;
+		Host.Seconds(1);
+		chase.chaseLock = true;
+		Host.Frame();
+		Assert.True(Vector3.Dot(cam.transform.forward, p.transform.forward) > 0.9f);
 	}
 }
