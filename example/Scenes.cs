@@ -254,7 +254,7 @@ public static class Scenes
 		Add<GUIText>(ui.gameObject);
 		GUITile first = Tile<OptionFirstPerson>("FirstPerson", optics.transform, 0, 0);
 		first.hacks.overrideTexture = Texs(1);
-		OptionShaderDetail.MaterialShaderQualityGroup pillars = new OptionShaderDetail.MaterialShaderQualityGroup { _targetMaterial = pillarMaterial, _lowQualityShader = Shader.Find("Pillar Low"), _highQualityShader = Shader.Find("Pillar") };
+		OptionShaderDetail.MaterialShaderQualityGroup pillars = new OptionShaderDetail.MaterialShaderQualityGroup { _targetMaterial = pillarMaterial, _lowQualityShader = Host.Shader("Pillar Low"), _highQualityShader = Host.Shader("Pillar") };
 		GUITile[] column = { optics, resolution, full, Tile<OptionVSync>("VSync", optics.transform, 0, 0), Tile<OptionAntiAliasing>("AntiAliasing", optics.transform, 0, 0),
 			Tile<OptionShadows>("Shadows", optics.transform, 0, 0), Tile<OptionSSAO>("SSAO", optics.transform, 0, 0), Tile<OptionSunShafts>("SunShafts", optics.transform, 0, 0),
 			Tile<OptionGlow>("Glow", optics.transform, 0, 0), Tile<OptionShaderDetail>("ShaderDetail", optics.transform, 0, 0, "materialShaderQualityGroups", new[] { pillars }), ui,
@@ -444,7 +444,7 @@ public static class Scenes
 			"Aileron_Left", "Aileron_Right", "Airbrake_Left", "Airbrake_Right", "SubShell", "FuelGauge", "ShockCone", "ThrusterJet", "BoosterCone",
 			"PaperStrike", "PaperSpark", "GravelBlaster", "ScrapeTrail", "Contrail_Left", "Contrail_Right", "TrajectoryRing", "PlayerRing", "RollPointer");
 		player.SubShell.renderer.sharedMaterial.mainTexture = Tex();
-		Add<CBSwapper>(player.SubShell.gameObject, "bSideShader", Shader.Find("bSide"));
+		Add<CBSwapper>(player.SubShell.gameObject, "bSideShader", Host.Shader("bSide"));
 		foreach (string jet in new[] { "ThrusterJet", "BoosterCone" }) Add<AudioSource>(plane.transform.Find(jet).gameObject);
 		Add<ParticleSystem>(plane.transform.Find("GravelBlaster").gameObject);
 		Add<PlaneController>(plane);

@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's ParticleSystem (emission over time, particles ageing) and Animator (plain state), the uGUI Graphic/Image/Text, and a copy-on-write property bag they share with Material.
+// Stand-in for Unity 4.6's ParticleSystem (emission over time, particles ageing) and Animator (plain state), the uGUI CanvasRenderer (alpha) and Graphic/Image/Text, and a copy-on-write property bag they share with Material.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,6 +83,8 @@ namespace UnityEngine
         }
     }
 
+    public sealed class CanvasRenderer : Component { internal float alpha = 1f; public float GetAlpha() { return alpha; } }
+
     public sealed class Animator : Behaviour
     {
         Dictionary<string, object> ps = new Dictionary<string, object>();
@@ -100,9 +102,9 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : Behaviour
     {
-        internal float alpha = 1f;
         public virtual Color color { get; set; } = Color.white;
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { this.alpha = alpha; }
+        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.alpha = alpha; } // the renderer's alpha, not color
     }
 
     public abstract class MaskableGraphic : Graphic { }

@@ -36,15 +36,17 @@ namespace UnityEngine
 
     public sealed class Shader : Object
     {
+        // the shaders a build holds: Unity's built-in ones that the game names, and the project's own (Host.Shader)
+        internal static readonly HashSet<string> built = new HashSet<string> { "Diffuse", "Hidden/Internal-Colored" };
         internal Shader() { }
-        public static Shader Find(string name) { return new Shader { name = name }; }
+        public static Shader Find(string name) { return built.Contains(name) ? new Shader { name = name } : null; }
     }
 
     public class Material : Object
     {
         Dictionary<string, object> props = new Dictionary<string, object>();
         internal Renderer owner;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { if (shader == null) throw new ArgumentNullException("shader"); this.shader = shader; }
         public Material(Material source) { name = source.name; shader = source.shader; props = source.props; }
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }

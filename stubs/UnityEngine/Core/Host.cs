@@ -124,7 +124,8 @@ namespace UnityEngine
         public static Texture Texture(int width, int height) { return new Texture2D(width, height) { name = "placeholder" }; }
         public static AudioClip Clip(string name, float seconds) { return new AudioClip(name, seconds); }
         public static Font Font() { return new Font { name = "placeholder" }; }
-        public static Material Material() { return new Material(Shader.Find("Diffuse")) { name = "placeholder" }; }
+        public static Material Material() { return new Material(UnityEngine.Shader.Find("Diffuse")) { name = "placeholder" }; }
+        public static Shader Shader(string name) { UnityEngine.Shader.built.Add(name); return UnityEngine.Shader.Find(name); }
         public static Sprite Sprite() { return new Sprite { name = "placeholder" }; }
     }
 }

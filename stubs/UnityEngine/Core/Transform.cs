@@ -1,16 +1,27 @@
 // Stand-in for Unity 4.6's Transform: the local pose, the parent chain and the world maths through it.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public class MissingReferenceException : SystemException { public MissingReferenceException(string message) : base(message) { } }
+
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform _parent;
-        public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
-        public Vector3 localScale { get; set; } = Vector3.one;
+        Vector3 _localPosition, _localScale = Vector3.one;
+        Quaternion _localRotation = Quaternion.identity;
+        // as in Unity, the pose of a destroyed object's transform can be neither read nor set
+        public Vector3 localPosition { get { return Alive()._localPosition; } set { Alive()._localPosition = value; } }
+        public Quaternion localRotation { get { return Alive()._localRotation; } set { Alive()._localRotation = value; } }
+        public Vector3 localScale { get { return Alive()._localScale; } set { Alive()._localScale = value; } }
+        Transform Alive()
+        {
+            if (gameObject.isDestroyed) throw new MissingReferenceException("The object of type 'Transform' has been destroyed but you are still trying to access it.");
+            return this;
+        }
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
         public Transform root { get { return _parent == null ? this : _parent.root; } }
