@@ -61,7 +61,7 @@ public class TutorialTests : EngineTest
 		Host.Frames(2);
 		Host.Key(KeyCode.S, false);
 		Host.Frames(60);
-		Assert.InRange(ai.handsOffTime, 4f, 4.6f);
+		Assert.Equal(4f, ai.handsOffTime, 1); // the countdown runs a second in a second
 		Assert.StartsWith("Manual control enabled.", hud.autopilotmessage.text);
 		Assert.StartsWith("Each thumb flies one wing.", GameObject.Find("TextChanger").GetComponent<UnityEngine.UI.Text>().text);
 	}
@@ -137,6 +137,37 @@ public class TutorialTests : EngineTest
 		Assert.False(steps[4].activeSelf);
 	}
 
+	[Fact]
+	public void CalloutPopsBackToItsTargetsOwnSizeAndCompletesItsStepWhenTheTargetGoes()
+	{
+		GameObject[] steps = new GameObject[3];
+		Transform[] targets = new Transform[2];
+		for (int i = 0; i < 2; i++)
+		{
+			Renderer target = Make<MeshRenderer>();
+			target.sharedMaterial = Host.Material();
+			targets[i] = target.transform;
+			targets[i].localScale = new Vector3(2, 2, 2);
+			Callout callout = Step<Callout>(steps, i).GetComponent<Callout>();
+			Host.Set(callout, "visibilityTime", 1f);
+			Host.Set(callout, "target", targets[i]);
+			Host.Set(callout, "additiveEffect", true);
+		}
+		steps[2] = new GameObject("step2");
+		Host.Set(Make<TutorialSequence>(), "steps", steps);
+		Host.Frame();
+		steps[0].SendMessage("Show");
+		Host.Seconds(3f);
+		Assert.True(steps[0] == null && steps[1].activeSelf);
+		Assert.Equal(new Vector3(2, 2, 2), targets[0].localScale);
+		steps[1].SendMessage("Show");
+		Host.Frames(10);
+		Object.Destroy(targets[1].gameObject);
+		Host.Frames(2);
+		Assert.True(steps[1] == null && steps[2].activeSelf);
+		Assert.Empty(Host.errors);
+	}
+
 	internal static T Off<T>(GameObject go) where T : Behaviour
 	{
 		T c = go.AddComponent<T>();
@@ -210,6 +241,24 @@ public class TutorialTests : EngineTest
 	}
 
 	[Fact]
+	public void TypewriterWithoutACameraRemoteStillTypes()
+	{
+		Inputs().tutorialNavigation = true;
+		Plane();
+		TextChanger typer = Make<TextChanger>();
+		UnityEngine.UI.Text text = typer.gameObject.AddComponent<UnityEngine.UI.Text>();
+		var msgs = new TextChanger.messageList[1];
+		msgs[0].message = "Hi";
+		msgs[0].focusedControls = new[] { InputHandler.PlayerControlParameter.leftAileron };
+		Host.Set(typer, "_messageList", msgs);
+		Host.Set(typer, "_options", new TextChanger.Options { activated = true, typeOnEffect = true, charactersPerSecond = 10 });
+		Host.Set(typer, "_textComponent", text);
+		Host.Frames(30);
+		Assert.StartsWith("Hi", text.text);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void PracticeGatesSpawnAheadOneASecondTheTrajectoryIsPlottedAndAGateFlownThroughCountsAndPlaysItsNote()
 	{
 		Player p = Tutorial();
@@ -224,7 +273,9 @@ public class TutorialTests : EngineTest
 		p.rigidbody.velocity = gate.transform.up * 20;
 		Host.Frames(10);
 		Assert.True(gate.touched);
-		Assert.True((int)ComponentTests.Field(p.GetComponent<TrajectoryPlotter>(), "_trajectoryLength") > 0);
+		TrajectoryPlotter plotter = p.GetComponent<TrajectoryPlotter>();
+		Assert.True((int)ComponentTests.Field(plotter, "_trajectoryLength") > 0);
+		Assert.Equal(p.transform.position, ((Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot"))[0]); // the plot starts at the plane
 		Assert.Contains(RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool, n => n.activeSelf && n.audio.isPlaying);
 		Assert.Empty(Host.errors);
 	}

@@ -38,7 +38,6 @@ public class TutorialAI : MonoBehaviour
                 handsOffTime -= Time.deltaTime;
                 tutorialAIstate = TutorialAIState.Diving;
                 tutorialAIaction = TutorialAIAction.LevelOut;
-                yield return null;
                 continue;
             }
             if(EventManager.paused)

@@ -13,6 +13,7 @@ public class Callout : MonoBehaviour {
     bool additiveEffect;
 
 	bool _isUpdatingPosition;
+	Vector3 _baseScale = Vector3.one;
 	
 	// -----------------------------------
     public void Show()
@@ -24,7 +25,8 @@ public class Callout : MonoBehaviour {
     {
         if (target)
         {
-            target.localScale = (additiveEffect ? target.localScale : Vector3.one) * 0.1f;
+            _baseScale = additiveEffect ? target.localScale : Vector3.one;
+            target.localScale = _baseScale * 0.1f;
             target.renderer.enabled = false;
         }
         if (renderer)
@@ -53,7 +55,7 @@ public class Callout : MonoBehaviour {
             transform.rotation = target.rotation;
             popOpenScale = Mathf.Lerp(popOpenScale, 1f, Time.deltaTime * 10f);
             popWobbleScale = Mathf.Lerp(popWobbleScale, 0f, Time.deltaTime * 5f);
-            target.localScale = (additiveEffect ? target.localScale : Vector3.one) * Mathf.Lerp(1f, popOpenScale + Mathf.Sin(Time.time * Mathf.PI * 9f) * popWobbleScale, visTime);
+            target.localScale = _baseScale * Mathf.Lerp(1f, popOpenScale + Mathf.Sin(Time.time * Mathf.PI * 9f) * popWobbleScale, visTime);
             transform.localScale = target.localScale;
             if (renderer) renderer.material.mainTextureOffset = scrollHorizontal ? new Vector2(Time.time * 0.2f, 0f) : new Vector2(0f, Time.time * 0.2f);
 
@@ -62,7 +64,7 @@ public class Callout : MonoBehaviour {
             if (renderer) renderer.material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, 0.5f * opacity));
             yield return null;
         }
-        target.localScale = additiveEffect ? target.localScale : Vector3.one;
+        if (target) target.localScale = _baseScale;
         if (renderer) renderer.enabled = false;
 
         _isUpdatingPosition = false;

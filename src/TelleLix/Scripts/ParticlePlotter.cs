@@ -12,7 +12,7 @@ public class TrajectoryPlotter : MonoBehaviour {
     {
         if (!lineMaterial)
         {
-			Shader legacyShader = Shader.Find("Unlit");
+			Shader legacyShader = Shader.Find("Hidden/Internal-Colored");
 			Debug.Log(legacyShader);
             lineMaterial = new Material(legacyShader);
             lineMaterial.hideFlags = HideFlags.HideAndDontSave;
@@ -32,6 +32,7 @@ public class TrajectoryPlotter : MonoBehaviour {
     public void PlotTrajectory(Vector3 start, Vector3 startVelocity, float timestep, float maxTime)
     {
         Vector3 prev = start;
+        _trajectoryPlot[0] = start;
 
         for (int i = 1; ; i++)
         {
@@ -65,6 +66,7 @@ public class TrajectoryPlotter : MonoBehaviour {
         GL.Color(new Color(1f, 0f, 0f, 1f));
         for (int i = 0; i < _trajectoryLength; i++){
             GL.Vertex3(_trajectoryPlot[i].x, _trajectoryPlot[i].y, _trajectoryPlot[i].z);
+            GL.Vertex3(_trajectoryPlot[i + 1].x, _trajectoryPlot[i + 1].y, _trajectoryPlot[i + 1].z);
         }
         GL.End();
         GL.PopMatrix();

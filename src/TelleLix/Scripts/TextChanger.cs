@@ -134,7 +134,7 @@ public class TextChanger : MonoBehaviour {
         }
 
         // fade away text before disabling
-        while (_textComponent.color.a > 0f)
+        while (_textComponent.canvasRenderer.GetAlpha() > 0f)
             yield return null;
         _textComponent.enabled = false;
     }
@@ -156,6 +156,7 @@ public class TextChanger : MonoBehaviour {
             else
                 _chaseCameraRemote._activate = false;
         }
+        else yield break;
 
         if (!_chaseCameraRemote._activate){
             _chaseCameraRemote.UpdateCommand();
@@ -163,7 +164,7 @@ public class TextChanger : MonoBehaviour {
         }
 
         _updateCamera = true;
-        for (int i = 0; i < _messageList[Mathf.FloorToInt(_eMessageIndex)].focusedControls.Length; i++){
+        for (int i = 0; i < _messageList[_messageIndex].focusedControls.Length; i++){
             _chaseCameraRemote._focusedControl = _messageList[_messageIndex].focusedControls[i];
             _chaseCameraRemote._activate = true;
 
