@@ -111,7 +111,7 @@ public class ControlLayoutDisplay : MonoBehaviour {
 			if(tmcd.spriteRenderer){
 				tmcd.spriteRenderer.renderer.enabled = InputHandler.inputhandler.useStandardControls == tmcd.isStandardControl && (tmcd.textmesh == null || InputHandler.inputhandler.controller == InputHandler.Controller.xbox == tmcd.isXboxControl);
 				if(tmcd.spriteRenderer.renderer.enabled){
-					if(tmcd.isXboxControl){
+					if(InputHandler.inputhandler.useStandardControls != tmcd.isStandardControl){
 						tmcd.spriteRenderer.transform.localScale = Vector3.one*tmcd.spriteScale*(OptionControl.optioncontrol.currentBindingParameter == tmcd.playerControlParameter ? tmcd.selectedScaleFactor : 1.0f);
 					}else{
 						tmcd.spriteRenderer.color = OptionControl.optioncontrol.currentBindingParameter == tmcd.playerControlParameter ? activeControlColour : inactiveControlColour;
