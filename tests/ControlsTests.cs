@@ -334,7 +334,7 @@ public class ControlsTests : EngineTest
 	public void LayoutDisplayShowsEveryBindingWhenAControlsTextHasNoBackdrop()
 	{
 		OptionControl oc = Menu();
-		System.Array entries = (System.Array)typeof(ControlLayoutDisplay).GetField("textmeshcontroldisplays", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Find<ControlLayoutDisplay>());
+		System.Array entries = (System.Array)ComponentTests.Field(Find<ControlLayoutDisplay>(), "textmeshcontroldisplays");
 		object first = entries.GetValue(0);
 		Host.Set(first, "spriteRenderer", null);
 		entries.SetValue(first, 0);

@@ -92,7 +92,7 @@ public class MenuTests : EngineTest
 			Scenes.BuildMenu();
 			info = new GameObject("SlideInfo").AddComponent<GUIText>();
 			info.text = "<size=48>3</size> <size=36>2</size> <size=24>1";
-			GUITile_SlideShow.Tab[] tabs = (GUITile_SlideShow.Tab[])typeof(GUITile_SlideShow).GetField("tabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<GUITile_SlideShow>());
+			GUITile_SlideShow.Tab[] tabs = (GUITile_SlideShow.Tab[])ComponentTests.Field(Object.FindObjectOfType<GUITile_SlideShow>(), "tabs");
 			tabs[0].slides[0]._layouttext = new[] { new GUITile_SlideShow.Tab.Slide.LayoutText { guitext = info, staggeredFaderIndex = 1 } };
 		});
 		Host.LoadLevel("Menu");
