@@ -1,3 +1,2 @@
-// Stand-in for the namespaces of the 3Dconnexion TDxInput library and the drabetia scripts: the game imports them and uses nothing.
+// Stand-in for the namespace of the 3Dconnexion TDxInput library: the game imports it and uses nothing.
 namespace TDx.TDxInput { internal static class Placeholder { } }
-namespace drabetia { internal static class Placeholder { } }

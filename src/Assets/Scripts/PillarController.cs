@@ -1,4 +1,4 @@
-using drabetia;
+using System.Collections;
 using UnityEngine;
 
 public class PillarController : MonoBehaviour
