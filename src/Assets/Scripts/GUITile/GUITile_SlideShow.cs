@@ -215,7 +215,7 @@ public class GUITile_SlideShow : GUITile
 	void OnLayoutChange ()
 	{
 		RenderTexture oldTexture = (RenderTexture)_gamePreview.texture;
-		_gamePreview.texture = new RenderTexture(480, (int)(320), 24);
+		_gamePreview.texture = new RenderTexture(480, 320, 24);
 		if (Effigy_Camera.effigy_camera && Effigy_Camera.effigy_camera.camera.targetTexture == oldTexture)
 			Effigy_Camera.effigy_camera.camera.targetTexture = (RenderTexture)_gamePreview.texture;
 		Destroy(oldTexture);

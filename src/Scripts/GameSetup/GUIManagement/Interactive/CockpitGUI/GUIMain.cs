@@ -452,7 +452,7 @@ public class GUIMain : MonoBehaviour
 
         if (focus == null)
         {
-            focus = (GUITile) defaultFocus;
+            focus = defaultFocus;
             return true;
         }
 
