@@ -258,7 +258,7 @@ public class GUITile : MonoBehaviour {
 		}
 		foreach (GUITile t in GUIMain.guimain.currentOpenedParent.transform.GetComponentsInChildren<GUITile>()) {
 			t.open = false;
-			if ((Object)t != (Object)GUIMain.guimain.currentOpenedParent) {
+			if (t != GUIMain.guimain.currentOpenedParent) {
 				t.HideGUI();
 			}
 			t.OnHide();
@@ -286,7 +286,7 @@ public class GUITile : MonoBehaviour {
 			return;
 		}
 		if (!hacks.ignoreClickOpenClose && !openAutomatically && transform.childCount > 0 && transform.GetComponentsInChildren<GUITile>().Length > 1 ) {
-			if (!open && GUIMain.guimain.currentOpenedParent && (Object)GUIMain.guimain.currentOpenedParent != (Object)this && !transform.IsChildOf(GUIMain.guimain.currentOpenedParent.transform)) {
+			if (!open && GUIMain.guimain.currentOpenedParent && GUIMain.guimain.currentOpenedParent != this && !transform.IsChildOf(GUIMain.guimain.currentOpenedParent.transform)) {
 				CloseOldTopLevelParent();
 			}
 			ToggleOpenTile();
