@@ -336,8 +336,7 @@ public class Player : MonoBehaviour {
 			rigidbody.inertiaTensorRotation = Quaternion.identity;
 			rigidbody.interpolation = RigidbodyInterpolation.Interpolate;
 
-			Vector3 dir = transform.forward ;
-			rigidbody.AddForce(dir * 15, ForceMode.Impulse);
+			rigidbody.AddForce(transform.forward * 15, ForceMode.Impulse);
 
 			StartCoroutine(PlanePhysicsThread());
 		}
