@@ -744,8 +744,8 @@ public class Player : MonoBehaviour {
 				const float GLOW_FADE_START_SPEED = 20;
 
 				float glow = Mathf.InverseLerp(GLOW_FADE_START_SPEED, GLOW_FADE_END_SPEED, rigidbody.velocity.magnitude);
-				float krklz = VMath.Remap(-1, 1, 0.5f, 1, Mathf.Sin(Time.realtimeSinceStartup * 15), 1);
-				Color color = new Color(krklz, Mathf.Pow(krklz, 5), Mathf.Pow(krklz, 10), glow);
+				float flicker = VMath.Remap(-1, 1, 0.5f, 1, Mathf.Sin(Time.realtimeSinceStartup * 15), 1);
+				Color color = new Color(flicker, Mathf.Pow(flicker, 5), Mathf.Pow(flicker, 10), glow);
 				FuelGauge.renderer.material.SetColor("_OverlayTint",color);
 				if(rigidbody.velocity.magnitude<5){
 					FuelGauge.renderer.material.SetFloat("_DialValue",Mathf.InverseLerp(0f,engine.maxFuel,engine.fuel));
@@ -765,7 +765,7 @@ public class Player : MonoBehaviour {
 			TrajectoryRing.renderer.material.SetFloat("_DialSpread",Vector3.Dot(TrajectoryRing.forward,Vector3.down));
 		}
 		if(!NoPhysics){
-			float toyBlocks = (rigidbody.velocity-oldVelocity).magnitude*Mathf.Lerp(1f,0f,Vector3.Dot((rigidbody.velocity-oldVelocity).normalized,transform.forward));
+			float jolt = (rigidbody.velocity-oldVelocity).magnitude*Mathf.Lerp(1f,0f,Vector3.Dot((rigidbody.velocity-oldVelocity).normalized,transform.forward));
 			
 			if(FloatingOriginOffset != Vector3.zero){
 				//Floating Origin
@@ -777,7 +777,7 @@ public class Player : MonoBehaviour {
 			
 			if(audio.clip == PaperRustle ){
 				audio.pitch = Time.timeScale*Mathf.Lerp(1f,5f,Mathf.InverseLerp(5f,40f,rigidbody.velocity.magnitude));
-				audio.volume = Mathf.Pow(Mathf.Lerp(0f,1f,(rigidbody.velocity.magnitude*1.5f+toyBlocks*20f)*0.0125f),3f);
+				audio.volume = Mathf.Pow(Mathf.Lerp(0f,1f,(rigidbody.velocity.magnitude*1.5f+jolt*20f)*0.0125f),3f);
 			}else{
 				audio.pitch = Time.timeScale*Mathf.Lerp(0.5f,3f,Mathf.InverseLerp(5f,15f,rigidbody.velocity.magnitude));
 			}
