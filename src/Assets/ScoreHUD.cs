@@ -311,7 +311,7 @@ public class ScoreHUD : MonoBehaviour
 
         if (LocalData.localData) { Player.bSideSurvivalTimeHiscore = SteamStrato.betaMode && SteamStrato.betaNukeScores ? 0 : Mathf.Max(LocalData.localData.lData[4].score, PlayerPrefs.GetInt(SteamStrato.betaMode ? "betaBSideSurvivalTimeHiscore" : "bSideSurvivalTimeHiscore", 0)); }
         else { Player.bSideSurvivalTimeHiscore = SteamStrato.betaMode && SteamStrato.betaNukeScores ? 0 : PlayerPrefs.GetInt(SteamStrato.betaMode ? "betaBSideSurvivalTimeHiscore" : "bSideSurvivalTimeHiscore", 0); }
-        int hiScoreMinutes = (int)(Player.bSideSurvivalTimeHiscore / 60000);
+        int hiScoreMinutes = Player.bSideSurvivalTimeHiscore / 60000;
         float hiScoreSeconds = (Player.bSideSurvivalTimeHiscore * 0.001f) % 60;
 
         bool forceRunOnce = true;
