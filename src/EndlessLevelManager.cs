@@ -132,8 +132,7 @@ public class EndlessLevelManager : MonoBehaviour {
         Quaternion newPillarRotation = pseudoParent ? pseudoParent.transform.rotation : Quaternion.LookRotation(pillarDirection, (newPillarPos-Player.player.transform.position).normalized);
 
         //Get a new pillar from the ObjectPool
-        GameObject pillar = null;
-        pillar = (GameObject)objectpool.GetPooledObject(newPillarPos, newPillarRotation);
+        GameObject pillar = objectpool.GetPooledObject(newPillarPos, newPillarRotation);
         Pillar pillarComponent = pillar.GetComponent<Pillar>();
         pillars.Add(pillar);
 

@@ -39,7 +39,7 @@ public class EscapeLevelManager : MonoBehaviour {
         Vector3 newSegmentPos = player.position + (player.forward) * 100;
 
         //Get a new segment from the ObjectPool
-        return (GameObject)objectpool.GetPooledObject(newSegmentPos, new Quaternion());
+        return objectpool.GetPooledObject(newSegmentPos, new Quaternion());
     }
 
     // Called on every beat

@@ -18,7 +18,7 @@ public class RingNoteManager : MonoBehaviour {
         } else {
             clip = OptionMusic.optionmusic.ringNotes[(int)note];
         }
-        GameObject newNote = (GameObject)objectpool.GetPooledObject(position, new Quaternion());
+        GameObject newNote = objectpool.GetPooledObject(position, new Quaternion());
         newNote.audio.clip = clip;
     }
 }

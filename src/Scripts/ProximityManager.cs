@@ -44,7 +44,7 @@ public class ProximityManager : MonoBehaviour
         {
             if (objectpool.visPool[i].enabled)
             {
-                ProximityWarning pw = (objectpool.pool[i].GetComponent<ProximityWarning>() as ProximityWarning);
+                ProximityWarning pw = objectpool.pool[i].GetComponent<ProximityWarning>();
                 if (pw.linkedObstacle == obstacle)
                 {
                     return objectpool.pool[i];
