@@ -208,16 +208,16 @@ public class EndlessLevelManager : MonoBehaviour {
         if (EventManager.gamestage == EventManager.GameStage.running && SuperConductor._bSideActive && Player.player.ringScore >= 600) {
                  Player.player.bSideSurvivalTime += Time.deltaTime;
             if (LocalData.localData) {
-                LocalData.localData.lData[4].score = (int) (Time.deltaTime * 1000);
+                LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score = (int) (Time.deltaTime * 1000);
             }
         } else if (Player.player.bSideSurvivalTime > 0) {
              Player.player.bSideSurvivalTime = 0;
             if (LocalData.localData) {
-                if (LocalData.localData.lData[4].score > LocalData.localData.lData[5].score) {
-                    LocalData.localData.lData[5].score = 0;
-                    LocalData.localData.lData[5].score = LocalData.localData.lData[4].score;
+                if (LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score > LocalData.localData.lData[(int)LocalData.DataID.survivalHiTime].score) {
+                    LocalData.localData.lData[(int)LocalData.DataID.survivalHiTime].score = 0;
+                    LocalData.localData.lData[(int)LocalData.DataID.survivalHiTime].score = LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score;
                 }
-                LocalData.localData.lData[4].score = 0;
+                LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score = 0;
             }
         }
 

@@ -92,11 +92,11 @@ public class Gate : MonoBehaviour {
             if (bullseye) {
                 if (player.engine.burn) {
                     StuntTracker.stuntTracker.AddStuntScore(StuntTracker.StuntType.BoostedBullsEye);  
-                    StuntTracker.stuntTracker._statistics[16].displayScore = StuntTracker.stuntTracker._statistics[16].score;
+                    StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].displayScore = StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].score;
                     StuntTracker.ach_BurnBullsEyes ++;
                 } else {
                     StuntTracker.stuntTracker.AddStuntScore(StuntTracker.StuntType.BullsEye);
-                    StuntTracker.stuntTracker._statistics[15].displayScore = StuntTracker.stuntTracker._statistics[15].score;
+                    StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BullsEye].displayScore = StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BullsEye].score;
                 }
                 
                 if (player.engine.burn) {
@@ -124,14 +124,14 @@ public class Gate : MonoBehaviour {
 			
             player.ringScore += (player.burnBonus + baseScore);
             if (LocalData.localData) {
-                LocalData.localData.lData[0].score = player.burnBonus + baseScore;
-                if (LocalData.localData.lData[1].isTracking) {
-                    LocalData.localData.lData[1].score = player.burnBonus + baseScore;
+                LocalData.localData.lData[(int)LocalData.DataID.ringScore].score = player.burnBonus + baseScore;
+                if (LocalData.localData.lData[(int)LocalData.DataID.ringHiScore].isTracking) {
+                    LocalData.localData.lData[(int)LocalData.DataID.ringHiScore].score = player.burnBonus + baseScore;
                 } else {
-                    if (LocalData.localData.lData[0].score > LocalData.localData.lData[1].score) {
-                        LocalData.localData.lData[1].isTracking = true;
-                        LocalData.localData.lData[1].score = 0;
-                        LocalData.localData.lData[1].score = LocalData.localData.lData[0].score;
+                    if (LocalData.localData.lData[(int)LocalData.DataID.ringScore].score > LocalData.localData.lData[(int)LocalData.DataID.ringHiScore].score) {
+                        LocalData.localData.lData[(int)LocalData.DataID.ringHiScore].isTracking = true;
+                        LocalData.localData.lData[(int)LocalData.DataID.ringHiScore].score = 0;
+                        LocalData.localData.lData[(int)LocalData.DataID.ringHiScore].score = LocalData.localData.lData[(int)LocalData.DataID.ringScore].score;
                     }
                 }
             }
