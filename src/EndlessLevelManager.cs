@@ -132,8 +132,7 @@ public class EndlessLevelManager : MonoBehaviour {
         Quaternion newPillarRotation = pseudoParent ? pseudoParent.transform.rotation : Quaternion.LookRotation(pillarDirection, (newPillarPos-Player.player.transform.position).normalized);
 
         //Get a new pillar from the ObjectPool
-        GameObject pillar = null;
-        pillar = (GameObject)objectpool.GetPooledObject(newPillarPos, newPillarRotation);
+        GameObject pillar = objectpool.GetPooledObject(newPillarPos, newPillarRotation);
         Pillar pillarComponent = pillar.GetComponent<Pillar>();
         pillars.Add(pillar);
 
@@ -209,16 +208,16 @@ public class EndlessLevelManager : MonoBehaviour {
         if (EventManager.gamestage == EventManager.GameStage.running && SuperConductor._bSideActive && Player.player.ringScore >= 600) {
                  Player.player.bSideSurvivalTime += Time.deltaTime;
             if (LocalData.localData) {
-                LocalData.localData.lData[4].score = (int) (Time.deltaTime * 1000);
+                LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score = (int) (Time.deltaTime * 1000);
             }
         } else if (Player.player.bSideSurvivalTime > 0) {
              Player.player.bSideSurvivalTime = 0;
             if (LocalData.localData) {
-                if (LocalData.localData.lData[4].score > LocalData.localData.lData[5].score) {
-                    LocalData.localData.lData[5].score = 0;
-                    LocalData.localData.lData[5].score = LocalData.localData.lData[4].score;
+                if (LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score > LocalData.localData.lData[(int)LocalData.DataID.survivalHiTime].score) {
+                    LocalData.localData.lData[(int)LocalData.DataID.survivalHiTime].score = 0;
+                    LocalData.localData.lData[(int)LocalData.DataID.survivalHiTime].score = LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score;
                 }
-                LocalData.localData.lData[4].score = 0;
+                LocalData.localData.lData[(int)LocalData.DataID.survivalTime].score = 0;
             }
         }
 
