@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The start (issue 5): the example's scenes, driven as a player would.
+// The start: the example's scenes, driven as a player would.
 public class MenuTests : EngineTest
 {
 	static void Load(string level) { Scenes.Register(); Host.AddScene("OldMenu", Scenes.BuildOldMenu); Host.LoadLevel(level); }
