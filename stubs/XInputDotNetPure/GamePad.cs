@@ -85,7 +85,7 @@ namespace XInputDotNetPure
             left[(int)playerIndex] = leftMotor; right[(int)playerIndex] = rightMotor;
         }
 
-        public static float LeftMotor(PlayerIndex playerIndex) { return left[(int)playerIndex]; }
+        internal static float LeftMotor(PlayerIndex playerIndex) { return left[(int)playerIndex]; }
 
         internal static void SetState(int index, GamePadState state) { states[index] = state; }
 
