@@ -98,8 +98,8 @@ public class ControlLayoutDisplay : MonoBehaviour {
 					tmcd.textmesh.color = color;
 					if(tmcd.spriteRenderer) tmcd.spriteRenderer.color = color;
 					
-					tmcd.textmesh.text = (int)InputHandler.inputhandler.controller == 0 ? 
-						KeyInputHandler.keyinputhandler.BindingMap[tmcd.playerControlParameter].ToString().ToString() : 
+					tmcd.textmesh.text = InputHandler.inputhandler.controller == InputHandler.Controller.keyboard ? 
+						KeyInputHandler.keyinputhandler.BindingMap[tmcd.playerControlParameter].ToString() : 
 						InputHandler.inputhandler.controller == InputHandler.Controller.xbox ?
 						XboxInputHandler.xboxinputhandler.BindingMap[tmcd.playerControlParameter].ToString() :
 						HIDInputHandler.hidinputhandler.BindingMap[tmcd.playerControlParameter].index.ToString() +
