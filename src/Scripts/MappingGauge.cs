@@ -143,16 +143,14 @@ public class MappingGauge : GUITile {
 			_text.color = new Color(_textColor.r, _textColor.g, _textColor.b, easedVisibility);
 			_frame.color = new Color(_frameColor.r, _frameColor.g, _frameColor.b, easedVisibility);
 			_indicator.color = new Color(_indicatorColor.r, _indicatorColor.g, _indicatorColor.b, easedVisibility);
-			Transform origin = _text.transform;
-			transform.localPosition = _frame.transform.localPosition = _indicator.transform.localPosition = origin.localPosition = Vector3.Lerp(_startPosition, _endPosition, easedVisibility);
+			transform.localPosition = _frame.transform.localPosition = _indicator.transform.localPosition = _text.transform.localPosition = Vector3.Lerp(_startPosition, _endPosition, easedVisibility);
 		}
 		_text.color = visible ? _textColor : Color.clear;
 		_frame.color = visible ? _frameColor : Color.clear;
 		_indicator.color = visible ? _indicatorColor : Color.clear;
 		_text.enabled = visible;
 		_text.fontSize = Mathf.RoundToInt(_textFontSize * GUIMain.UIScale);
-		Transform origin2 = _text.transform;
-		transform.localPosition = _frame.transform.localPosition = _indicator.transform.localPosition = origin2.localPosition = visible ? _endPosition : _startPosition;
+		transform.localPosition = _frame.transform.localPosition = _indicator.transform.localPosition = _text.transform.localPosition = visible ? _endPosition : _startPosition;
 	}
 
 	public override void OnUIScaleChanged () {

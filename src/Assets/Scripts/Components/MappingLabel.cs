@@ -150,8 +150,7 @@ public class MappingLabel : GUITile
             yield return null;
             _text.color = new Color(_textColor.r, _textColor.g, _textColor.b, visibility);
             var easedVisibility = Mathf.Pow(visibility, 0.333f);
-            var _cast = _text.transform;
-            _cast.localPosition = (transform.localPosition = Vector3.Lerp(_startPosition, _endPosition, easedVisibility));
+            _text.transform.localPosition = (transform.localPosition = Vector3.Lerp(_startPosition, _endPosition, easedVisibility));
             
             if (hacks.snapTitleToTileOnOpen && visible)
             {
@@ -159,8 +158,7 @@ public class MappingLabel : GUITile
             }
         }
         _text.color = visible ? _textColor : Color.clear;
-        var cast = _text.transform;
-        cast.localPosition = (transform.localPosition = visible ? _endPosition : _startPosition);
+        _text.transform.localPosition = (transform.localPosition = visible ? _endPosition : _startPosition);
         _text.enabled = visible;
         _text.fontSize = Mathf.RoundToInt(_textFontSize * GUIMain.UIScale);
         
