@@ -121,11 +121,10 @@ public class ControlHUD : MonoBehaviour {
 	
 	private IEnumerator RecreateRenderTexture() {
 		yield return null;
-		GUITexture mappingPreviewRenderTexture = _mappingPreviewRenderTexture;
-		Destroy(mappingPreviewRenderTexture.texture);
+		Destroy(_mappingPreviewRenderTexture.texture);
 		RenderTexture mappingPreviewRenderTextureTexture = new RenderTexture(Screen.width, Screen.height, 24);
 		Effigy_Camera.effigy_camera.GetComponent<Camera>().targetTexture = mappingPreviewRenderTextureTexture;
-		mappingPreviewRenderTexture.texture = mappingPreviewRenderTextureTexture;
+		_mappingPreviewRenderTexture.texture = mappingPreviewRenderTextureTexture;
 		_mappingPreviewRenderTexture.pixelInset = new Rect(0, 0, Screen.width, Screen.height);
 	}
 	
