@@ -31,8 +31,8 @@ public class NoteClearButton : GUITile
 		
 		foreach(var element in nbtns)
 		{
-			var type = (NoteButton)element;
-			type.RefreshNoteTileState();
+			var noteButton = (NoteButton)element;
+			noteButton.RefreshNoteTileState();
 		}
 		
 		base.OnClick(clickPosition, false);
