@@ -70,8 +70,7 @@ public class GUITile_AudioMode : GUITile {
 	
 	AudioMode DeserialzeAudioSpeakerMode(AudioSpeakerMode aMode)
 	{
-		AudioMode output = (aMode == AudioSpeakerMode.Mono) ? AudioMode.Mono : (aMode == AudioSpeakerMode.Stereo) ? AudioMode.Stereo : (aMode == AudioSpeakerMode.Quad) ? AudioMode.Quad : (aMode == AudioSpeakerMode.Surround) ? AudioMode.Surround : (aMode == AudioSpeakerMode.Mode5point1) ? AudioMode.Mode5point1 : (aMode == AudioSpeakerMode.Mode7point1) ? AudioMode.Mode7point1 : (aMode == AudioSpeakerMode.Prologic) ? AudioMode.Prologic : AudioMode.Stereo;
-		return output;
+		return (aMode == AudioSpeakerMode.Mono) ? AudioMode.Mono : (aMode == AudioSpeakerMode.Stereo) ? AudioMode.Stereo : (aMode == AudioSpeakerMode.Quad) ? AudioMode.Quad : (aMode == AudioSpeakerMode.Surround) ? AudioMode.Surround : (aMode == AudioSpeakerMode.Mode5point1) ? AudioMode.Mode5point1 : (aMode == AudioSpeakerMode.Mode7point1) ? AudioMode.Mode7point1 : (aMode == AudioSpeakerMode.Prologic) ? AudioMode.Prologic : AudioMode.Stereo;
 	}
 
 	void LoadPrefs()
