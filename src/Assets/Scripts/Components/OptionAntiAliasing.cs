@@ -99,7 +99,7 @@ public class OptionAntiAliasing : GUITile
 
     private void LoadPrefs()
     {
-        _aamode = (AntiAliasing)PlayerPrefs.GetInt("options.antialiasing", 3);
+        _aamode = (AntiAliasing)PlayerPrefs.GetInt("options.antialiasing", (int)AntiAliasing.AA8x);
         _pendingAAmode = _aamode;
         ApplyAntiAliasing();
     }

@@ -44,7 +44,7 @@ public class OptionGlow : GUITile {
 	void LoadPrefs ()
 	{
 		{
-			glowmode = (GlowMode)PlayerPrefs.GetInt ("options.glowmode", 2);
+			glowmode = (GlowMode)PlayerPrefs.GetInt ("options.glowmode", (int)GlowMode.highQuality);
 		}
 		hacks.overrideTextureIndex = (int)glowmode;
 	}
