@@ -489,12 +489,12 @@ public class HIDInputHandler : MonoBehaviour {
 	
 	void ScanControls(){
 		nothingPressed = true;
-		for(int i = scanOnlyButtons ? 20 : 0; i < System.Enum.GetValues(typeof(HInput_Index)).Length; i++){
+		for(int i = scanOnlyButtons ? (int)HInput_Index.joyButton0 : 0; i < System.Enum.GetValues(typeof(HInput_Index)).Length; i++){
 			float value = HInput_GetValue((HInput_Index)i);
 			axisValue = Mathf.RoundToInt(value);
 			if(axisValue - joyOrigin[(HInput_Index)i] != 0){
 				nothingPressed = false;
-				if(controlMoved != (HInput_Index)i && i != 40){
+				if(controlMoved != (HInput_Index)i && i != (int)HInput_Index.none){
 					controlMoved = (HInput_Index)i;
 					origin = joyOrigin[(HInput_Index)i];
 					maximum = origin != 0 ? 0 : 0;
