@@ -104,7 +104,7 @@ public class OptionPlay : GUITile {
 		tab = PlayTab.Modes;
 		SetTabDisplay ();
 		hacks.useOverrideTexture = false;
-		guiTexture.border = guiTexture.border = new RectOffset(0,0,0,0);
+		guiTexture.border = new RectOffset(0,0,0,0);
 		base.OnClose ();
 	}
 
