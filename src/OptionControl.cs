@@ -67,8 +67,8 @@ public class OptionControl : GUITile {
 
 	private void SetStartingBindParameter() {
 		InputHandler.PlayerControlParameter inputParam = InputHandler.PlayerControlParameter.leftAileron;
-		int xboxParameterOffset = InputHandler.inputhandler.useStandardControls ? (int)InputHandler.PlayerControlParameter.rightAirbrake2 : 0;
-		currentBindingParameter = (InputHandler.PlayerControlParameter)((int)inputParam + xboxParameterOffset);
+		int standardParameterOffset = InputHandler.inputhandler.useStandardControls ? (int)InputHandler.PlayerControlParameter.rightAirbrake2 : 0;
+		currentBindingParameter = (InputHandler.PlayerControlParameter)((int)inputParam + standardParameterOffset);
 		_currentBindingParameter_ = currentBindingParameter;
 	}
 	public override void Start ()
