@@ -544,7 +544,7 @@ public static class Scenes
 	{
 		GameObject gate = Obj("Gate", parent, tag);
 		gate.layer = LayerMask.NameToLayer("Gate");
-		Add<BoxCollider>(gate, "size", new Vector3(8, 8, 1), "isTrigger", true); Add<AudioSource>(gate);
+		Add<BoxCollider>(gate, "size", new Vector3(8, 1, 8), "isTrigger", true); Add<AudioSource>(gate);
 		Parts(Add<Gate>(gate, "_color", Color.white), "_bullsEye", "_ring");
 		return gate;
 	}

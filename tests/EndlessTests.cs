@@ -13,12 +13,12 @@ public class EndlessTests : EngineTest
 
 	static Gate[] Gates() { return Object.FindObjectsOfType<Gate>().Where(g => g.gameObject.activeInHierarchy && !g.touched).ToArray(); }
 
-	// the plane placed 2 units before a gate, flying through it along its normal, offset sideways
-	static Gate FlyThrough(Player p, float offset, float speed = 20)
+	// the plane placed just before a gate's face, flying through it along its normal, offset across the face
+	static Gate FlyThrough(Player p, Vector3 offset, float speed = 20)
 	{
 		Gate gate = Gates()[0];
 		p.transform.rotation = Quaternion.LookRotation(gate.transform.up);
-		p.transform.position = gate.transform.position + gate.transform.right * offset - gate.transform.up * 2;
+		p.transform.position = gate.transform.position + gate.transform.TransformDirection(offset) - gate.transform.up * 0.6f;
 		p.rigidbody.velocity = gate.transform.up * speed;
 		p.rigidbody.angularVelocity = Vector3.zero;
 		Host.Frames(10);
@@ -99,7 +99,7 @@ public class EndlessTests : EngineTest
 		Player p = Endless(4);
 		p.engine.fuel = 0;
 		Host.Frames(3);
-		Gate gate = FlyThrough(p, 0);
+		Gate gate = FlyThrough(p, Vector3.zero);
 		Assert.True(gate.touched);
 		Assert.Equal(5, p.ringScore);
 		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BullsEye].displayScore);
@@ -110,15 +110,19 @@ public class EndlessTests : EngineTest
 		while (gate.gameObject.activeSelf && n++ < 60) Host.Frame();
 		Assert.True(n < 60);
 		p.engine.burn = true; p.engine.fuel = 1;
-		FlyThrough(p, 0);
+		FlyThrough(p, Vector3.zero);
 		Assert.Equal(5 + 25, p.ringScore);
 		Assert.InRange(p.engine.fuel, 2.6f, 3f);
 		Assert.Equal(10, p.burnBonus);
 		p.engine.burn = false; p.engine.fuel = 1;
-		FlyThrough(p, 3);
+		FlyThrough(p, Vector3.right * 3);
 		Assert.Equal(5 + 25 + 10 + 1, p.ringScore);
 		Assert.True(p.engine.fuel >= 1.25f);
 		Assert.Equal(1, StuntTracker.stuntTracker._statistics[(int)StuntTracker.StuntType.BoostedBullsEye].displayScore);
+		p.engine.fuel = 1;
+		FlyThrough(p, Vector3.forward * 3);
+		Assert.Equal(5 + 25 + 10 + 1 + 10 + 1, p.ringScore);
+		Assert.True(p.engine.fuel >= 1.25f);
 		p.transform.position = gate.transform.position + new Vector3(20, 30, 0);
 		gate.gameObject.SetActive(false); gate.gameObject.SetActive(true);
 		Assert.Equal(1f, Mathf.Abs(Vector3.Dot(gate.transform.up, (p.transform.position - gate.transform.position).normalized)), 3);
@@ -227,7 +231,7 @@ public class EndlessTests : EngineTest
 		Player p = Endless(4);
 		p.engine.fuel = 0;
 		Host.Frames(3);
-		FlyThrough(p, 0);
+		FlyThrough(p, Vector3.zero);
 		Host.Seconds(2);
 		Assert.Equal("5", ScoreHUD.scoreHUD.ringScore.text);
 		Assert.Equal("5!", ScoreHUD.scoreHUD.ringHighScore.text);
@@ -278,7 +282,7 @@ public class EndlessTests : EngineTest
 		Shader aSide = p.SubShell.renderer.material.shader;
 		p.ringScore = 600;
 		StuntTracker.stuntsPulled = 70;
-		FlyThrough(p, 0);
+		FlyThrough(p, Vector3.zero);
 		Assert.InRange(p.gudSkrub, 9.9f, 10f);
 		Assert.True(SuperConductor._superConductor._bSide);
 		while (!SuperConductor._bSideActive && Time.time < 40) Host.Frame();

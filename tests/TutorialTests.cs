@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -276,6 +277,15 @@ public class TutorialTests : EngineTest
 		TrajectoryPlotter plotter = p.GetComponent<TrajectoryPlotter>();
 		Assert.True((int)ComponentTests.Field(plotter, "_trajectoryLength") > 0);
 		Assert.Equal(p.transform.position, ((Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot"))[0]); // the plot starts at the plane
+		Gate ahead = Object.FindObjectsOfType<Gate>().First(g => !g.touched); // a gate put on the path, turned to the plane: the plot ends in its box
+		ahead.transform.position = p.transform.position + p.rigidbody.velocity.normalized * 4;
+		ahead.gameObject.SetActive(false); ahead.gameObject.SetActive(true);
+		plotter.SendMessage("OnRenderObject");
+		Vector3 half = ahead.GetComponent<BoxCollider>().size * 0.5f;
+		System.Func<int, bool> inGate = i => { Vector3 l = ahead.transform.InverseTransformPoint(((Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot"))[i]); return Mathf.Abs(l.x) <= half.x && Mathf.Abs(l.y) <= half.y && Mathf.Abs(l.z) <= half.z; };
+		int end = (int)ComponentTests.Field(plotter, "_trajectoryLength");
+		Assert.True(inGate(end));
+		Assert.False(Enumerable.Range(0, end).Any(inGate));
 		Assert.Contains(RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool, n => n.activeSelf && n.audio.isPlaying);
 		Assert.Empty(Host.errors);
 	}

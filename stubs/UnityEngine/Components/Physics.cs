@@ -1,4 +1,4 @@
-// Stand-in for Unity 4.6's physics: Physics (raycasts against collider bounds, contact messages of the oriented boxes), Rigidbody, Collider, BoxCollider, Collision, RaycastHit.
+// Stand-in for Unity 4.6's physics: Physics (raycasts and contact messages of the oriented boxes), Rigidbody, Collider, BoxCollider, Collision, RaycastHit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -177,18 +177,21 @@ namespace UnityEngine
             foreach (Collider c in Engine.Components<Collider>())
             {
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                Vector3 lo, hi;
-                c.WorldBox(out lo, out hi);
+                // the slabs of the turned box, each between its faces along one of its own axes
+                Vector3[] half = new Vector3[3];
+                Vector3 at = origin - c.OrientedBox(half);
                 float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
                 Vector3 n = Vector3.zero;
                 bool miss = false;
                 for (int k = 0; k < 3 && !miss; k++)
                 {
-                    float o = origin[k], dk = d[k], l = lo[k], h = hi[k];
-                    if (Math.Abs(dk) < 1e-12f) { miss = o < l || o > h; continue; }
-                    float t1 = (l - o) / dk, t2 = (h - o) / dk;
+                    Vector3 axis = c.transform.rotation * Unit(k, 1f);
+                    float h = Math.Abs(Vector3.Dot(half[k], axis));
+                    float o = Vector3.Dot(at, axis), dk = Vector3.Dot(d, axis);
+                    if (Math.Abs(dk) < 1e-12f) { miss = o < -h || o > h; continue; }
+                    float t1 = (-h - o) / dk, t2 = (h - o) / dk;
                     if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-                    if (t1 > tin) { tin = t1; n = Unit(k, dk > 0 ? -1f : 1f); }
+                    if (t1 > tin) { tin = t1; n = dk > 0 ? -axis : axis; }
                     tout = Math.Min(tout, t2);
                     miss = tin > tout;
                 }
