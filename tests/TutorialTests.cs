@@ -282,10 +282,10 @@ public class TutorialTests : EngineTest
 		ahead.gameObject.SetActive(false); ahead.gameObject.SetActive(true);
 		plotter.SendMessage("OnRenderObject");
 		Vector3 half = ahead.GetComponent<BoxCollider>().size * 0.5f;
-		System.Func<int, bool> inGate = i => { Vector3 l = ahead.transform.InverseTransformPoint(((Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot"))[i]); return Mathf.Abs(l.x) <= half.x && Mathf.Abs(l.y) <= half.y && Mathf.Abs(l.z) <= half.z; };
+		System.Predicate<int> inGate = i => { Vector3 l = ahead.transform.InverseTransformPoint(((Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot"))[i]); return Mathf.Abs(l.x) <= half.x && Mathf.Abs(l.y) <= half.y && Mathf.Abs(l.z) <= half.z; };
 		int end = (int)ComponentTests.Field(plotter, "_trajectoryLength");
 		Assert.True(inGate(end));
-		Assert.False(Enumerable.Range(0, end).Any(inGate));
+		Assert.DoesNotContain(Enumerable.Range(0, end), inGate);
 		Assert.Contains(RingNoteManager.ringnotemanager.GetComponent<ObjectPool>().pool, n => n.activeSelf && n.audio.isPlaying);
 		Assert.Empty(Host.errors);
 	}
