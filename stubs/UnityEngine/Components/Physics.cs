@@ -174,11 +174,11 @@ namespace UnityEngine
             if (len == 0f) return false;
             Vector3 d = direction * (1f / len);
             bool found = false;
+            Vector3[] half = new Vector3[3];
             foreach (Collider c in Engine.Components<Collider>())
             {
                 if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 // the slabs of the turned box, each between its faces along one of its own axes
-                Vector3[] half = new Vector3[3];
                 Vector3 at = origin - c.OrientedBox(half);
                 float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
                 Vector3 n = Vector3.zero;
