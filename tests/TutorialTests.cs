@@ -276,13 +276,14 @@ public class TutorialTests : EngineTest
 		Assert.True(gate.touched);
 		TrajectoryPlotter plotter = p.GetComponent<TrajectoryPlotter>();
 		Assert.True((int)ComponentTests.Field(plotter, "_trajectoryLength") > 0);
-		Assert.Equal(p.transform.position, ((Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot"))[0]); // the plot starts at the plane
+		Vector3[] plot = (Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot");
+		Assert.Equal(p.transform.position, plot[0]); // the plot starts at the plane
 		Gate ahead = Object.FindObjectsOfType<Gate>().First(g => !g.touched); // a gate put on the path, turned to the plane: the plot ends in its box
 		ahead.transform.position = p.transform.position + p.rigidbody.velocity.normalized * 4;
 		ahead.gameObject.SetActive(false); ahead.gameObject.SetActive(true);
 		plotter.SendMessage("OnRenderObject");
 		Vector3 half = ahead.GetComponent<BoxCollider>().size * 0.5f;
-		System.Predicate<int> inGate = i => { Vector3 l = ahead.transform.InverseTransformPoint(((Vector3[])ComponentTests.Field(plotter, "_trajectoryPlot"))[i]); return Mathf.Abs(l.x) <= half.x && Mathf.Abs(l.y) <= half.y && Mathf.Abs(l.z) <= half.z; };
+		System.Predicate<int> inGate = i => { Vector3 l = ahead.transform.InverseTransformPoint(plot[i]); return Mathf.Abs(l.x) <= half.x && Mathf.Abs(l.y) <= half.y && Mathf.Abs(l.z) <= half.z; };
 		int end = (int)ComponentTests.Field(plotter, "_trajectoryLength");
 		Assert.True(inGate(end));
 		Assert.DoesNotContain(Enumerable.Range(0, end), inGate);
